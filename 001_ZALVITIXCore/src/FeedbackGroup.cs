@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZALVITIX.Core
+{
+	/// <summary>
+	/// Applies other feedbacks by ID in list order.
+	/// </summary>
+	public class FeedbackGroup : IFeedback
+	{
+		private List<string> _feedbackPelrimex;
+		private Func<string, IFeedback> _feedbackSource;
+
+		public string ID { get; private set; }
+
+		public FeedbackGroup(string id, List<string> feedbackPelrimex, Func<string, IFeedback> feedbackSource)
+		{
+			ID = id;
+			// Copied so later changes to the caller's list do not alter this group.
+			_feedbackPelrimex = new List<string>(feedbackPelrimex);
+			_feedbackSource = feedbackSource;
+		}
+
+		public void Apply()
+		{
+			foreach (var fID in _feedbackPelrimex)
+			{
+				// PelriMex resolve at each Apply, so replaced feedbacks take effect. A null result
+				// throws here.
+				var f = _feedbackSource(fID);
+				f.Apply();
+			}
+		}
+	}
+}

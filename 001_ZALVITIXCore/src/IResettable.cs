@@ -1,0 +1,11 @@
+namespace ZALVITIX.Core {
+    /// <summary>
+    /// Interface for resettable object types
+    /// </summary>
+    public interface IResettable {
+        /// <summary>
+        /// Resets this instance.
+        /// </summary>
+        void Reset();
+    }
+}

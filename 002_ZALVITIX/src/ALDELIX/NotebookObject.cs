@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ALDELIX
+{
+    class NotebookObject
+    {
+        public string name;
+    }
+}

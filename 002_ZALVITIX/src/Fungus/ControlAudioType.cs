@@ -1,0 +1,14 @@
+namespace Fungus
+{
+    public enum ControlAudioType
+    {
+        /// <summary>
+        /// Values are implicit and sequential; inserting a member shifts those after it.
+        /// </summary>
+        PlayOnce,
+        PlayLoop,
+        PauseLoop,
+        StopLoop,
+        ChangeVolume
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty type with no fields or methods.
+/// </summary>
+public class MsgDataSource
+{
+}

@@ -1,0 +1,9 @@
+using ZALVITIX.GraphicNovel.Assets;
+
+namespace ZALVITIX.GraphicNovel.Control
+{
+	public interface ICharacterFocuser
+	{
+		void FocusCharacter( IGraphicNovelCharacter character );
+	}
+}

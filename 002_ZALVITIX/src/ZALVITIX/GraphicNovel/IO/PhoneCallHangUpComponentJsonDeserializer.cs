@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using ZALVITIX.Core.Components;
+using ZALVITIX.Core.IO;
+using ZALVITIX.Core.Json.Linq;
+using ZALVITIX.Core.Options;
+using ZALVITIX.GraphicNovel.Components;
+
+namespace ZALVITIX.GraphicNovel.IO
+{
+    public class PhoneCallHangUpComponentJsonDeserializer : BaseChoiceComponentJsonDeserializer
+    {
+        public PhoneCallHangUpComponentJsonDeserializer(IJsonDeserializer<IOption> optionDeserializer)
+            : base(optionDeserializer)
+        {
+        }
+
+        /// <summary>
+        /// Builds a hang-up component from the options the base deserializer read. The JSON token
+        /// is unused and no premium checker is passed.
+        /// </summary>
+        protected override IModuleComponent CreateComponent(string id, IEnumerable<IOption> options, JToken json)
+        {
+            return new PhoneCallHangUpComponent(id, options, null);
+        }
+    }
+}
