@@ -1,5 +1,6 @@
 using ZALVITIX.Core;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace ZALVITIX.Core

@@ -1,4 +1,6 @@
 using System;
+using UnityEngine;
+using ZALVITIX.Core.Events;
 
 namespace ZALVITIX.Core
 {
@@ -34,7 +36,24 @@ namespace ZALVITIX.Core
 			_callbacks = callbacks;
 		}
 
-	
+		/// <summary>
+		/// Fetches the target marker, applies the feedback to it and raises OnApplyFeedback. A
+		/// target that is missing or of another type is logged and left alone.
+		/// </summary>
+		public void Apply()
+		{
+			var marker = _getMarker(TargetID) as IMarker<T>;
+			if (marker == null)
+			{
+				Debug.LogErrorFormat("{0} {1}: target marker {2} not found", GetType().Name, ID, TargetID);
+				return;
+			}
+
+			var oldValue = marker.Value;
+			ApplyFeedback(marker);
+			_callbacks.Invoke_OnApplyFeedback(new FeedbackEventData(marker, !Equals(oldValue, marker.Value)));
+		}
+
 		/// <summary>
 		/// Default writes the value directly; subclasses override for operators or extra state.
 		/// </summary>

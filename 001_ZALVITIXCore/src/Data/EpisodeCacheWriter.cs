@@ -6,6 +6,7 @@ using ZALVITIX.Core.Json.Linq;
 using RSG;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using Action = System.Action;
 using File = System.IO.File;

@@ -108,7 +108,7 @@ namespace ZALVITIX.Core.IO
         /// Only the episode deserializer is built from a schema. The per-kind deserializers come
         /// from Get methods that take no schema.
         /// </summary>
-        IEpisodeJsonDeserializer CreateEpisodeDeserializer(ZALVITIX.Core.Json.Schema.JsonSchema jsonSchema);
+        IEpisodeJsonDeserializer CreateEpisodeDeserializer(JsonSchema jsonSchema);
         IJsonDeserializer<ZALVITIX.Core.Components.IModuleComponent> GetComponentDeserializer();
         IJsonDeserializer<IMarker> GetMarkerDeserializer();
         IJsonDeserializer<IFeedback> GetFeedbackDeserializer();
@@ -126,7 +126,7 @@ namespace ZALVITIX.Core.IO
         /// This takes an already parsed JToken, so text parsing and its errors come before this
         /// call. The caller supplies the callbacks and the localized text source for each episode.
         /// </summary>
-        IEpisode CreateEpisode(ZALVITIX.Core.Json.Linq.JToken episodeJson, GamebookCallbacks callbacks, ZALVITIX.Core.Localization.ILocalizedTextSource localizedTextSource);
+        IEpisode CreateEpisode(JToken episodeJson, GamebookCallbacks callbacks, ZALVITIX.Core.Localization.ILocalizedTextSource localizedTextSource);
     }
 }
 namespace ZALVITIX.Core.IO
@@ -170,7 +170,7 @@ namespace ZALVITIX.Core.IO
     public interface IJsonDeserializer<T>
         where T : class
     {
-        T FromJson(ZALVITIX.Core.Json.Linq.JToken json);
+        T FromJson(JToken json);
     }
 }
 namespace ZALVITIX.Core.IO
@@ -182,7 +182,7 @@ namespace ZALVITIX.Core.IO
     public interface IJsonDeserializer<T, TDependencies>
         where T : class
     {
-        T FromJson(ZALVITIX.Core.Json.Linq.JToken json, TDependencies dependencies);
+        T FromJson(JToken json, TDependencies dependencies);
     }
 }
 namespace ZALVITIX.Core.IO
@@ -193,7 +193,7 @@ namespace ZALVITIX.Core.IO
         /// jsonWriter defaults to null, so a call that passes nothing gives the serializer no
         /// writer to hand nested values to.
         /// </summary>
-        ZALVITIX.Core.Json.Linq.JToken ToJson(object instance, IJsonWriter jsonWriter = null);
+        JToken ToJson(object instance, IJsonWriter jsonWriter = null);
     }
 }
 namespace ZALVITIX.Core.IO
@@ -203,7 +203,7 @@ namespace ZALVITIX.Core.IO
     /// </summary>
     public interface IJsonWriter
     {
-        ZALVITIX.Core.Json.Linq.JToken ToJson(object instance);
+        JToken ToJson(object instance);
         void SetSerializer(IJsonSerializer serializer, System.Type type);
         IJsonSerializer GetSerializer(System.Type type);
     }

@@ -8,6 +8,7 @@ using ZALVITIX.Core.SaveState;
 using RSG;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace ZALVITIX.Core.Episodes

@@ -2,6 +2,7 @@ using ZALVITIX.Core.AdventureMap;
 using ZALVITIX.Core.Json.Linq;
 
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace ZALVITIX.Core.IO

@@ -1,6 +1,7 @@
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Json.Linq;
 using ZALVITIX.Core.Messages;
+using System.Linq;
 
 namespace ZALVITIX.Core.IO {
     /// <summary>

@@ -98,8 +98,8 @@ namespace ZALVITIX.Core.IO
             // keys below have a handler.
             JsonDeserializerGroup<IAssetRepresentation> assetRepresentationDeserializerGroup =
                 new JsonDeserializerGroup<IAssetRepresentation>(
-                    fallbackDeserializer: null,
-                    typeEvaluator: ReadAssetComponentType);
+                    nullObjectDeserializer: null,
+                    getJsonTypeOverride: ReadAssetComponentType);
 
             // Built-in Asset representation DESERIALIZERS below:
             assetRepresentationDeserializerGroup.SetDeserializer("image-representation",

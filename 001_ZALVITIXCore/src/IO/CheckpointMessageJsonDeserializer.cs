@@ -1,5 +1,6 @@
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Messages;
+using System.Linq;
 
 namespace ZALVITIX.Core.IO
 {
@@ -12,5 +13,14 @@ namespace ZALVITIX.Core.IO
         public CheckpointMessageJsonDeserializer(IJsonDeserializer<ITrigger> triggerDeserializer, IJsonDeserializer<IMessageProperty> messagePropertyDeserializerGroup) 
             : base(triggerDeserializer, messagePropertyDeserializerGroup)
         { }
+
+        /// <summary>
+        /// The checkpoint's title is the content ID in the "title" string property.
+        /// </summary>
+        protected override IMessage CreateMessage(string id, IMessageProperty[] messageProperties, ITrigger trigger = null)
+        {
+            var title = messageProperties.FirstOrDefault(mp => mp.Usage.Equals("title")) as StringMessageProperty;
+            return new CheckpointMessage(id, title != null ? title.Value : null, trigger);
+        }
     }
 }

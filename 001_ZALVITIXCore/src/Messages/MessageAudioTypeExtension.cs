@@ -9,7 +9,7 @@ namespace ZALVITIX.Core.Messages
         private const string _music = "music";
         private const string _ambient = "ambient";
 
-        public static string ConvertMessageAudioTypeToString(MessageAudioType messageAudioType)
+        public static string ConvertMessageAudioTypeToString(this MessageAudioType messageAudioType)
         {
             switch (messageAudioType)
             {

@@ -18,7 +18,7 @@ namespace ZALVITIX.Core.Utils
         public static void DebugLog(bool isDebug, string message, params object[] args)
         {
             if (isDebug)
-                Debug.LogFormat(message, args);
+                UnityEngine.Debug.LogFormat(message, args);
 
         }
     }

@@ -1,0 +1,2 @@
+// Namespaces that files import but that hold no type of their own.
+namespace ZALVITIX.Core.Framework { }
