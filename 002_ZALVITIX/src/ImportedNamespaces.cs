@@ -19,7 +19,6 @@ namespace ZALVITIX.Core.Serialization { }
 namespace ZALVITIX.Core.Triggers { }
 namespace ZALVITIX.Core.UI.Base { }
 namespace ZALVITIX.Core.Utility { }
-namespace ZALVITIX.Graphic { }
 namespace ZALVITIX.GraphicNovel.Assets.CharacterCustomization { }
 namespace ZALVITIX.GraphicNovel.Core { }
 namespace ZALVITIX.GraphicNovel.Dialogue { }

@@ -108,6 +108,7 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0)); } }
 
         public Sprite()
@@ -123,7 +124,9 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return Create(texture, rect, pivot);
+            var sprite = Create(texture, rect, pivot);
+            sprite.pixelsPerUnit = pixelsPerUnit;
+            return sprite;
         }
     }
 
