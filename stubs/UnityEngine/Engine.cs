@@ -171,6 +171,12 @@ namespace UnityEngine
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
+        /// <summary>A blank placeholder for missing art of the given type (null for other kinds).</summary>
+        public static Object Placeholder(Type type, string name)
+        {
+            return Resources.Placeholder(name, type);
+        }
+
         /// <summary>Art (sprites, textures, clips, fonts, materials ...): the kinds of asset that are
         /// missing from the repository and stand as blank placeholders.</summary>
         internal static bool IsArtType(Type type)
@@ -242,7 +248,7 @@ namespace UnityEngine
 
         private static bool IsLive(GameObject go)
         {
-            return go != null && go._sceneData != null && go.activeInHierarchy;
+            return go != null && go._sceneData != null && go._sceneData.isLoaded && go.activeInHierarchy;
         }
 
         private static List<MonoBehaviour> Behaviours()
