@@ -8,7 +8,7 @@ namespace ZALVITIX.Core.Assets
     /// <summary>
     /// Image asset built from a sprite, falling back to a placeholder sprite when loading fails.
     /// </summary>
-    public class ImageAssetRepresentation : IAssetRepresentation
+    public class ImageAssetRepresentation : IAssetRepresentation, IAssetPackageContent
     {
         public string AssetID { get; private set; }
 

@@ -6,7 +6,7 @@ namespace ZALVITIX.Core.Utils
     /// Runs a set of IState objects. HandleEventAsync keeps handing the same event to the current
     /// state for as long as that state has a transition for it, so one event can pass through
     /// several states (Uninitialized, Initializing, Ready, Playing for Play). The promise resolves
-    /// with the state it stops in.
+    /// with the state it stops in. A transition made meanwhile by another event ends the chain.
     /// </summary>
     public abstract class StateMachine<T> where T : class, IState
     {
@@ -21,13 +21,15 @@ namespace ZALVITIX.Core.Utils
             return state.HandleEventAsync(currentEvent).Then(next =>
             {
                 var nextState = (T)next;
-                if (nextState != state)
-                {
-                    state.Exit(currentEvent, nextState);
-                    CurrentState = nextState;
-                    nextState.Enter(currentEvent, state);
-                }
-                return HandleEventAsync(currentEvent);
+                if (nextState == state || CurrentState != state)
+                    return Promise<T>.Resolved(CurrentState);
+
+                state.Exit(currentEvent, nextState);
+                CurrentState = nextState;
+                nextState.Enter(currentEvent, state);
+                // An event handled while entering (a trigger that ends the module as it starts
+                // playing) has moved on already, and this event stops where that one left off.
+                return CurrentState == nextState ? HandleEventAsync(currentEvent) : Promise<T>.Resolved(CurrentState);
             });
         }
 

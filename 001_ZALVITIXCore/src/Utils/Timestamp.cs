@@ -25,7 +25,7 @@ namespace ZALVITIX.Core.Utils
 
         public static Timestamp FromRoundtripTimeString(string roundtripTime)
         {
-            return new Timestamp(DateTime.Parse(roundtripTime, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind | DateTimeStyles.AdjustToUniversal));
+            return new Timestamp(DateTime.Parse(roundtripTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal));
         }
 
         public static Timestamp FromEpochMs(long milliseconds)
