@@ -1282,24 +1282,6 @@ namespace ZALVITIX.Core.Utils
         Canceled = 4,
     }
     /// <summary>
-    /// Represents the current state of the promise.
-    /// </summary>
-    public enum PromiseState
-    {
-        /// <summary>
-        /// The promise is in the process of being rejected or resolved. This state is transitory.
-        /// </summary>
-        Pending = 0,
-        /// <summary>
-        /// The promise has been rejected. This state is terminal.
-        /// </summary>
-        Rejected = 1,
-        /// <summary>
-        /// The promise has been resolved. This state is terminal.
-        /// </summary>
-        Resolved = 2,
-    }
-    /// <summary>
     /// This matches the signature of MonoBehaviour.StartCoroutine(IEnumerator), so code that is not
     /// a MonoBehaviour can be handed a component's StartCoroutine and run coroutines through it.
     /// Coroutines started this way stop when that component is destroyed or its GameObject is

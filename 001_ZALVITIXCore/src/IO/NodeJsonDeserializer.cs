@@ -11,17 +11,6 @@ using ZALVITIX.Core.Json;
 namespace ZALVITIX.Core.IO
 {
     /// <summary>
-    /// A node is built in two passes: first the nodes are created, then the transitions are linked
-    /// once every node can be found by id.
-    /// </summary>
-    public interface INodeJsonDeserializer
-    {
-        INode StartCreation(Func<string, IModule> getModuleByID);
-
-        INode FinishCreation(Func<string, INode> getNodeByID, ITransitionEffectSource transitionEffectSource);
-    }
-
-    /// <summary>
     /// Holds one node's JSON between the two passes; StartCreation has to run before
     /// FinishCreation.
     /// </summary>
