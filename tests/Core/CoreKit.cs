@@ -3,11 +3,14 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using ZALVITIX.Core;
 using ZALVITIX.Core.Assets;
+using ZALVITIX.Core.Client;
 using ZALVITIX.Core.Data;
 using ZALVITIX.Core.Episodes;
 using ZALVITIX.Core.IO;
 using ZALVITIX.Core.Localization;
+using ZALVITIX.Core.SaveState;
 using ZALVITIX.Core.Utils;
+using Attribute = ZALVITIX.Core.Attribute;
 
 namespace Tests.Core
 {
@@ -93,6 +96,20 @@ namespace Tests.Core
             };
             Source = new CacheEpisodeSource(new EpisodeCacheReader(Episodes), Reader, Assets, Packages);
             Playback = new EpisodePlaybackController(Source, Packages, Assets, Staging);
+        }
+
+        /// <summary>Episode save states in PlayerPrefs, with the serializers ClientInstaller registers for 001's types.</summary>
+        public EpisodeSaveStateController SaveStates()
+        {
+            VersionedPlayerPrefs.Init(1);
+            var writer = new JsonWriter();
+            writer.SetSerializer(new EpisodeSaveStateJsonSerializer(), typeof(EpisodeSaveState));
+            writer.SetSerializer(new KeyMarkerJsonSerializer(), typeof(KeyMarker));
+            writer.SetSerializer(new AttributeJsonSerializer(), typeof(Attribute));
+            writer.SetSerializer(new TextMarkerJsonSerializer(), typeof(TextMarker));
+            writer.SetSerializer(new AchievementMarkerJsonSerializer(), typeof(AchievementMarker));
+            var items = new JsonDeserializerGroup<ISaveStateItem>(null);
+            return new EpisodeSaveStateController(new EpisodeSaveStateJsonDeserializer(items, items, EpisodeFactory.GetMarkerDeserializer()), writer);
         }
 
         private static LanguageData Language(string id)

@@ -7,10 +7,10 @@ using Xunit;
 using ZALVITIX.Core;
 using ZALVITIX.Core.AdventureMap;
 using ZALVITIX.Core.Assets;
-using ZALVITIX.Core.Client;
 using ZALVITIX.Core.Data;
 using ZALVITIX.Core.Episodes;
 using ZALVITIX.Core.IO;
+using ZALVITIX.Core.Modules;
 using ZALVITIX.Core.SaveState;
 using ZALVITIX.Core.Utils;
 using Attribute = ZALVITIX.Core.Attribute;
@@ -101,9 +101,17 @@ namespace Tests.Core
             var client = NewClient();
             var events = Play(client);
 
+            float endStarted = 0;
+            client.Callbacks.OnStartModule += m => endStarted = Time.time;
+
             Assert.True(Engine.RunUntil(() => events.Contains("finished"), 300));
             Assert.Equal(new[] { "m1", "started", "m2", "finished" }, events);
-            Assert.Equal("n2", client.Playback.CurrentEpisode.CurrentNode.ID);
+            // The end node's clock runs its second before its end trigger fires.
+            Assert.InRange(Time.time - endStarted, 1f, 1.1f);
+            var episode = client.Playback.CurrentEpisode;
+            Assert.Equal("n2", episode.CurrentNode.ID);
+            Assert.Equal(ModuleStateType.Uninitialized, episode.Nodes.Get("n1").Module.StateType);
+            Assert.Equal(ModuleStateType.Finished, episode.CurrentModule.StateType);
             IAssetInstance staged = null;
             client.Staging.GetInstanceAsync("pic").Done(i => staged = i);
             Assert.Equal(4, ((IImageAssetInstance)staged).Sprite.texture.width);
@@ -120,7 +128,8 @@ namespace Tests.Core
             Engine.RunUntil(() => events.Contains("m2"), 100);
 
             var episode = client.Playback.CurrentEpisode;
-            // "toStart" needs Courage above 8 and is passed over; "toEnd" fires its feedback group.
+            // "toStart" needs Courage above 8 and is passed over; "toEnd" (door shut and Courage at
+            // most 8) fires its feedback group.
             Assert.Equal("n2", episode.CurrentNode.ID);
             Assert.Equal(10, Marker<int>(episode, "courage"));
             Assert.True(Marker<bool>(episode, "door"));
@@ -131,34 +140,21 @@ namespace Tests.Core
         [Fact]
         public void SavesStateAsJsonAndResumesAtSavedNode()
         {
-            VersionedPlayerPrefs.Init(1);
             var client = NewClient();
             var events = Play(client);
             Engine.RunUntil(() => events.Contains("m2"), 100);
-            var saves = SaveStates(client);
+            var saves = client.SaveStates();
             saves.SaveCurrentEpisodeState(client.Playback.CurrentEpisode.GetSaveState(), "ep1");
             client.Playback.StopAndUnload();
 
             var resumed = NewClient();
-            var saved = (EpisodeSaveState)SaveStates(resumed).GetSaveStateForEpisode("ep1");
+            var saved = (EpisodeSaveState)resumed.SaveStates().GetSaveStateForEpisode("ep1");
             events = Play(resumed, saved);
             Engine.RunUntil(() => events.Contains("finished"), 100);
 
             Assert.Equal(new[] { "m2", "started", "finished" }, events);
             var episode = resumed.Playback.CurrentEpisode;
             Assert.Equal(new object[] { 10, true, "Ada" }, new object[] { Marker<int>(episode, "courage"), Marker<bool>(episode, "door"), Marker<string>(episode, "name") });
-        }
-
-        private static EpisodeSaveStateController SaveStates(Client client)
-        {
-            var writer = new JsonWriter();
-            writer.SetSerializer(new EpisodeSaveStateJsonSerializer(), typeof(EpisodeSaveState));
-            writer.SetSerializer(new KeyMarkerJsonSerializer(), typeof(KeyMarker));
-            writer.SetSerializer(new AttributeJsonSerializer(), typeof(Attribute));
-            writer.SetSerializer(new TextMarkerJsonSerializer(), typeof(TextMarker));
-            writer.SetSerializer(new AchievementMarkerJsonSerializer(), typeof(AchievementMarker));
-            var items = new JsonDeserializerGroup<ISaveStateItem>(null);
-            return new EpisodeSaveStateController(new EpisodeSaveStateJsonDeserializer(items, items, client.EpisodeFactory.GetMarkerDeserializer()), writer);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace ZALVITIX.Core.IO {
             var minValue = json.Value<int>(Keys.Json.Marker.MinValue);
             var maxValue = json.Value<int>(Keys.Json.Marker.MaxValue);
             var value = json.Value<int>(Keys.Json.Marker.Value);
-            var title = json.Value<string>(Keys.Json.Title).ToLower();
+            var title = json.Value<string>(Keys.Json.Title)?.ToLower();
 
             // Equal bounds mean no range, so the attribute is widened to the full int range; e.g.
             // min 0 and max 0 give int.MinValue to int.MaxValue.
