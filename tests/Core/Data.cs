@@ -5,8 +5,8 @@ namespace Tests.Core
 {
     /// <summary>
     /// A small episode "ep1": node n1 (module m1: a staging of one image and a branching whose
-    /// first trigger needs Courage above 8 and whose second, needing the door shut and Courage at
-    /// most 8, applies a feedback group and leads to n2) and node n2 (module m2, ending after one second).
+    /// first trigger needs the door shut and Courage above 8 and whose second, needing the door
+    /// shut, applies a feedback group and leads to n2) and node n2 (module m2, ending after one second).
     /// </summary>
     internal static class Data
     {
@@ -25,13 +25,12 @@ namespace Tests.Core
  'conditions':[
   {'type':'attribute-value','id':'bold','targetId':'courage','comparator':'>','value':8},
   {'type':'key-value','id':'shut','targetId':'door','comparator':'==','value':false},
-  {'type':'attribute-value','id':'calm','targetId':'courage','comparator':'<=','value':8},
-  {'type':'condition-group','id':'ready','groupType':'and','conditionPelrimex':['shut','calm']}],
+  {'type':'condition-group','id':'rash','groupType':'and','conditionPelrimex':['shut','bold']}],
  'components':[
   {'type':'staging','id':'stage','instances':[{'id':'pic-1','assetId':'pic'}]},
   {'type':'branching','id':'fork','triggers':[
-   {'type':'module-end','id':'toStart','conditionId':'bold'},
-   {'type':'module-end','id':'toEnd','conditionId':'ready','feedbackId':'all'}]},
+   {'type':'module-end','id':'toStart','conditionId':'rash'},
+   {'type':'module-end','id':'toEnd','conditionId':'shut','feedbackId':'all'}]},
   {'type':'time','id':'clock','startTime':0,'endTime':1000,'trigger':{'type':'module-end','id':'done'}}],
  'modules':[
   {'id':'m1','title':'Start','componentPelrimex':['stage','fork']},

@@ -128,8 +128,8 @@ namespace Tests.Core
             Engine.RunUntil(() => events.Contains("m2"), 100);
 
             var episode = client.Playback.CurrentEpisode;
-            // "toStart" needs Courage above 8 and is passed over; "toEnd" (door shut and Courage at
-            // most 8) fires its feedback group.
+            // "toStart" needs the door shut and Courage above 8 and is passed over; "toEnd" (door
+            // shut) fires its feedback group.
             Assert.Equal("n2", episode.CurrentNode.ID);
             Assert.Equal(10, Marker<int>(episode, "courage"));
             Assert.True(Marker<bool>(episode, "door"));

@@ -10,6 +10,7 @@ using ZALVITIX.Core;
 using ZALVITIX.Core.Data;
 using ZALVITIX.Core.Episodes;
 using ZALVITIX.Core.IO;
+using ZALVITIX.Core.Modules;
 using ZALVITIX.Core.SaveState;
 using ZALVITIX.Core.Utils;
 
@@ -43,6 +44,31 @@ namespace Tests.Core
 
             Assert.Equal(new[] { "m1:5", "m2:10", "finished", "m1:5", "m2:10", "finished" }, events);
             Assert.Empty(Engine.CaughtExceptions);
+        }
+
+        [Fact]
+        public void ModulesPassTheirStatesInOrderAndEndingOneIsNotPlayedAgain()
+        {
+            var client = NewClient();
+            var entered = new List<string>();
+            client.Playback.EpisodeLoadFinished += e =>
+            {
+                foreach (Module module in e.Modules)
+                    foreach (var state in new[] { module.Initializing, module.Ready, module.Playing, module.Paused, module.Finished, module.Uninitializing, module.Uninitialized })
+                        state.OnEnter += s => entered.Add(module.ID + " " + s.Name);
+            };
+            bool finished = false;
+            client.Playback.EpisodePlaybackFinished += e => finished = true;
+            client.Playback.LoadAndPlayEpisodeAsync("ep1").Done();
+            Engine.RunUntil(() => finished, 300);
+
+            // m1's fork fires as m1 enters Playing: m2 initializes and m1 ends before Playing's
+            // OnEnter is raised, and the rest of m1's Play is dropped (no second Ready, Playing).
+            Assert.Equal(new[]
+            {
+                "m1 Initializing", "m1 Ready", "m2 Initializing", "m2 Ready", "m1 Finished", "m1 Playing",
+                "m1 Uninitializing", "m1 Uninitialized", "m2 Playing", "m2 Finished",
+            }, entered);
         }
 
         [Fact]

@@ -21,12 +21,12 @@ namespace ZALVITIX.Core.Utils
             return state.HandleEventAsync(currentEvent).Then(next =>
             {
                 var nextState = (T)next;
-                if (nextState == state || CurrentState != state)
-                    return Promise<T>.Resolved(CurrentState);
-
-                state.Exit(currentEvent, nextState);
-                CurrentState = nextState;
-                nextState.Enter(currentEvent, state);
+                if (nextState != state)
+                {
+                    state.Exit(currentEvent, nextState);
+                    CurrentState = nextState;
+                    nextState.Enter(currentEvent, state);
+                }
                 // An event handled while entering (a trigger that ends the module as it starts
                 // playing) has moved on already, and this event stops where that one left off.
                 return CurrentState == nextState ? HandleEventAsync(currentEvent) : Promise<T>.Resolved(CurrentState);
