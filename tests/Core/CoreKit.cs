@@ -108,6 +108,7 @@ namespace Tests.Core
             writer.SetSerializer(new AttributeJsonSerializer(), typeof(Attribute));
             writer.SetSerializer(new TextMarkerJsonSerializer(), typeof(TextMarker));
             writer.SetSerializer(new AchievementMarkerJsonSerializer(), typeof(AchievementMarker));
+            writer.SetSerializer(new AssetIdMarkerJsonSerializer(), typeof(AssetIdMarker));
             var items = new JsonDeserializerGroup<ISaveStateItem>(null);
             return new EpisodeSaveStateController(new EpisodeSaveStateJsonDeserializer(items, items, EpisodeFactory.GetMarkerDeserializer()), writer);
         }

@@ -16,7 +16,8 @@ namespace Tests.Core
   {'type':'key','id':'door','title':'Door','value':false},
   {'type':'attribute','id':'courage','title':'Courage','value':5,'minValue':0,'maxValue':10},
   {'type':'text','id':'name','title':'Name','value':'nobody'},
-  {'type':'achievement','id':'brave','title':'Brave','value':true,'unlockedAtNodeId':'n2'}],
+  {'type':'achievement','id':'brave','title':'Brave','value':true,'unlockedAtNodeId':'n2'},
+  {'type':'asset','id':'look','title':'Look','value':'pic'}],
  'feedback':[
   {'type':'attribute-value','id':'more','targetId':'courage','operator':'+','value':20},
   {'type':'key-value','id':'open','targetId':'door','value':true},

@@ -94,8 +94,8 @@ namespace Tests.Core
         public void MarkerWithEmptyTitleSurvivesSaveAndRestore()
         {
             var json = JObject.Parse(Data.Episode);
-            for (int i = 0; i < 3; i++)
-                json["initialGameState"][i]["title"] = "";
+            foreach (var marker in json["initialGameState"])
+                marker["title"] = "";
             var client = new Client();
             var episode = client.EpisodeFactory.CreateEpisodeDeserializer(JsonUtils.ParseJsonSchema(Data.Schema)).CreateEpisode(json, client.Callbacks, null);
             var saves = client.SaveStates();
@@ -107,7 +107,7 @@ namespace Tests.Core
             }, "ep1");
             var restored = (EpisodeSaveState)saves.GetSaveStateForEpisode("ep1");
 
-            Assert.Equal(new[] { "door", "courage", "name", "brave" }, restored.Markers.Select(m => m.ID));
+            Assert.Equal(new[] { "door", "courage", "name", "brave", "look" }, restored.Markers.Select(m => m.ID));
         }
 
         private string Zip(string config)
@@ -135,10 +135,26 @@ namespace Tests.Core
 
             Assert.IsType<InvalidEpisodeFormatVersionException>(CacheError(client, Zip("{'formatVersion':'3.0','id':'ep3','assetPackagesPath':'packages.json'}")));
             Assert.NotNull(CacheError(client, Zip("{'formatVersion':'2.2','id':'../outside','assetPackagesPath':'packages.json'}")));
-            Assert.Null(CacheError(client, Zip("{'format-version':'2.1','id':'old','assetPackagesPath':'packages.json'}")));
 
             Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "outside")));
-            Assert.Equal(new[] { "old" }, client.Episodes.Select(e => e.ID));
+            Assert.Empty(client.Episodes);
+        }
+
+        [Fact]
+        public void EpisodeWhoseConfigSpellsFormatVersionTheOlderWayIsCachedAndLoaded()
+        {
+            string folder = Data.WriteEpisode(TempFolder("ep1"), "2.1");
+            string config = Path.Combine(folder, "episode-config.json");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("formatVersion", "format-version"));
+            string zip = Path.Combine(DataFolder, "ep1.zip");
+            ZipFile.CreateFromDirectory(folder, zip);
+            var client = new Client();
+            IEpisode episode = null;
+
+            client.CacheWriter.CacheEpisodeAndAssetsAsync(zip).Then(m => client.Source.LoadEpisodeAsync(m.ID)).Done(e => episode = e);
+            Engine.RunUntil(() => episode != null, 100);
+
+            Assert.Equal("ep1", episode.ID);
         }
 
         [Fact]

@@ -69,7 +69,7 @@ namespace ZALVITIX.Core.Episodes
 
             // Every read method checks the config's format version first; a missing or unparseable
             // version counts as too old and throws.
-            string decodedVersion = episodeConfigJson.Value<string>("formatVersion");
+            string decodedVersion = episodeConfigJson.Value<string>("formatVersion") ?? episodeConfigJson.Value<string>("format-version");
 
             if (!EpisodeVersions.IsVersionCompatible(decodedVersion))
             {
@@ -120,7 +120,7 @@ namespace ZALVITIX.Core.Episodes
 
             var episodeConfigJson = ReadEpisodeConfigJson();
 
-            string decodedVersion = episodeConfigJson.Value<string>("formatVersion");
+            string decodedVersion = episodeConfigJson.Value<string>("formatVersion") ?? episodeConfigJson.Value<string>("format-version");
 
             if (!EpisodeVersions.IsVersionCompatible(decodedVersion))
             {
@@ -157,7 +157,7 @@ namespace ZALVITIX.Core.Episodes
 
             var episodeConfigJson = ReadEpisodeConfigJson();
 
-            string decodedVersion = episodeConfigJson.Value<string>("formatVersion");
+            string decodedVersion = episodeConfigJson.Value<string>("formatVersion") ?? episodeConfigJson.Value<string>("format-version");
 
             if (!EpisodeVersions.IsVersionCompatible(decodedVersion))
             {
