@@ -6,6 +6,7 @@ using ZALVITIX.GraphicNovelClient;
 using PELRIMEX;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using RSG;
 

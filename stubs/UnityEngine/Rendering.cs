@@ -6,6 +6,8 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
@@ -99,6 +101,10 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
+        }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth)
+        {
         }
     }
 
@@ -221,7 +227,8 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         public RenderTexture targetTexture { get; set; }
-        public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
+        private Rect? _pixelRect;
+        public Rect pixelRect { get { return _pixelRect ?? new Rect(0, 0, Screen.width, Screen.height); } set { _pixelRect = value; } }
         public int cullingMask { get; set; } = -1;
         public float depth { get; set; }
         public Color backgroundColor { get; set; }

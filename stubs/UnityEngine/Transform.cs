@@ -133,6 +133,14 @@ namespace UnityEngine
             localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         }
 
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self)
+                Rotate(axis, angle);
+            else
+                rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             Rotate(eulers);

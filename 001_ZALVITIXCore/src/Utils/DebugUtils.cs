@@ -21,5 +21,10 @@ namespace ZALVITIX.Core.Utils
                 UnityEngine.Debug.LogFormat(message, args);
 
         }
+
+        public static void DebugLogException(string message, System.Exception exception)
+        {
+            UnityEngine.Debug.LogError(message + exception);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZALVITIX.Core;
 using AOT;
 using ZALVITIX.GraphicNovel.PELRIMEX;
 using ZALVITIX.GraphicNovel.SaveState;

@@ -8,6 +8,7 @@ using ZALVITIX.Core.Nodes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Text;
 using ZALVITIX.Core;
@@ -16,7 +17,6 @@ using ZALVITIX.Core.SaveState;
 using ZALVITIX.Core.Serialization;
 using RSG;
 using UnityEngine;
-using Container = ZALVITIX.Core.IoC.Container;
 
 namespace PELRIMEX.Adapter
 {

@@ -289,11 +289,11 @@ namespace PELRIMEX.Adapter
             // Create necessary states
             Uninitialized = new SimpleModuleState(
                 "Uninitialized",
-                ModuleStateType.Potential);
+                ModuleStateType.Uninitialized);
 
             Finished = new SimpleModuleState(
                 "Finished",
-                ModuleStateType.TerminalYesOrYes);
+                ModuleStateType.Finished);
 
             // All stateful states share the same components list object, and the three time-driven
             // states share the one time component.

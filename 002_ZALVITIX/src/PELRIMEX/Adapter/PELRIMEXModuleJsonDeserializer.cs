@@ -6,6 +6,7 @@ using ZALVITIX.Core.Json.Linq;
 using ZALVITIX.Core.Modules;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PELRIMEX.Adapter
 {

@@ -214,8 +214,8 @@ namespace ZALVITIX.Mobile
                 UpdateStackForHideWindow(window);
             }
 
-            OnCurrentWindowChanged(oldWindow: _previousWindow != null ? _previousWindow.WindowID : null,
-                                   newWindow: CurrentWindow != null ? CurrentWindow.WindowID : null);
+            OnCurrentWindowChanged(previousWindowID: _previousWindow != null ? _previousWindow.WindowID : null,
+                                   newWindowID: CurrentWindow != null ? CurrentWindow.WindowID : null);
         }
 
         private void UpdateStackForShowWindow(IOverlayWindow window)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using ZALVITIX.Core.IO;
 using ZALVITIX.Core.Utils;
 using ZALVITIX.GraphicNovel.BookStore;
 using ZALVITIX.Mobile.AdminBackend;

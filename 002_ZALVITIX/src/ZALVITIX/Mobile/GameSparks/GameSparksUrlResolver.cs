@@ -5,6 +5,7 @@ using ZALVITIX.Core.Json.Linq;
 using ZALVITIX.Mobile.AdminBackend;
 using RSG;
 using System;
+using System.Linq;
 
 namespace ZALVITIX.Mobile.GameSparks
 {

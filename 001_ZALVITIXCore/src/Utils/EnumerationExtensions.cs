@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ZALVITIX.Core
 {
-    public static class CollectionExtensions
+    public static class EnumerationExtensions
     {
         /// <summary>
         /// The items that are a T, in order; items of other types and nulls are left out.
