@@ -21,6 +21,7 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
         private static bool _inEndOfFrame;
+        private static readonly List<Action> _nextFrame = new List<Action>();
 
         /// <summary>Seconds of game time that one Frame() advances when no time is given.</summary>
         public static float FrameTime = 1f / 30f;
@@ -64,6 +65,7 @@ namespace UnityEngine
             CaughtExceptions.Clear();
             Assets.Clear();
             AndroidCall = null;
+            _nextFrame.Clear();
             Time.Reset();
             SceneManager.Reset();
             Resources.Reset();
@@ -79,6 +81,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            RunNextFrameActions();
             SceneManager.RunPendingLoads();
             RunPendingStarts();
             foreach (var mb in Behaviours())
@@ -107,6 +110,31 @@ namespace UnityEngine
         {
             for (int i = 0; i < maxFrames && !condition(); i++) Frame();
             return condition();
+        }
+
+        /// <summary>Runs the action at the start of the next frame, as Unity delivers what native code
+        /// sends (UnitySendMessage) and what network callbacks return. An exception is logged.</summary>
+        public static void RunNextFrame(Action action)
+        {
+            _nextFrame.Add(action);
+        }
+
+        private static void RunNextFrameActions()
+        {
+            var actions = _nextFrame.ToArray();
+            _nextFrame.Clear();
+            foreach (var action in actions)
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    CaughtExceptions.Add(e);
+                }
+            }
         }
 
         /// <summary>What the native app does with UnityPlayer.UnitySendMessage: calls a method of the

@@ -231,7 +231,7 @@ namespace PELRIMEX.Adapter
         public void SaveImage(string imagePath)
         {
             var cbFuncName = "SaveImageCallback";
-            _javaObject.Call(string.Empty, imagePath, cbFuncName, null);
+            _javaObject.Call("ALDELIXSaveImage", imagePath, cbFuncName, null);
         }
 
         private void SaveImageCallback(string responseJson)

@@ -26,7 +26,7 @@ namespace ZALVITIX.GraphicNovelClient.Control
         private const string AppHomePageUrl = "https://novel-app.example/";
 
         private readonly CoreUIController _coreUIController;
-        private readonly IRemoteApiRequestFactory _requestFactory;
+        private readonly IRemoteApiRequestFactory _requestFactory = new AdminBackendRequestFactory();
         private readonly IRemoteApiRequestSender _requestSender;
 
         public VersionUpdateController(CoreUIController coreUIController, IRemoteApiRequestSender requestSender)
@@ -37,7 +37,6 @@ namespace ZALVITIX.GraphicNovelClient.Control
 
         public void UpdateCurrentVersion()
         {
-            // _requestFactory is never assigned in the constructor.
             var req = _requestFactory.CreateUpdateVersionRequest();
             _requestSender.Send(req, HandleUpdateVersionResponse);
         }

@@ -21,7 +21,7 @@ namespace ZALVITIX.GraphicNovelClient.Data
         private readonly ICurrencyGenerationController _keyGenerator;
         private readonly OnlineStoreEventController _storeEventController;
         private readonly IRemoteApiProvider _remoteApiProvider;
-        private readonly IRemoteApiRequestFactory _requestFactory;
+        private readonly IRemoteApiRequestFactory _requestFactory = new AdminBackendRequestFactory();
         private readonly IRemoteApiRequestSender _requestSender;
 
         public DataController(IRemoteApiProvider remoteApiProvider, IRemoteApiRequestSender requestSender, Action<int> startedGeneratingKeysWithSecondsRemaining)

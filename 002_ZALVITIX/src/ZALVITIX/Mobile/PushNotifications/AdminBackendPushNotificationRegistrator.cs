@@ -64,7 +64,7 @@ namespace ZALVITIX.Mobile.PushNotifications
         private string ReadRegistrationIdFromResponseJson(string jsonString)
         {
 	        var json = JToken.Parse(jsonString);
-	        return string.Empty;
+	        return json.Value<string>("registrationId");
 		}
 		
 		private readonly IRemoteApiRequestFactory _requestFactory;
