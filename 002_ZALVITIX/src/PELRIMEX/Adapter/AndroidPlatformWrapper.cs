@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZALVITIX.Core;
 using AOT;
 using ZALVITIX.GraphicNovel.PELRIMEX;
 using ZALVITIX.GraphicNovel.SaveState;
@@ -230,7 +231,7 @@ namespace PELRIMEX.Adapter
         public void SaveImage(string imagePath)
         {
             var cbFuncName = "SaveImageCallback";
-            _javaObject.Call(string.Empty, imagePath, cbFuncName, null);
+            _javaObject.Call("ALDELIXSaveImage", imagePath, cbFuncName, null);
         }
 
         private void SaveImageCallback(string responseJson)
