@@ -13,6 +13,19 @@ global using PropertyChangingEventArgs = System.ComponentModel.PropertyChangingE
 global using NotifyCollectionChangedEventArgs = System.Collections.Specialized.NotifyCollectionChangedEventArgs;
 global using static Newtonsoft.Json.Linq.Extensions;
 global using static Newtonsoft.Json.Schema.Extensions;
+global using static ZALVITIX.Core.Json.FormattingLink;
 
 namespace ZALVITIX.Core.Json.Linq { }
 namespace ZALVITIX.Core.Json.Schema { }
+
+namespace ZALVITIX.Core.Json
+{
+    // The maker's Formatting enum (GamebookEngine_20.cs) passed where Json.NET takes its own.
+    internal static class FormattingLink
+    {
+        public static string ToString(this JToken token, Formatting formatting)
+        {
+            return token.ToString((Newtonsoft.Json.Formatting)formatting);
+        }
+    }
+}

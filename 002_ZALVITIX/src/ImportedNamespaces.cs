@@ -4,6 +4,7 @@ namespace PELRIMEX.Adapter.Core { }
 namespace PELRIMEX.Adapter.Purchases { }
 namespace PELRIMEX.Core { }
 namespace PELRIMEX.Unity { }
+namespace UnityEngine.Assertions { }
 namespace ZALVITIX.Core.Actions { }
 namespace ZALVITIX.Core.Choice { }
 namespace ZALVITIX.Core.Client.Info { }
@@ -19,7 +20,6 @@ namespace ZALVITIX.Core.Serialization { }
 namespace ZALVITIX.Core.Triggers { }
 namespace ZALVITIX.Core.UI.Base { }
 namespace ZALVITIX.Core.Utility { }
-namespace ZALVITIX.Graphic { }
 namespace ZALVITIX.GraphicNovel.Assets.CharacterCustomization { }
 namespace ZALVITIX.GraphicNovel.Core { }
 namespace ZALVITIX.GraphicNovel.Dialogue { }

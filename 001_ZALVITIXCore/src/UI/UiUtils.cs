@@ -70,14 +70,14 @@ namespace ZALVITIX.Core.UI
             canvasGroup.blocksRaycasts = isEnabled;
         }
 
-        public static void DisableCanvasGroup(CanvasGroup canvasGroup)
+        public static void DisableCanvasGroup(this CanvasGroup canvasGroup)
         {
             canvasGroup.alpha = 0;
             canvasGroup.interactable = false;
             canvasGroup.blocksRaycasts = false;
         }
 
-        public static void EnableCanvasGroup(CanvasGroup canvasGroup)
+        public static void EnableCanvasGroup(this CanvasGroup canvasGroup)
         {
             canvasGroup.alpha = 1;
             canvasGroup.interactable = true;

@@ -14,6 +14,7 @@ using ZALVITIX.Core.Options;
 using ZALVITIX.Core.SaveState;
 using ZALVITIX.Core.Utils;
 using ZALVITIX.GraphicNovel;
+using ZALVITIX.GraphicNovel.UI;
 using ZALVITIX.GraphicNovel.Assets;
 using ZALVITIX.GraphicNovel.Audio;
 using ZALVITIX.GraphicNovel.BookStore;
@@ -24,6 +25,7 @@ using ZALVITIX.GraphicNovel.SaveState;
 using ZALVITIX.GraphicNovelClient.Control;
 using ZALVITIX.GraphicNovelClient.Data;
 using ZALVITIX.GraphicNovelClient.DebugConsole;
+using ZALVITIX.GraphicNovelClient.IO;
 using ZALVITIX.GraphicNovelClient.UI;
 using ZALVITIX.Mobile;
 using ZALVITIX.Mobile.AdminBackend;
@@ -301,7 +303,7 @@ namespace ZALVITIX.GraphicNovelClient
                 _instantMessageUIController,
                 _notificationMessageUIController);
 
-            var imageMessageHandler = new ImageMessageHandler(_imageMessageUIController, _mainMessageUIController);
+            var imageMessageHandler = new Control.ImageMessageHandler(_imageMessageUIController, _mainMessageUIController);
             var characterMessageHandler = new CharacterMessageHandler(_characterController, _stageController);
             var locationTransitionController = new LocationTransitionMessageHandler(_locationController);
 
@@ -572,7 +574,7 @@ namespace ZALVITIX.GraphicNovelClient
             // Every invalid format version sends the player back to the store. The update prompt
             // is shown only when the episode's format is newer than the one this client supports.
             _chapterController.EpisodeFormatVersionWasInvalid += (string formatVersion) => {
-                if(EpisodeVersions.CompareToCurrentVersion(formatVersion) == EpisodeVersions.VersionComparison.GreaterThanCurrentVersion)
+                if(EpisodeVersions.CompareToCurrentVersion(formatVersion) == EpisodeVersions.VersionComparison.TooNew)
                 {
                     versionUpdateController.OnVersionOutdated(VersionUpdateController.State.EpisodeFormatInvalid);
                 }

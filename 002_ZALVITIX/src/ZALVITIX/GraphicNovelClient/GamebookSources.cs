@@ -133,7 +133,7 @@ namespace ZALVITIX.GraphicNovelClient
              episodeMetadataDeserializer,
              120.0f);
 
-            source.SetStrategy(offlineMode: true);
+            source.SetStrategy(tryToFetchLatest: false);
             return source;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ZALVITIX.Core.Assets;
 using ZALVITIX.Core.Data;
 using ZALVITIX.Core.IO;

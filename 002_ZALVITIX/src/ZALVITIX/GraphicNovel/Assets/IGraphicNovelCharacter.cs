@@ -1,4 +1,5 @@
 using ZALVITIX.Core.Assets;
+using ZALVITIX.GraphicNovel.UI;
 using RSG;
 using UnityEngine;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using ZALVITIX.Core.Assets;
+using ZALVITIX.GraphicNovel.UI;
 using RSG;
 using TMPro;
 using UnityEngine;

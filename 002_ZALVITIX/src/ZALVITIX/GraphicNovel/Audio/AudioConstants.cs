@@ -35,6 +35,12 @@ namespace ZALVITIX.GraphicNovel.Audio
 				UseKey,
 				ToggleOn,
 				ToggleOff,
+				Confirm,
+				ConfirmKeyChoice,
+				PremiumOption,
+				AnyOption,
+				PopupPurchase,
+				Premium,
 			}
 
 			public enum Show

@@ -12,7 +12,7 @@ namespace ZALVITIX.GraphicNovel.BookStore
     /// Holds one book's chapters and player progress; equality and hashing use ID alone, so two
     /// instances with the same ID count as one book.
     /// </summary>
-    public class Book : ISaveable, ILoadable, Core.IIDIdentified<string>
+    public class Book : ISaveable, ILoadable, ZALVITIX.Core.IIDIdentified<string>
     {
         public event Action<Book, Chapter> ChapterProgressUpdated;
         public event Action<Book> NonChapterBookStateUpdated;
@@ -78,8 +78,8 @@ namespace ZALVITIX.GraphicNovel.BookStore
         /// A book counts as started only through its first chapter and as completed only through
         /// its last, whatever the chapters in between hold.
         /// </summary>
-        public bool IsStarted { get { return _chapters.Count > 0 && _chapters[0].State >= Chapter.EpisodesUnlockProgress.EpisodeStarted; } }
-        public bool IsCompleted { get { return _chapters.Count > 0 && _chapters[_chapters.Count - 1].State >= Chapter.EpisodesUnlockProgress.Completed; } }
+        public bool IsStarted { get { return _chapters.Count > 0 && _chapters[0].State >= Chapter.ChapterState.Playing; } }
+        public bool IsCompleted { get { return _chapters.Count > 0 && _chapters[_chapters.Count - 1].State >= Chapter.ChapterState.Completed; } }
         public Dictionary<string, PremiumTier> PremiumTiers
         {
             get { return _premiumTiers; }
@@ -148,11 +148,11 @@ namespace ZALVITIX.GraphicNovel.BookStore
 
             foreach (var chapter in _chapters)
             {
-                if (chapter.State >= Chapter.EpisodesUnlockProgress.Completed)
+                if (chapter.State >= Chapter.ChapterState.Completed)
                 {
                     completedChaptersCount += 1 /*mark complete */;
                 }
-                else if (chapter.State >= Chapter.EpisodesUnlockProgress.EpisodeStarted) 
+                else if (chapter.State >= Chapter.ChapterState.Playing) 
                 {
                     completedChaptersCount += 0.5f /*mark inprogress */;
                 }
@@ -352,7 +352,7 @@ namespace ZALVITIX.GraphicNovel.BookStore
 
         private int GetLastCompletedChapterIndex()
         {
-            return _chapters.FindLastIndex(c => c.State >= Chapter.EpisodesUnlockProgress.Completed);
+            return _chapters.FindLastIndex(c => c.State >= Chapter.ChapterState.Completed);
         }
 
         private void IncrementChapterCompletionCount(string chapterID)

@@ -8,7 +8,6 @@ using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Data;
 using ZALVITIX.Core.Options;
 using UnityEngine;
-using Logger = ZALVITIX.Core.Debug.Logger;
 
 namespace ZALVITIX.GraphicNovel.Components
 {

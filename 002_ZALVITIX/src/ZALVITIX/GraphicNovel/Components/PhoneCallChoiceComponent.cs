@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ZALVITIX.Core;
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Data;

@@ -3,6 +3,7 @@ using ZALVITIX.Core.Assets;
 using ZALVITIX.GraphicNovel.Assets;
 using ZALVITIX.GraphicNovel.Messages;
 using ZALVITIX.GraphicNovel.Options;
+using ZALVITIX.GraphicNovel.UI;
 using UnityEngine;
 
 namespace ZALVITIX.GraphicNovel.Control

@@ -2,7 +2,6 @@ using ZALVITIX.Core;
 using ZALVITIX.Core.Client;
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Messages;
-using ZALVITIX.Graphic;
 using ZALVITIX.GraphicNovel.Components;
 using ZALVITIX.GraphicNovel.Messages;
 using System.Collections.Generic;

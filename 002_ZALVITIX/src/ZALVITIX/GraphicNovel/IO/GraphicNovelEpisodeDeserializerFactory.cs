@@ -26,10 +26,10 @@ namespace ZALVITIX.GraphicNovel.IO
 
         public GraphicNovelEpisodeDeserializerFactory(
             IDeserializerDependenciesProvider dependenciesResolver,
-            Core.GamebookCallbacks callbacks,
+            ZALVITIX.Core.GamebookCallbacks callbacks,
             AssetManager assetManager,
             System.Func<string, PremiumTier> getPremiumTier,
-            Core.Data.IPremiumOptionChecker premiumOptionChecker,
+            ZALVITIX.Core.Data.IPremiumOptionChecker premiumOptionChecker,
             IPremiumOptionManager premiumOptionManager = null)
             : base(
                 dependenciesResolver,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ZALVITIX.Core;
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.IO;

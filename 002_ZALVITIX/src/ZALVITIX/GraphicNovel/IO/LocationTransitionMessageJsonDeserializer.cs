@@ -1,3 +1,4 @@
+using System.Linq;
 using ZALVITIX.Core;
 using ZALVITIX.Core.Assets;
 using ZALVITIX.Core.Components;

@@ -1,4 +1,5 @@
 using System;
+using ZALVITIX.Core;
 using ZALVITIX.Core.Assets;
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Messages;

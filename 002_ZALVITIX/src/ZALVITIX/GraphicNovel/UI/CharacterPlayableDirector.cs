@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using ZALVITIX.Core;
 using UnityEngine;
 using UnityEngine.Playables;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ZALVITIX.Core;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,6 +2,7 @@ namespace ZALVITIX.GraphicNovelClient.Control {
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Linq;
     using ZALVITIX.Core;
     using ZALVITIX.Core.Data;
     using ZALVITIX.Core.Episodes;
@@ -328,7 +329,7 @@ namespace ZALVITIX.GraphicNovelClient.Control {
                     onSuccess: () => {
                         this.StartChapter(chapter);
                     },
-                    onFailure: () => {
+                    onFail: () => {
                         UnityEngine.Debug.LogError(string.Format("{0} unable to start chapter {1}", this.GetType(), chapter.ID));
                     });
             } else {
@@ -347,7 +348,7 @@ namespace ZALVITIX.GraphicNovelClient.Control {
                 onSuccess: () => {
                     this.RestartChapter(chapter);
                 },
-                onFailure: () => {
+                onFail: () => {
                     UnityEngine.Debug.LogError(string.Format("{0} unable to restart chapter {1}", this.GetType(), chapter.ID));
                 });
         }

@@ -145,7 +145,7 @@ namespace ZALVITIX.GraphicNovelClient.Control
             // Once Completed, the finished-chapter save in the playback-finished handler owns
             // persistence. Writing a mid-chapter state here would leave a stale resume point for
             // the next run.
-            if (_currentChapter.State >= ChapterState.Completed)
+            if (_currentChapter.State >= Chapter.ChapterState.Completed)
             {
                 //Do not save current Chapter when it has just complete to avoid phantom data when next run.
                 return;
@@ -453,8 +453,8 @@ namespace ZALVITIX.GraphicNovelClient.Control
         private void OnRestartChapterRequested(Chapter chapter)
         {
             _dataController.TryRestartChapter(chapter,
-                success: () => this.RestartChapterInGame(chapter),
-                failure: () =>
+                onSuccess: () => this.RestartChapterInGame(chapter),
+                onFail: () =>
                 {
                     string msg = $"{this.GetType()} unable to restart chapter: {chapter.ID}";
                     UnityEngine.Debug.LogError(msg);

@@ -1,3 +1,4 @@
+using System.Linq;
 using ZALVITIX.Core;
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Options;
@@ -94,7 +95,7 @@ namespace ZALVITIX.GraphicNovelClient.Control
 
                 // Only auto-select timeouts choose the option on expiry; other timeout types still
                 // drive the timer display.
-                if (timeoutOption.Type == TimeoutOption.TimeoutType.AutoSelectOnTimeout)
+                if (timeoutOption.Type == TimeoutOption.TimeoutType.Select)
                 {
                     timeoutOption.Timeout += () => { choice.Choose(timeoutOption); };
                 }

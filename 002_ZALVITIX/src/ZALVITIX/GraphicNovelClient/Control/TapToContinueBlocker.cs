@@ -1,5 +1,6 @@
 using ZALVITIX.GraphicNovel.Assets;
 using ZALVITIX.GraphicNovel.Control;
+using ZALVITIX.GraphicNovel.UI;
 using System.Collections;
 using UnityEngine;
 using ZALVITIX.Core.Utils;

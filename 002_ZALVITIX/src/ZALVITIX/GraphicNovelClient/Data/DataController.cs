@@ -5,6 +5,7 @@ using ZALVITIX.GraphicNovelClient.Data.CurrencyGeneration;
 using ZALVITIX.Mobile.AdminBackend;
 using ZALVITIX.GraphicNovel.BookStore;
 using ZALVITIX.Mobile.Data.CurrencyGeneration;
+using ZALVITIX.Mobile.Data.PersistRecords;
 using UnityEngine;
 
 namespace ZALVITIX.GraphicNovelClient.Data

@@ -17,7 +17,6 @@ using ZALVITIX.Core.Logging;
 using ZALVITIX.Core.Episodes.States.Conditions;
 using ZALVITIX.GraphicNovelClient.Control;
 using ZALVITIX.GraphicNovelClient.UI;
-using StateSource = ZALVITIX.Core.Client.Data.StateSource;
 
 namespace ZALVITIX.GraphicNovelClient.DebugConsole
 {

@@ -3,6 +3,7 @@ using ZALVITIX.GraphicNovel.BookStore;
 using ZALVITIX.GraphicNovel.Core;
 using ZALVITIX.Mobile;
 using System.Collections.Generic;
+using System.Linq;
 using ZALVITIX.Core;
 
 namespace ZALVITIX.GraphicNovelClient.UI

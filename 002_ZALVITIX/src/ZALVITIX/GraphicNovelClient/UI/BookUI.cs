@@ -5,6 +5,7 @@ using ZALVITIX.GraphicNovel.BookStore;
 using ZALVITIX.Core;
 using ZALVITIX.Core.UI;
 using System;
+using System.Linq;
 using ZALVITIX.GraphicNovel.Core;
 using TMPro;
 

@@ -137,7 +137,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
                 StopCoroutine(_scaleTransition);
             }
 
-            _scaleTransition = StartCoroutine(AnimationCoroutines.LerpLocalScale(_characterCustomizationUI.transform, new Vector3(scale, scale, scale)));
+            _scaleTransition = StartCoroutine(AnimationCoroutines.LerpLocalScale(_characterCustomizationUI.transform, new Vector3(scale, scale, scale), 50f));
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
                 StopCoroutine(_colorTransition);
             }
 
-            _colorTransition = StartCoroutine(AnimationCoroutines.ChangeColor(new[] { _frameImage, _coloredGradientImage }, tintColor));
+            _colorTransition = StartCoroutine(AnimationCoroutines.ChangeColor(new[] { _frameImage, _coloredGradientImage }, tintColor, 100f));
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
                 StopCoroutine(_colorTransition);
             }
 
-            _colorTransition = StartCoroutine(AnimationCoroutines.ChangeColor(new Image[] { _basebodyImage, _faceImage, _hairImage, _outfitImage }, tintColor));
+            _colorTransition = StartCoroutine(AnimationCoroutines.ChangeColor(new Image[] { _basebodyImage, _faceImage, _hairImage, _outfitImage }, tintColor, 100f));
         }
 
         /// <summary>

@@ -355,9 +355,9 @@ namespace ZALVITIX.GraphicNovelClient.UI
             // disable all other options but the selected one
             foreach (var opt in _optionUIs)
             {
-                // Only the clicked option stays Selected; all others become Disabled until the
+                // Only the clicked option stays Selected; all others become Deselected until the
                 // selection is undone.
-                opt.SetOptionState(opt == optionUI ? CharacterCustomizationOptionUI.OptionState.Selected : CharacterCustomizationOptionUI.OptionState.Disabled);
+                opt.SetOptionState(opt == optionUI ? CharacterCustomizationOptionUI.OptionState.Selected : CharacterCustomizationOptionUI.OptionState.Deselected);
             }
 
             ShowConfirmOption(option);

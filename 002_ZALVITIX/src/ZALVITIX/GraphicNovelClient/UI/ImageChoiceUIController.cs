@@ -327,7 +327,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
             {
                 o.SetOptionState(o == optionUI ? 
                     ImageOptionUI.OptionState.Selected :
-                    ImageOptionUI.OptionState.Unselected);
+                    ImageOptionUI.OptionState.Deselected);
             }
 
             ShowConfirmOption(option);
