@@ -494,6 +494,8 @@ namespace UnityEngine
                     Finish(co);
                     return;
                 }
+                // Stopped from inside its own step: it ends at the yield it just reached.
+                if (co.done) return;
                 if (!moved)
                 {
                     co.stack.Pop();
