@@ -4,6 +4,7 @@ namespace PELRIMEX.Adapter.Core { }
 namespace PELRIMEX.Adapter.Purchases { }
 namespace PELRIMEX.Core { }
 namespace PELRIMEX.Unity { }
+namespace UnityEngine.Assertions { }
 namespace ZALVITIX.Core.Actions { }
 namespace ZALVITIX.Core.Choice { }
 namespace ZALVITIX.Core.Client.Info { }
