@@ -28,3 +28,5 @@ namespace ZALVITIX.GraphicNovelClient.Services { }
 namespace ZALVITIX.Mobile.GameSparks.Api { }
 namespace ZALVITIX.Mobile.Randomization { }
 namespace ZALVITIX.Parser.Episode { }
+namespace ALDELIX.UI { }
+namespace ALDELIX.Utils { }

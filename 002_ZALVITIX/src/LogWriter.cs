@@ -65,9 +65,7 @@ public class LogWriter
 
     public void WriteLog(string msg, E_LogLevel level, bool writeEditorLog, bool writeFile)
     {
-        // BeginInvoke runs Write on a pool thread, so separate calls may reach the file out of
-        // order.
-        _logWriter.BeginInvoke(msg, level, writeEditorLog, writeFile, null, null);
+        _logWriter(msg, level, writeEditorLog, writeFile);
     }
 
     private void Write(string msg, E_LogLevel level, bool writeEditorLog, bool writeFile)

@@ -234,6 +234,16 @@ namespace UnityEngine
             return asset != null ? new[] { asset } : new T[0];
         }
 
+        public AssetBundleRequest LoadAssetAsync(string assetName, Type type)
+        {
+            return new AssetBundleRequest { asset = LoadAsset(assetName, type) };
+        }
+
+        public Object[] LoadAllAssets()
+        {
+            return LoadAllAssets<Object>();
+        }
+
         public void Unload(bool unloadAllLoadedObjects)
         {
             _loaded.Remove(this);

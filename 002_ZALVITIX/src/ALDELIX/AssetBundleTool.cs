@@ -40,7 +40,7 @@ namespace ALDELIX
         /// Requests for an abName already in the dictionary go to the existing Bundle instead of
         /// starting a second download. The mono argument is replaced by GameManager.
         /// </summary>
-        public void LoadAssetBundle(MonoBehaviour mono, string abName,System.Action<Bundle> succse, System.Action fail,bool unLoad = true)
+        public void LoadAssetBundle(MonoBehaviour mono, string abName,System.Action<Bundle> succse, System.Action fail = null,bool unLoad = true)
         {
             Debug.Log("abName===" + abName);
             if (abDic.ContainsKey(abName))

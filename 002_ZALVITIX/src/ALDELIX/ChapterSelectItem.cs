@@ -81,7 +81,7 @@ namespace ALDELIX
 
         public void UpdateItem(Chapter chapter)
         {
-            ChapterInfo playerChapter = COMSingleton<PlayerInfoController>.Instance.GetPlayerInfo().playerChapter;
+            PlayerChapter playerChapter = COMSingleton<PlayerInfoController>.Instance.GetPlayerInfo().playerChapter;
             var tempChapterId= playerChapter.chapterId;
             _chapter = chapter;
             // Chapters that are not shown keep this placeholder title.
@@ -131,7 +131,7 @@ namespace ALDELIX
 
         public void OnClickItem()
         {
-            ChapterInfo playerChapter = COMSingleton<PlayerInfoController>.Instance.GetPlayerInfo().playerChapter;
+            PlayerChapter playerChapter = COMSingleton<PlayerInfoController>.Instance.GetPlayerInfo().playerChapter;
             var tempChapterId = playerChapter.chapterId;
             
             // Same condition as in UpdateItem: chapters past the open one show a notice and are
@@ -211,7 +211,7 @@ namespace ALDELIX
                         btnPremium.gameObject.SetActive(true);
                     }
                 },
-                null
+                (System.Action<string>)null
                 );
         }
 

@@ -73,7 +73,7 @@ namespace ALDELIX
                     _async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Chapter1");
                     _bFlowchat = true;
                 }
-                UI.UIController.Instance.OpenPage<UIReaderPage>(PrefabPath.UI_Reader_Page, null);
+                UIController.Instance.OpenPage<UIReaderPage>(PrefabPath.UI_Reader_Page, null);
             }
             else {
                 Debug.LogError("isDone false");

@@ -9,14 +9,14 @@ namespace ALDELIX
     /// </summary>
     public sealed class StoryReviewManager : COMSingleton<StoryReviewManager>
     {
-        [SerializeField]
+        [System.Serializable]
         public class ReviewItem
         {
             public string character;
             public string content;
         }
 
-        [SerializeField]
+        [System.Serializable]
         private class SaveStoryReview
         {
             public List<string> listReviewItemStrings = new List<string>();

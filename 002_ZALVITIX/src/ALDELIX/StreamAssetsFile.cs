@@ -49,6 +49,33 @@ namespace ALDELIX
             }
         }
 
+        /// <summary>
+        /// Loads every png and jpg of the folder under the local (file://) asset bundle root into
+        /// the picture list, in name order, then calls done. A missing folder gives an empty list.
+        /// </summary>
+        public static IEnumerator LoadWWWAllPicture(string folder, Action done)
+        {
+            texture2Ds = new List<Texture2D>();
+            ht.Clear();
+            string root = Singleton<AssetBundleTool>.Instance.GetABPath;
+            DirectoryInfo dir = new DirectoryInfo((root.StartsWith("file://") ? root.Substring(7) : root) + folder);
+            if (dir.Exists)
+            {
+                GetAllFiles(dir, folder);
+            }
+            List<string> names = new List<string>();
+            foreach (DictionaryEntry entry in ht)
+            {
+                names.Add((string)entry.Key);
+            }
+            names.Sort(StringComparer.Ordinal);
+            foreach (string name in names)
+            {
+                yield return GetPicture(folder, name, texture2Ds.Add);
+            }
+            done();
+        }
+
         public static IEnumerator GetPicture(string folder, string pictureName, Action<Texture2D> action)
         {
             string spritesPath = Singleton<AssetBundleTool>.Instance.GetABPath + folder + pictureName;

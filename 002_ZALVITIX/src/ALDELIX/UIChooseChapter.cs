@@ -257,7 +257,7 @@ namespace ALDELIX
                     sprite = bundle.LoadAsset<Sprite>("chapterbg" + chapter.chapterId);
                     chapterbg.sprite = sprite;
 
-                }, needAutoDispose: true);
+                }, unLoad: true);
             }
             else
             {
@@ -401,7 +401,7 @@ namespace ALDELIX
                             PlayerInfoController.Instance.RecordPlayerInfo(null);
                             LoadChapter();
 
-                        }, null);
+                        }, (System.Action<string>)null);
                     }
                     else if (_chapter.isUnlocked)
                     {
@@ -426,7 +426,7 @@ namespace ALDELIX
             // Scene names follow the pattern prefix plus chapter id. For example, chapter 3 loads
             // "ALDELIX_Chapter3".
             string chapterName = "ALDELIX_Chapter" + _chapter.chapterId;
-            Singleton<AssetBundleTool>.Instance.LoadScene(chapterName,onLoadComplete:ac);
+            Singleton<AssetBundleTool>.Instance.LoadScene(chapterName, null, false, ac);
 
             UIReaderPage pageObj = UIController.Instance.OpenPage<UIReaderPage>(PrefabPath.UI_Reader_Page);
             // A null return means the reader prefab was not found at that path, so it is opened
@@ -439,7 +439,7 @@ namespace ALDELIX
                     GameObject asset = bundle.LoadAsset<GameObject>("UIReaderPage");
                     UIController.Instance.OpenPage<UIReaderPage>(asset).ChapterInfo = _chapter;
 
-                },needAutoDispose:true);
+                },unLoad:true);
             }
             else
             {

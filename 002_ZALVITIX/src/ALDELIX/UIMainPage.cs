@@ -502,7 +502,7 @@ namespace ALDELIX
             {
                 Flowchart flowchart = GameObject.Find("Flowchart").GetComponent<Flowchart>();
                 COMSingleton<PlayerManager>.Instance.StopAndPlayFromTheBeginning(flowchart);
-                COMSingleton<WechatManager>.Instance.ReadData();
+                COMSingleton<WechatManager>.Instance.ReadData(null);
                 COMSingleton<PhoneCallDataManager>.Instance.ReadData();
             };
             string sceneName = "ALDELIX_Chapter1";

@@ -466,7 +466,7 @@ namespace ALDELIX
                  COMSingleton<PlayerInfoController>.Instance.RecordPlayerInfo(null);
                  SetBuyCVButtonActive(false);
             },
-            null);
+            (System.Action<string>)null);
         }
 
 

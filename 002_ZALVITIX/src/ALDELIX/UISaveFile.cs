@@ -621,7 +621,7 @@ namespace ALDELIX
             GameManager.getInstance().BuyDataForNative(dataStr, 0, dataAmount, (str) =>
             {
                 UnlockSavePoints();
-            }, null);
+            }, (System.Action<string>)null);
         }
 
         private void UnlockSavePoints()

@@ -288,7 +288,7 @@ namespace ALDELIX
                     for (int i = 0; i < texts.Length; i++) {
                         texts[i].font = font;
                     }
-                }, false);
+                }, null, false);
             }
             else {
                 Text[] texts = replybg.GetComponentsInChildren<Text>();

@@ -273,7 +273,7 @@ namespace ALDELIX
                         {
                             LoadObject(1, callback);
                         }
-                        else if (msg.type == WechatMsg.Type.MSG)
+                        else if (msg.type == WechatMsg.Type.TEXT)
                         {
                             LoadObject(2, callback);
                         }
@@ -288,7 +288,7 @@ namespace ALDELIX
                         {
                             LoadObject(4, callback);
                         }
-                        else if (msg.type == WechatMsg.Type.MSG)
+                        else if (msg.type == WechatMsg.Type.TEXT)
                         {
                             LoadObject(5, callback);
                         }
@@ -322,7 +322,7 @@ namespace ALDELIX
                 {
                     LoadObject(1, callback);
                 }
-                else if (msg.type == WechatMsg.Type.MSG)
+                else if (msg.type == WechatMsg.Type.TEXT)
                 {
                     LoadObject(2, callback);
                 }
@@ -337,7 +337,7 @@ namespace ALDELIX
                 {
                     LoadObject(4, callback);
                 }
-                else if (msg.type == WechatMsg.Type.MSG)
+                else if (msg.type == WechatMsg.Type.TEXT)
                 {
                     LoadObject(5, callback);
                 }
@@ -412,7 +412,7 @@ namespace ALDELIX
                 name = cellPath + name;
                 Singleton<AssetBundleTool>.Instance.LoadAssetBundle(this, name, (bundle) =>
                 {
-                    obj = bundle.LoadAsset(cells[id]) as GameObject;
+                    obj = bundle.LoadAsset<GameObject>(cells[id]);
                     callback(obj);
                 }, null, true);
             }

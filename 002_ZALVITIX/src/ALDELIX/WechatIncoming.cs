@@ -20,7 +20,7 @@ namespace ALDELIX
 			COMSingleton<WechatManager>.Instance.NowName = sendName;
 			// Example: scene "Ch1" and block "Call" give "Ch1_Call". WechatMessage uses this as
 			// the message ID.
-			COMSingleton<WechatManager>.Instance.NowBlockName = SceneManager.GetActiveScene().name + "_" + this.ParentBlock.BlockName;
+			COMSingleton<WechatManager>.Instance.NowBlockName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "_" + this.ParentBlock.BlockName;
 
 			UIWechatWindow wechatWindow = UIController.Instance.OpenWindow<UIWechatWindow>(PrefabPath.UI_Wechat_Window);
 			// If the window cannot be opened directly, it is loaded from its asset bundle. The
