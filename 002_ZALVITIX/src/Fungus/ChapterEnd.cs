@@ -19,7 +19,7 @@ namespace Fungus
 
 		public override string GetSummary()
 		{
-			return "第" + CommonData.chaperId + "章结束";
+			return "章节结束";
 		}
 	}
 }
