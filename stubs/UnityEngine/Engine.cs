@@ -522,6 +522,7 @@ namespace UnityEngine
                     Finish(co);
                     return;
                 }
+                if (co.done) return; // stopped from inside its own step
                 if (!moved)
                 {
                     co.stack.Pop();

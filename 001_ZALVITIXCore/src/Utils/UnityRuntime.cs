@@ -10,8 +10,14 @@ namespace ZALVITIX.Core.Utils
     /// </summary>
     public static class UnityRuntime
     {
-        /// <summary>Raised every frame.</summary>
-        public static event Action OnUpdate;
+        private static Action _onUpdate;
+
+        /// <summary>Raised every frame; subscribing makes sure the runner object exists.</summary>
+        public static event Action OnUpdate
+        {
+            add { _onUpdate += value; _ = Runner; }
+            remove { _onUpdate -= value; }
+        }
 
         /// <summary>Raised when the application comes back from a pause.</summary>
         public static event Action OnWake;
@@ -52,8 +58,8 @@ namespace ZALVITIX.Core.Utils
         {
             private void Update()
             {
-                if (OnUpdate != null)
-                    OnUpdate();
+                if (_onUpdate != null)
+                    _onUpdate();
             }
 
             private void OnApplicationPause(bool paused)
