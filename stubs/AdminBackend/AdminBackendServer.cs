@@ -11,7 +11,7 @@ namespace AdminServer
     /// <summary>
     /// Answers log events (an event key and its attributes) for one player. It serves the catalog it
     /// is given (StoreProperties, Offers, BookStore, Versions) and computes every other answer from
-    /// what it keeps: the wallet (currency code to amount, opened with the signup amounts of the
+    /// what it keeps: the wallet (currency code to amount, opened at first use with the signup amounts of the
     /// store properties), the mutations applied to it, book states and push registrations. Wallet
     /// answers carry the whole wallet as "set" mutations and the server timestamp (Unix ms).
     /// Errors are {"code":n,"message":...}; code 3 rejects a save state whose timestamp is older than
@@ -75,6 +75,10 @@ namespace AdminServer
                 catch (BackendError e)
                 {
                     errors = new JObject { { "code", e.Code }, { "message", e.Message } }.ToString(Formatting.None);
+                }
+                catch (Exception e) when (e is JsonException || e is InvalidCastException || e is NullReferenceException || e is ArgumentException)
+                {
+                    errors = new JObject { { "code", 400 }, { "message", "bad request: " + e.Message } }.ToString(Formatting.None);
                 }
             }
             Engine.RunNextFrame(() => callback(response, errors));

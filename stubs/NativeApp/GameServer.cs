@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace NativeApp
@@ -36,10 +37,21 @@ namespace NativeApp
         public string Handle(string route, string bodyJson)
         {
             Requests.Add(new KeyValuePair<string, string>(route, bodyJson));
+            try
+            {
+                return Answer(route.Trim(), bodyJson);
+            }
+            catch (Exception e) when (e is JsonException || e is InvalidCastException || e is NullReferenceException || e is ArgumentException)
+            {
+                return Reply(400, "bad request: " + e.Message, null, route);
+            }
+        }
+
+        private string Answer(string route, string bodyJson)
+        {
             var body = string.IsNullOrEmpty(bodyJson) ? new JObject() : JObject.Parse(bodyJson);
             var gameId = (string)body["gameId"];
             var chapterId = (string)body["chapterId"];
-            route = route.Trim();
             if (string.IsNullOrEmpty(gameId) && (route.StartsWith("play/") || route == "game/premium"))
             {
                 return Reply(400, "gameId missing", null, route);
@@ -98,7 +110,7 @@ namespace NativeApp
                 reply.Add("data", data);
             }
             reply.Add("requestUrl", route);
-            return reply.ToString(Newtonsoft.Json.Formatting.None);
+            return reply.ToString(Formatting.None);
         }
 
         private JObject GetOrCreateState(string gameId)
