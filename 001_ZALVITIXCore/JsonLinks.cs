@@ -15,17 +15,7 @@ global using static Newtonsoft.Json.Linq.Extensions;
 global using static Newtonsoft.Json.Schema.Extensions;
 global using static ZALVITIX.Core.Json.FormattingLink;
 
-namespace ZALVITIX.Core.Json.Linq
-{
-    internal static class JTokenFormattingExtensions
-    {
-        /// <summary>JToken.ToString with the maker's Formatting enum (same values as Json.NET's).</summary>
-        public static string ToString(this JToken token, Formatting formatting)
-        {
-            return token.ToString((Newtonsoft.Json.Formatting)formatting);
-        }
-    }
-}
+namespace ZALVITIX.Core.Json.Linq { }
 namespace ZALVITIX.Core.Json.Schema { }
 
 namespace ZALVITIX.Core.Json
