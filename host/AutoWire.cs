@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -10,14 +11,24 @@ namespace Host
     /// Does what a scene author does in the Unity editor: fills a component's serialized fields.
     /// Unity never leaves a serialized string, list, array or [Serializable] object null; object
     /// references are set here to new child objects that carry the component the field asks for
-    /// (wired the same way in turn), and art to blank placeholders. Fields already set are kept.
+    /// (wired the same way in turn; a canvas group goes on the owner itself, so that it hides the
+    /// owner's content; a button gets an image to tint), and art to blank placeholders. Fields
+    /// already set are kept.
     /// </summary>
     public static class AutoWire
     {
+        /// <summary>Types that live in a scene of their own and are found at run time, never made here.</summary>
+        public static readonly HashSet<Type> Skipped = new HashSet<Type>();
+
+        /// <summary>What a scene author adds beside a component of a type: the parts its code looks
+        /// up with GetComponent, which no field names.</summary>
+        public static readonly Dictionary<Type, Action<Component>> Extras = new Dictionary<Type, Action<Component>>();
+
         public static T Add<T>(GameObject go) where T : Component
         {
             var component = go.GetComponent<T>() ?? go.AddComponent<T>();
             Fill(component, go.transform, new HashSet<Type>());
+            if (Extras.TryGetValue(typeof(T), out Action<Component> extra)) extra(component);
             return component;
         }
 
@@ -51,12 +62,18 @@ namespace Host
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(owner, name);
+            if (type == typeof(CanvasGroup) && owner.GetComponent<CanvasGroup>() == null)
+                return owner.gameObject.AddComponent<CanvasGroup>();
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (type.IsAbstract || building.Contains(type)) return null;
+                if (type.IsAbstract) type = ConcreteType(type);
+                if (type == null || building.Contains(type) || Skipped.Contains(type)) return null;
                 var go = Child(owner, name).gameObject;
                 var component = go.AddComponent(type);
+                if (component is Selectable selectable && selectable.targetGraphic == null)
+                    selectable.targetGraphic = go.GetComponent<Graphic>() ?? go.AddComponent<Image>();
                 Fill(component, go.transform, building);
+                if (Extras.TryGetValue(type, out Action<Component> extra)) extra(component);
                 return component;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -76,6 +93,19 @@ namespace Host
                 return value;
             }
             return null;
+        }
+
+        /// <summary>The one concrete class of an abstract component type, if there is exactly one.</summary>
+        private static Type ConcreteType(Type abstractType)
+        {
+            Type found = null;
+            foreach (var t in abstractType.Assembly.GetTypes())
+            {
+                if (t.IsAbstract || t.IsGenericTypeDefinition || !abstractType.IsAssignableFrom(t)) continue;
+                if (found != null) return null;
+                found = t;
+            }
+            return found;
         }
 
         private static Transform Child(Transform owner, string name)

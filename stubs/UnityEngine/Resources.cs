@@ -140,9 +140,10 @@ namespace UnityEngine
             if (ext == ".asset")
             {
                 var json = JObject.Parse(File.ReadAllText(file));
-                var soType = Engine.FindType((string)json["type"]);
-                var so = ScriptableObject.CreateInstance(soType);
+                var so = (ScriptableObject)Activator.CreateInstance(Engine.FindType((string)json["type"]), true);
                 JsonUtility.FromJsonOverwrite(json["fields"]?.ToString() ?? "{}", so);
+                so.SendLifecycle("Awake");
+                so.SendLifecycle("OnEnable");
                 asset = so;
             }
             else if (Array.IndexOf(TextExtensions, ext) >= 0)

@@ -41,11 +41,11 @@ namespace ZALVITIX.Core.Assets
                                                       string assetName,
                                                       Promise<T> promise)
         {
-            var assetRequest = assetBundle.LoadAssetAsync<T>(assetName);
+            // A missing bundle (a null package), a missing or wrongly typed asset resolves the
+            // promise with null rather than rejecting it.
+            var assetRequest = assetBundle != null ? assetBundle.LoadAssetAsync<T>(assetName) : null;
             yield return assetRequest;
-            // A missing or wrongly typed asset resolves the promise with null rather than
-            // rejecting it.
-            var asset = assetRequest.asset as T;
+            var asset = assetRequest != null ? assetRequest.asset as T : null;
 
             promise.Resolve(asset);
         }

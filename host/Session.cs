@@ -1,0 +1,210 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using NativeApp;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// One run of the client: the engine, the native app, the scenes and the user's commands.
+    /// </summary>
+    public class Session
+    {
+        /// <summary>Seconds of game time run after each command before the screen is shown.</summary>
+        public static float SettleSeconds = 0.5f;
+
+        public readonly NativeHost App;
+        private readonly string _dataFolder;
+        private JObject _book;
+
+        public Session(string dataFolder)
+        {
+            _dataFolder = dataFolder;
+            Directory.CreateDirectory(dataFolder);
+            Engine.Reset();
+            Engine.Configure(dataFolder, RepoPath("002_ZALVITIX/Resources"), RepoPath("002_ZALVITIX/StreamingAssets"));
+            App = new NativeHost();
+            App.Attach();
+            App.PlatformShown += shown => Console.WriteLine("[native app] ShowPlatform(" + shown + "): the app shows its own screens");
+            App.NextChapterRequested += OnNextChapterRequested;
+        }
+
+        public static string RepoPath(string relativePath)
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "ZALVITIX.sln"))) dir = dir.Parent;
+            if (dir == null) dir = new DirectoryInfo(Directory.GetCurrentDirectory());
+            return Path.Combine(dir.FullName, relativePath);
+        }
+
+        /// <summary>
+        /// Copies an example folder into the data folder with "{EXAMPLE}" replaced by its file://
+        /// URL, and zips each folder that holds an episode-config.json (an episode package) into
+        /// "&lt;folder&gt;.zip" beside it, as the content server hands packages out.
+        /// </summary>
+        public string PrepareExample(string exampleFolder)
+        {
+            var target = Path.Combine(_dataFolder, "example");
+            if (Directory.Exists(target)) Directory.Delete(target, true);
+            var baseUrl = "file://" + target.Replace('\\', '/');
+            foreach (var file in Directory.GetFiles(exampleFolder, "*", SearchOption.AllDirectories))
+            {
+                var destination = Path.Combine(target, Path.GetRelativePath(exampleFolder, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                if (file.EndsWith(".json") || file.EndsWith(".xlf"))
+                    File.WriteAllText(destination, File.ReadAllText(file).Replace("{EXAMPLE}", baseUrl));
+                else
+                    File.Copy(file, destination);
+            }
+            foreach (var config in Directory.GetFiles(target, "episode-config.json", SearchOption.AllDirectories))
+            {
+                var folder = Path.GetDirectoryName(config);
+                ZipFile.CreateFromDirectory(folder, folder + ".zip");
+            }
+            return target;
+        }
+
+        public void StartChapter(string bookFile)
+        {
+            var example = PrepareExample(Path.GetDirectoryName(Path.GetFullPath(bookFile)));
+            _book = JObject.Parse(File.ReadAllText(Path.Combine(example, Path.GetFileName(bookFile))));
+            ClientScenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(ClientScenes.SplashScene);
+            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ZALVITIX.GraphicNovelClient.ClientInstaller>() != null && Time.time > 3f);
+            var book = (JObject)_book.DeepClone();
+            ((JArray)book["chapters"]).ReplaceAll(((JArray)_book["chapters"]).First());
+            Engine.UnitySendMessage("PELRIMEXClient", "StartChapter", book.ToString());
+            Engine.RunFor(5f);
+        }
+
+        private void OnNextChapterRequested()
+        {
+            Console.WriteLine("[native app] StartNextChapter: the app sends the next chapter");
+            var chapters = (JArray)_book["chapters"];
+            if (chapters.Count < 2) return;
+            chapters.RemoveAt(0);
+            var book = (JObject)_book.DeepClone();
+            Engine.RunNextFrame(() => Engine.UnitySendMessage("PELRIMEXClient", "StartNextChapter", book.ToString()));
+        }
+
+        public void StartAldelix(string nativeBlockFile)
+        {
+            throw new NotImplementedException("aldelix");
+        }
+
+        /// <summary>Runs one command of the user; false to end the run.</summary>
+        public bool Command(string line)
+        {
+            var space = line.IndexOf(' ');
+            var verb = space < 0 ? line : line.Substring(0, space);
+            var argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+            switch (verb)
+            {
+                case "quit":
+                    return false;
+                case "tap":
+                    Tap();
+                    break;
+                case "click":
+                    if (!Click(argument)) Console.WriteLine("(nothing to click: " + argument + ")");
+                    break;
+                case "type":
+                    Type(argument);
+                    break;
+                case "wait":
+                    Engine.RunFor(float.Parse(argument, CultureInfo.InvariantCulture));
+                    return true;
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
+                    break;
+                case "pause":
+                    Engine.ApplicationEvent("OnApplicationPause", true);
+                    break;
+                case "resume":
+                    Engine.ApplicationEvent("OnApplicationPause", false);
+                    break;
+                case "screen":
+                    return true;
+                default:
+                    Console.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | screen | quit");
+                    return true;
+            }
+            Engine.RunFor(SettleSeconds);
+            return true;
+        }
+
+        public void Quit()
+        {
+            Engine.ApplicationEvent("OnApplicationPause", true);
+            Application.Quit();
+        }
+
+        private static PointerEventData Pointer()
+        {
+            return new PointerEventData(EventSystem.current);
+        }
+
+        /// <summary>A tap on the screen: the tap-to-continue area of the graphic-novel client.</summary>
+        public void Tap()
+        {
+            foreach (var target in UnityEngine.Object.FindObjectsOfType<ZALVITIX.GraphicNovelClient.UI.TapToContinueUI>())
+                target.OnPointerClick(Pointer());
+        }
+
+        /// <summary>Clicks the active button (or other clickable) whose object name or text is the given one.</summary>
+        public bool Click(string what)
+        {
+            foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            {
+                if (!go.activeInHierarchy || !Names(go, what)) continue;
+                var button = go.GetComponentInParent<Button>();
+                if (button != null && button.isActiveAndEnabled)
+                {
+                    if (!button.IsInteractable()) continue;
+                    button.onClick.Invoke();
+                    return true;
+                }
+                var clickable = go.GetComponentInParent<IPointerClickHandler>();
+                if (clickable != null)
+                {
+                    clickable.OnPointerClick(Pointer());
+                    return true;
+                }
+            }
+            GUI.Click(what);
+            Engine.DrawGUI();
+            return true;
+        }
+
+        private static bool Names(GameObject go, string what)
+        {
+            if (string.Equals(go.name, what, StringComparison.OrdinalIgnoreCase)) return true;
+            var text = go.GetComponent<Text>();
+            if (text != null && string.Equals(text.text?.Trim(), what, StringComparison.OrdinalIgnoreCase)) return true;
+            var tmp = go.GetComponent<TMP_Text>();
+            return tmp != null && string.Equals(tmp.text?.Trim(), what, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Types into the focused input field (or the only one shown) and submits.</summary>
+        public void Type(string text)
+        {
+            var fields = UnityEngine.Object.FindObjectsOfType<TMP_InputField>().Where(f => f.isActiveAndEnabled).ToList();
+            var field = fields.FirstOrDefault(f => f.isFocused) ?? fields.FirstOrDefault();
+            if (field == null)
+            {
+                Console.WriteLine("(no input field)");
+                return;
+            }
+            if (!field.isFocused) field.OnPointerClick(Pointer());
+            field.text = text;
+            Input.PressKey(KeyCode.Return);
+        }
+    }
+}
