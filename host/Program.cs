@@ -33,8 +33,8 @@ namespace Host
             if (fresh && Directory.Exists(data)) Directory.Delete(data, true);
 
             var session = new Session(data);
-            if (args[0] == "chapter") session.StartChapter(input ?? Session.RepoPath("host/example/book.json"));
-            else session.StartAldelix(input ?? Session.RepoPath("host/example/aldelix/native-block.json"));
+            if (args[0] == "chapter") ClientScenes.Start(session, input ?? Session.RepoPath("host/example/book.json"));
+            else throw new NotImplementedException("aldelix start");
             Console.WriteLine(ScreenText.Render());
 
             string line;

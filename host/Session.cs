@@ -22,8 +22,6 @@ namespace Host
 
         public readonly NativeHost App;
         private readonly string _dataFolder;
-        private JObject _book;
-
         public Session(string dataFolder)
         {
             _dataFolder = dataFolder;
@@ -33,7 +31,6 @@ namespace Host
             App = new NativeHost();
             App.Attach();
             App.PlatformShown += shown => Console.WriteLine("[native app] ShowPlatform(" + shown + "): the app shows its own screens");
-            App.NextChapterRequested += OnNextChapterRequested;
         }
 
         public static string RepoPath(string relativePath)
@@ -71,36 +68,27 @@ namespace Host
             return target;
         }
 
-        public void StartChapter(string bookFile)
-        {
-            var example = PrepareExample(Path.GetDirectoryName(Path.GetFullPath(bookFile)));
-            _book = JObject.Parse(File.ReadAllText(Path.Combine(example, Path.GetFileName(bookFile))));
-            ClientScenes.Register();
-            UnityEngine.SceneManagement.SceneManager.LoadScene(ClientScenes.SplashScene);
-            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ZALVITIX.GraphicNovelClient.ClientInstaller>() != null && Time.time > 3f);
-            var book = (JObject)_book.DeepClone();
-            ((JArray)book["chapters"]).ReplaceAll(((JArray)_book["chapters"]).First());
-            Engine.UnitySendMessage("PELRIMEXClient", "StartChapter", book.ToString());
-            Engine.RunFor(5f);
-        }
+        /// <summary>What a tap on the screen does in the running game (set by the start).</summary>
+        public Action OnTap;
 
-        private void OnNextChapterRequested()
-        {
-            Console.WriteLine("[native app] StartNextChapter: the app sends the next chapter");
-            var chapters = (JArray)_book["chapters"];
-            if (chapters.Count < 2) return;
-            chapters.RemoveAt(0);
-            var book = (JObject)_book.DeepClone();
-            Engine.RunNextFrame(() => Engine.UnitySendMessage("PELRIMEXClient", "StartNextChapter", book.ToString()));
-        }
-
-        public void StartAldelix(string nativeBlockFile)
-        {
-            throw new NotImplementedException("aldelix");
-        }
-
-        /// <summary>Runs one command of the user; false to end the run.</summary>
+        /// <summary>Runs one command of the user; false to end the run. An exception thrown by the
+        /// game while it handles the input is logged, as Unity's event system does.</summary>
         public bool Command(string line)
+        {
+            try
+            {
+                return Run(line);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                Engine.CaughtExceptions.Add(e);
+                Engine.RunFor(SettleSeconds);
+                return true;
+            }
+        }
+
+        private bool Run(string line)
         {
             var space = line.IndexOf(' ');
             var verb = space < 0 ? line : line.Substring(0, space);
@@ -146,16 +134,14 @@ namespace Host
             Application.Quit();
         }
 
-        private static PointerEventData Pointer()
+        public static PointerEventData Pointer()
         {
             return new PointerEventData(EventSystem.current);
         }
 
-        /// <summary>A tap on the screen: the tap-to-continue area of the graphic-novel client.</summary>
         public void Tap()
         {
-            foreach (var target in UnityEngine.Object.FindObjectsOfType<ZALVITIX.GraphicNovelClient.UI.TapToContinueUI>())
-                target.OnPointerClick(Pointer());
+            OnTap?.Invoke();
         }
 
         /// <summary>Clicks the active button (or other clickable) whose object name or text is the given one.</summary>
