@@ -11,8 +11,8 @@ namespace Host
     /// Does what a scene author does in the Unity editor: fills a component's serialized fields.
     /// Unity never leaves a serialized string, list, array or [Serializable] object null; object
     /// references are set here to new child objects that carry the component the field asks for
-    /// (wired the same way in turn; a canvas group goes on the owner itself, so that it hides the
-    /// owner's content; a button gets an image to tint), and art to blank placeholders. Fields
+    /// (wired the same way in turn; the owner's main canvas group goes on the owner itself, so that
+    /// it hides the owner's content; a button gets an image to tint), and art to blank placeholders. Fields
     /// already set are kept.
     /// </summary>
     public static class AutoWire
@@ -23,6 +23,9 @@ namespace Host
         /// <summary>What a scene author adds beside a component of a type: the parts its code looks
         /// up with GetComponent, which no field names.</summary>
         public static readonly Dictionary<Type, Action<Component>> Extras = new Dictionary<Type, Action<Component>>();
+
+        /// <summary>Canvas-group fields that fade the owner's whole content; other groups are parts of it.</summary>
+        private static readonly HashSet<string> OwnerGroups = new HashSet<string> { "canvasgroup", "contentcanvasgroup", "maincanvasgroup" };
 
         public static T Add<T>(GameObject go) where T : Component
         {
@@ -52,7 +55,37 @@ namespace Host
                     if (value != null) field.SetValue(target, value);
                 }
             }
+            GroupParts(target, owner);
             building.Remove(type);
+        }
+
+        /// <summary>A canvas group "_xCanvasGroup" of a part holds the owner's parts "_x...".</summary>
+        private static void GroupParts(object target, Transform owner)
+        {
+            var fields = new List<FieldInfo>();
+            for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+            foreach (var groupField in fields)
+            {
+                var prefix = groupField.Name.TrimStart('_');
+                if (groupField.FieldType != typeof(CanvasGroup) || !prefix.EndsWith("CanvasGroup", StringComparison.OrdinalIgnoreCase)) continue;
+                prefix = prefix.Substring(0, prefix.Length - "CanvasGroup".Length);
+                var group = groupField.GetValue(target) as CanvasGroup;
+                if (prefix.Length == 0 || group == null || group.transform.parent != owner) continue;
+                foreach (var field in fields)
+                {
+                    var part = PartOf(field.GetValue(target));
+                    if (field != groupField && part != null && part.parent == owner && field.Name.TrimStart('_').StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                        part.SetParent(group.transform, false);
+                }
+            }
+        }
+
+        private static Transform PartOf(object value)
+        {
+            if (value is GameObject go && go != null) return go.transform;
+            if (value is Component c && c != null) return c.transform;
+            return null;
         }
 
         private static object Create(Type type, string name, Transform owner, HashSet<Type> building)
@@ -62,8 +95,8 @@ namespace Host
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(owner, name);
-            if (type == typeof(CanvasGroup) && owner.GetComponent<CanvasGroup>() == null)
-                return owner.gameObject.AddComponent<CanvasGroup>();
+            if (type == typeof(CanvasGroup) && OwnerGroups.Contains(name.TrimStart('_').ToLowerInvariant()))
+                return owner.GetComponent<CanvasGroup>() ?? owner.gameObject.AddComponent<CanvasGroup>();
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) type = ConcreteType(type);

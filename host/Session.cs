@@ -150,7 +150,7 @@ namespace Host
             foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
             {
                 if (!go.activeInHierarchy || !Names(go, what)) continue;
-                var button = go.GetComponentInParent<Button>();
+                var button = go.GetComponentInParent<Button>() ?? go.GetComponentInChildren<Button>() ?? ButtonBeside(go.transform);
                 if (button != null && button.isActiveAndEnabled)
                 {
                     if (!button.IsInteractable()) continue;
@@ -167,6 +167,15 @@ namespace Host
             GUI.Click(what);
             Engine.DrawGUI();
             return true;
+        }
+
+        /// <summary>The button of the nearest part that holds a label beside its button.</summary>
+        private static Button ButtonBeside(Transform label)
+        {
+            for (var parent = label.parent; parent != null; parent = parent.parent)
+                foreach (Transform child in parent)
+                    if (child.gameObject.activeInHierarchy && child.GetComponent<Button>() is Button button) return button;
+            return null;
         }
 
         private static bool Names(GameObject go, string what)
