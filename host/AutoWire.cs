@@ -24,8 +24,8 @@ namespace Host
         /// up with GetComponent, which no field names.</summary>
         public static readonly Dictionary<Type, Action<Component>> Extras = new Dictionary<Type, Action<Component>>();
 
-        /// <summary>Canvas-group fields that fade the owner's whole content; other groups are parts of it.</summary>
-        private static readonly HashSet<string> OwnerGroups = new HashSet<string> { "canvasgroup", "contentcanvasgroup", "maincanvasgroup" };
+        /// <summary>Canvas-group fields that fade the owner itself; other groups are parts of it.</summary>
+        private static readonly HashSet<string> OwnerGroups = new HashSet<string> { "canvasgroup", "maincanvasgroup" };
 
         public static T Add<T>(GameObject go) where T : Component
         {
@@ -59,7 +59,8 @@ namespace Host
             building.Remove(type);
         }
 
-        /// <summary>A canvas group "_xCanvasGroup" of a part holds the owner's parts "_x...".</summary>
+        /// <summary>A canvas group "_xCanvasGroup" of a part holds the owner's parts "_x..."; a
+        /// "_contentCanvasGroup" holds all the others.</summary>
         private static void GroupParts(object target, Transform owner)
         {
             var fields = new List<FieldInfo>();
@@ -75,7 +76,7 @@ namespace Host
                 foreach (var field in fields)
                 {
                     var part = PartOf(field.GetValue(target));
-                    if (field != groupField && part != null && part.parent == owner && field.Name.TrimStart('_').StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                    if (field != groupField && part != null && part.parent == owner && (prefix == "content" || field.Name.TrimStart('_').StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
                         part.SetParent(group.transform, false);
                 }
             }

@@ -11,7 +11,7 @@ namespace Host
     ///   dotnet run --project host -- chapter [book.json] [--data folder] [--fresh]
     ///   dotnet run --project host -- aldelix [native-block.json] [--data folder] [--fresh]
     /// Commands, one a line: tap | click &lt;button name or text&gt; | type &lt;text&gt; | wait &lt;seconds&gt; |
-    /// back | pause | resume | screen | quit
+    /// back | pause | resume | open (the native app opens the book again) | screen | quit
     /// </summary>
     public static class Program
     {
@@ -35,6 +35,7 @@ namespace Host
             var session = new Session(data);
             if (args[0] == "chapter") ClientScenes.Start(session, input ?? Session.RepoPath("host/example/book.json"));
             else throw new NotImplementedException("aldelix start");
+            foreach (var request in session.NewServerRequests()) Console.WriteLine(request);
             Console.WriteLine(ScreenText.Render());
 
             string line;
@@ -44,6 +45,7 @@ namespace Host
                 if (line.Length == 0) continue;
                 Console.WriteLine("> " + line);
                 if (!session.Command(line)) break;
+                foreach (var request in session.NewServerRequests()) Console.WriteLine(request);
                 Console.WriteLine(ScreenText.Render());
             }
             session.Quit();

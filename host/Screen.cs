@@ -7,8 +7,9 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// What the screen shows: the texts, buttons and input fields of active UI objects (a canvas
-    /// group at alpha 0 hides what is below it), then what the immediate-mode GUI drew.
+    /// What the screen shows: the texts, buttons and input fields of active objects on a root
+    /// canvas (a canvas group at alpha 0 hides what is below it; a text at alpha 0 is not shown),
+    /// then what the immediate-mode GUI drew.
     /// </summary>
     public static class ScreenText
     {
@@ -33,7 +34,7 @@ namespace Host
         {
             var roots = new List<GameObject>();
             foreach (var go in Object.FindObjectsOfType<GameObject>())
-                if (go.transform.parent == null) roots.Add(go);
+                if (go.transform.parent == null && go.GetComponent<Canvas>() != null) roots.Add(go);
             return roots;
         }
 
@@ -62,9 +63,9 @@ namespace Host
         private static IEnumerable<string> Texts(Transform t)
         {
             var text = t.GetComponent<Text>();
-            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) yield return text.text;
+            if (text != null && text.enabled && text.color.a > 0f && !string.IsNullOrEmpty(text.text)) yield return text.text;
             var tmp = t.GetComponent<TMP_Text>();
-            if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) yield return tmp.text;
+            if (tmp != null && tmp.enabled && tmp.color.a > 0f && !string.IsNullOrEmpty(tmp.text)) yield return tmp.text;
         }
     }
 }

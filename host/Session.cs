@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using AdminServer;
 using NativeApp;
 using Newtonsoft.Json.Linq;
 using TMPro;
@@ -31,7 +32,28 @@ namespace Host
             App = new NativeHost();
             App.Attach();
             App.PlatformShown += shown => Console.WriteLine("[native app] ShowPlatform(" + shown + "): the app shows its own screens");
+            // The admin backend the client's store reaches, serving the store properties the
+            // client ships with.
+            AdminBackendServer.Current = new AdminBackendServer
+            {
+                StoreProperties = JObject.Parse(File.ReadAllText(RepoPath("002_ZALVITIX/StreamingAssets/StoreProperties.json"))),
+            };
         }
+
+        /// <summary>The requests the native app's server got since the last call, one line each
+        /// (the saved states themselves left out).</summary>
+        public System.Collections.Generic.IEnumerable<string> NewServerRequests()
+        {
+            for (; _requestsShown < App.Server.Requests.Count; _requestsShown++)
+            {
+                var request = App.Server.Requests[_requestsShown];
+                var body = JObject.Parse(string.IsNullOrEmpty(request.Value) ? "{}" : request.Value);
+                body.Remove("state");
+                yield return "[native app] " + request.Key.Trim() + " " + body.ToString(Newtonsoft.Json.Formatting.None);
+            }
+        }
+
+        private int _requestsShown;
 
         public static string RepoPath(string relativePath)
         {
@@ -71,6 +93,9 @@ namespace Host
         /// <summary>What a tap on the screen does in the running game (set by the start).</summary>
         public Action OnTap;
 
+        /// <summary>The native app opens the book again, as when its user picks it in the app.</summary>
+        public Action OnOpen;
+
         /// <summary>Runs one command of the user; false to end the run. An exception thrown by the
         /// game while it handles the input is logged, as Unity's event system does.</summary>
         public bool Command(string line)
@@ -109,6 +134,10 @@ namespace Host
                 case "wait":
                     Engine.RunFor(float.Parse(argument, CultureInfo.InvariantCulture));
                     return true;
+                case "open":
+                    OnOpen?.Invoke();
+                    Engine.RunFor(5f);
+                    return true;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
                     break;
@@ -121,7 +150,7 @@ namespace Host
                 case "screen":
                     return true;
                 default:
-                    Console.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | screen | quit");
+                    Console.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | open | screen | quit");
                     return true;
             }
             Engine.RunFor(SettleSeconds);

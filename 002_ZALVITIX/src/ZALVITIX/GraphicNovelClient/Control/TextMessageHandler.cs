@@ -106,10 +106,14 @@ namespace ZALVITIX.GraphicNovelClient.Control
         }
         
         /// <summary>
-        /// Intentionally empty, so no idle reminder is ever shown for a message.
+        /// A text message that waits for the player starts the idle countdown of the reminder.
         /// </summary>
         protected override void ShowIdleReminderForMessage(IMessage message)
         {
+            if (message is TextMessage && message.IsBlockingMessage)
+            {
+                _idleReminderUIController.StartIdleTimer();
+            }
         }
         
     }

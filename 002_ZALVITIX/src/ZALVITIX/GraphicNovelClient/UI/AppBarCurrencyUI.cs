@@ -72,6 +72,14 @@ namespace ZALVITIX.GraphicNovelClient.UI
         //================================================
         public void Show()
         {
+            if (_fadeTransitionCoroutine != null)
+            {
+                StopCoroutine(_fadeTransitionCoroutine);
+            }
+
+            _contentCanvasGroup.gameObject.SetActive(true);
+            _fadeTransitionCoroutine = StartCoroutine(
+                FadeCurrencyCanvasGroup(_contentCanvasGroup, 1.0f, _fadeInDuration, () => UiUtils.EnableCanvasGroup(_contentCanvasGroup)));
         }
 
         public void Hide()
