@@ -27,6 +27,9 @@ namespace Host
         /// <summary>Canvas-group fields that fade the owner itself; other groups are parts of it.</summary>
         private static readonly HashSet<string> OwnerGroups = new HashSet<string> { "canvasgroup", "maincanvasgroup" };
 
+        /// <summary>The placeholder art handed out, by kind and field name.</summary>
+        public static readonly Dictionary<string, UnityEngine.Object> Art = new Dictionary<string, UnityEngine.Object>();
+
         public static T Add<T>(GameObject go) where T : Component
         {
             var component = go.GetComponent<T>() ?? go.AddComponent<T>();
@@ -94,6 +97,9 @@ namespace Host
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            // A prefab is an asset outside the scene.
+            if (owner != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                return Engine.BuildAsset(() => Create(type, name, null, building));
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(owner, name);
             if (type == typeof(CanvasGroup) && OwnerGroups.Contains(name.TrimStart('_').ToLowerInvariant()))
@@ -118,7 +124,12 @@ namespace Host
                 return asset;
             }
             if (typeof(UnityEngine.Object).IsAssignableFrom(type))
-                return Engine.Placeholder(type, name);
+            {
+                // Fields of one name and kind refer to one asset (the project's mixer, say).
+                var key = type.FullName + "/" + name;
+                if (!Art.TryGetValue(key, out UnityEngine.Object art)) Art[key] = art = Engine.Placeholder(type, name);
+                return art;
+            }
             if (!type.IsValueType && !type.IsAbstract && !type.IsInterface && type.IsDefined(typeof(SerializableAttribute), false)
                 && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && !building.Contains(type))
             {
@@ -145,7 +156,7 @@ namespace Host
         private static Transform Child(Transform owner, string name)
         {
             var go = new GameObject(name.TrimStart('_'), typeof(RectTransform));
-            go.transform.SetParent(owner, false);
+            if (owner != null) go.transform.SetParent(owner, false);
             return go.transform;
         }
     }

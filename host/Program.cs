@@ -32,21 +32,24 @@ namespace Host
             }
             if (fresh && Directory.Exists(data)) Directory.Delete(data, true);
 
+            // The game's own console writes go to the log (standard error), as a player's do.
+            Session.Out = Console.Out;
+            Console.SetOut(Console.Error);
             var session = new Session(data);
             if (args[0] == "chapter") ClientScenes.Start(session, input ?? Session.RepoPath("host/example/book.json"));
             else throw new NotImplementedException("aldelix start");
-            foreach (var request in session.NewServerRequests()) Console.WriteLine(request);
-            Console.WriteLine(ScreenText.Render());
+            foreach (var request in session.NewServerRequests()) Session.Out.WriteLine(request);
+            Session.Out.WriteLine(ScreenText.Render());
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0) continue;
-                Console.WriteLine("> " + line);
+                Session.Out.WriteLine("> " + line);
                 if (!session.Command(line)) break;
-                foreach (var request in session.NewServerRequests()) Console.WriteLine(request);
-                Console.WriteLine(ScreenText.Render());
+                foreach (var request in session.NewServerRequests()) Session.Out.WriteLine(request);
+                Session.Out.WriteLine(ScreenText.Render());
             }
             session.Quit();
             return 0;

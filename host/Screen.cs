@@ -8,8 +8,9 @@ namespace Host
 {
     /// <summary>
     /// What the screen shows: the texts, buttons and input fields of active objects on a root
-    /// canvas (a canvas group at alpha 0 hides what is below it; a text at alpha 0 is not shown),
-    /// then what the immediate-mode GUI drew.
+    /// canvas (a canvas group at alpha 0 hides what is below it; a text at alpha 0 is not shown, a
+    /// text being revealed shows its visible part), the sounds playing on them, then what the
+    /// immediate-mode GUI drew.
     /// </summary>
     public static class ScreenText
     {
@@ -20,6 +21,14 @@ namespace Host
                 Walk(root.transform, lines);
             foreach (var drawn in Engine.DrawGUI())
                 if (!string.IsNullOrEmpty(drawn)) lines.Add("gui: " + drawn);
+            return lines;
+        }
+
+        /// <summary>What one part of the screen shows.</summary>
+        public static List<string> Lines(Transform part)
+        {
+            var lines = new List<string>();
+            Walk(part, lines);
             return lines;
         }
 
@@ -56,6 +65,9 @@ namespace Host
                 foreach (var text in Texts(t))
                     lines.Add(t.name + ": " + text.Replace("\n", " / "));
             }
+            var sound = t.GetComponent<AudioSource>();
+            if (sound != null && sound.enabled && sound.isPlaying)
+                lines.Add("sound " + t.name + ": " + sound.clip.name);
             foreach (Transform child in t)
                 if (input == null || child != input.textComponent?.transform) Walk(child, lines);
         }
@@ -65,7 +77,8 @@ namespace Host
             var text = t.GetComponent<Text>();
             if (text != null && text.enabled && text.color.a > 0f && !string.IsNullOrEmpty(text.text)) yield return text.text;
             var tmp = t.GetComponent<TMP_Text>();
-            if (tmp != null && tmp.enabled && tmp.color.a > 0f && !string.IsNullOrEmpty(tmp.text)) yield return tmp.text;
+            if (tmp != null && tmp.enabled && tmp.color.a > 0f && !string.IsNullOrEmpty(tmp.text))
+                yield return tmp.maxVisibleCharacters < tmp.text.Length ? tmp.text.Substring(0, tmp.maxVisibleCharacters) : tmp.text;
         }
     }
 }

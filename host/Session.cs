@@ -18,6 +18,10 @@ namespace Host
     /// </summary>
     public class Session
     {
+        /// <summary>Where the screen and the native app's doings are shown (the game's own console
+        /// writes are its log, not the screen).</summary>
+        public static TextWriter Out = Console.Out;
+
         /// <summary>Seconds of game time run after each command before the screen is shown.</summary>
         public static float SettleSeconds = 0.5f;
 
@@ -31,7 +35,7 @@ namespace Host
             Engine.Configure(dataFolder, RepoPath("002_ZALVITIX/Resources"), RepoPath("002_ZALVITIX/StreamingAssets"));
             App = new NativeHost();
             App.Attach();
-            App.PlatformShown += shown => Console.WriteLine("[native app] ShowPlatform(" + shown + "): the app shows its own screens");
+            App.PlatformShown += shown => Session.Out.WriteLine("[native app] ShowPlatform(" + shown + "): the app shows its own screens");
             // The admin backend the client's store reaches, serving the store properties the
             // client ships with.
             AdminBackendServer.Current = new AdminBackendServer
@@ -126,7 +130,7 @@ namespace Host
                     Tap();
                     break;
                 case "click":
-                    if (!Click(argument)) Console.WriteLine("(nothing to click: " + argument + ")");
+                    if (!Click(argument)) Session.Out.WriteLine("(nothing to click: " + argument + ")");
                     break;
                 case "type":
                     Type(argument);
@@ -136,7 +140,6 @@ namespace Host
                     return true;
                 case "open":
                     OnOpen?.Invoke();
-                    Engine.RunFor(5f);
                     return true;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
@@ -150,7 +153,7 @@ namespace Host
                 case "screen":
                     return true;
                 default:
-                    Console.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | open | screen | quit");
+                    Session.Out.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | open | screen | quit");
                     return true;
             }
             Engine.RunFor(SettleSeconds);
@@ -223,7 +226,7 @@ namespace Host
             var field = fields.FirstOrDefault(f => f.isFocused) ?? fields.FirstOrDefault();
             if (field == null)
             {
-                Console.WriteLine("(no input field)");
+                Session.Out.WriteLine("(no input field)");
                 return;
             }
             if (!field.isFocused) field.OnPointerClick(Pointer());
