@@ -11,7 +11,8 @@ namespace Host
     ///   dotnet run --project host -- chapter [book.json] [--data folder] [--fresh]
     ///   dotnet run --project host -- aldelix [native-block.json] [--data folder] [--fresh]
     /// Commands, one a line: tap | click &lt;button name or text&gt; | type &lt;text&gt; | wait &lt;seconds&gt; |
-    /// back | pause | resume | open (the native app opens the book again) | screen | quit
+    /// back | pause | resume | open (the native app opens the book again) | console (a developer
+    /// switches the debug console on; "click Debug" opens it) | screen | quit
     /// </summary>
     public static class Program
     {

@@ -9,8 +9,8 @@ namespace Host
     /// <summary>
     /// What the screen shows: the texts, buttons and input fields of active objects on a root
     /// canvas (a canvas group at alpha 0 hides what is below it; a text at alpha 0 is not shown, a
-    /// text being revealed shows its visible part), the sounds playing on them, then what the
-    /// immediate-mode GUI drew.
+    /// text being revealed shows its visible part), the image files shown, the sounds playing, then
+    /// what the immediate-mode GUI drew.
     /// </summary>
     public static class ScreenText
     {
@@ -65,11 +65,24 @@ namespace Host
                 foreach (var text in Texts(t))
                     lines.Add(t.name + ": " + text.Replace("\n", " / "));
             }
+            var picture = Picture(t);
+            if (picture != null) lines.Add(t.name + ": picture " + picture);
             var sound = t.GetComponent<AudioSource>();
             if (sound != null && sound.enabled && sound.isPlaying)
                 lines.Add("sound " + t.name + ": " + sound.clip.name);
             foreach (Transform child in t)
                 if (input == null || child != input.textComponent?.transform) Walk(child, lines);
+        }
+
+        /// <summary>The name of the image file an image or sprite shows (none for blank art).</summary>
+        private static string Picture(Transform t)
+        {
+            var image = t.GetComponent<Image>();
+            var sprite = image != null && image.enabled && image.color.a > 0f ? image.sprite : null;
+            var spriteRenderer = t.GetComponent<SpriteRenderer>();
+            if (sprite == null && spriteRenderer != null && spriteRenderer.enabled && spriteRenderer.color.a > 0f) sprite = spriteRenderer.sprite;
+            var texture = sprite != null ? sprite.texture : null;
+            return texture != null && texture.name != "" && texture.name != texture.GetType().Name ? texture.name : null;
         }
 
         private static IEnumerable<string> Texts(Transform t)

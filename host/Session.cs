@@ -44,20 +44,28 @@ namespace Host
             };
         }
 
-        /// <summary>The requests the native app's server got since the last call, one line each
-        /// (the saved states themselves left out).</summary>
+        /// <summary>The requests that the native app's server and the admin backend got since the
+        /// last call, one line each (the saved states themselves left out).</summary>
         public System.Collections.Generic.IEnumerable<string> NewServerRequests()
         {
             for (; _requestsShown < App.Server.Requests.Count; _requestsShown++)
             {
                 var request = App.Server.Requests[_requestsShown];
-                var body = JObject.Parse(string.IsNullOrEmpty(request.Value) ? "{}" : request.Value);
-                body.Remove("state");
-                yield return "[native app] " + request.Key.Trim() + " " + body.ToString(Newtonsoft.Json.Formatting.None);
+                yield return "[native app] " + request.Key.Trim() + " " + Brief(JObject.Parse(string.IsNullOrEmpty(request.Value) ? "{}" : request.Value));
             }
+            var backend = AdminBackendServer.Current;
+            for (; backend != null && _eventsShown < backend.Events.Count; _eventsShown++)
+                yield return "[admin backend] " + backend.Events[_eventsShown].Key + " " + Brief(backend.Events[_eventsShown].Value);
         }
 
-        private int _requestsShown;
+        private static string Brief(JObject body)
+        {
+            body = (JObject)body.DeepClone();
+            body.Remove("state");
+            return body.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        private int _requestsShown, _eventsShown;
 
         public static string RepoPath(string relativePath)
         {
@@ -100,6 +108,9 @@ namespace Host
         /// <summary>The native app opens the book again, as when its user picks it in the app.</summary>
         public Action OnOpen;
 
+        /// <summary>A developer switches the game's debug console on (set by the start).</summary>
+        public Action OnConsole;
+
         /// <summary>Runs one command of the user; false to end the run. An exception thrown by the
         /// game while it handles the input is logged, as Unity's event system does.</summary>
         public bool Command(string line)
@@ -141,6 +152,9 @@ namespace Host
                 case "open":
                     OnOpen?.Invoke();
                     return true;
+                case "console":
+                    OnConsole?.Invoke();
+                    break;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
                     break;
@@ -153,7 +167,7 @@ namespace Host
                 case "screen":
                     return true;
                 default:
-                    Session.Out.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | open | screen | quit");
+                    Session.Out.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | open | console | screen | quit");
                     return true;
             }
             Engine.RunFor(SettleSeconds);

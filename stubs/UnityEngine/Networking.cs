@@ -312,12 +312,16 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
+        /// <summary>Stand-in: the texture is named after the file it was fetched from.</summary>
+        internal string _url;
+
         public Texture2D texture
         {
             get
             {
                 var t = new Texture2D(2, 2);
                 t.LoadImage(_data);
+                if (_url != null) t.name = Path.GetFileNameWithoutExtension(_url);
                 return t;
             }
         }
@@ -457,7 +461,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetTexture(string uri)
         {
-            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null);
+            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture { _url = uri }, null);
         }
 
         public static UnityWebRequest GetTexture(string uri, bool nonReadable)

@@ -9,7 +9,7 @@ namespace ZALVITIX.Core.Assets
     /// Asset that instantiates a prefab whose root must carry a component of type T, with a
     /// placeholder as fallback.
     /// </summary>
-    public class PrefabAssetRepresentation<T> : IAssetRepresentation where T : class, IAssetInstance
+    public class PrefabAssetRepresentation<T> : IAssetRepresentation, IAssetPackageContent where T : class, IAssetInstance
     {
         public string AssetID { get; private set; }
 

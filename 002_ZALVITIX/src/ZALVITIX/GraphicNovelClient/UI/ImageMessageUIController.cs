@@ -112,12 +112,20 @@ namespace ZALVITIX.GraphicNovelClient.UI
 
 		private void OnClickConfirmButton()
 		{
+			var confirmedMessageUI = _currMessageUI;
 			// Listeners are told about the confirmation before the out transition starts.
 			if (Confirmed != null)
 			{
 				Confirmed();
 			}
 
+			// Without an out transition the confirmed message is hidden at once, unless the
+			// confirmation showed the next picture.
+			if (_transitionOutDirector == null || _transitionOutDirector.playableAsset == null)
+			{
+				if (_currMessageUI == confirmedMessageUI) Reset();
+				return;
+			}
 			Hide();
 		}
 
