@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using AdminServer;
 using NativeApp;
 using Newtonsoft.Json.Linq;
@@ -33,6 +34,10 @@ namespace Host
             Directory.CreateDirectory(dataFolder);
             Engine.Reset();
             Engine.Configure(dataFolder, RepoPath("002_ZALVITIX/Resources"), RepoPath("002_ZALVITIX/StreamingAssets"));
+            // A new run is a new process: the client's platform bridge and play data store are made anew.
+            foreach (var shared in new[] { typeof(PELRIMEX.Adapter.PlatformInterfaceProvider).GetField("_interface", BindingFlags.Static | BindingFlags.NonPublic),
+                typeof(PELRIMEX.PELRIMEXPlayDataStorage).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic) })
+                shared.SetValue(null, null);
             App = new NativeHost();
             App.Attach();
             App.PlatformShown += shown => Session.Out.WriteLine("[native app] ShowPlatform(" + shown + "): the app shows its own screens");
