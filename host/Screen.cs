@@ -20,7 +20,7 @@ namespace Host
             foreach (var root in Roots())
                 Walk(root.transform, lines);
             foreach (var drawn in Engine.DrawGUI())
-                if (!string.IsNullOrEmpty(drawn)) lines.Add("gui: " + drawn);
+                if (!string.IsNullOrEmpty(drawn)) lines.Add("gui: " + drawn.Replace("\n", " / "));
             return lines;
         }
 

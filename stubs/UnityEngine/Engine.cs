@@ -42,6 +42,10 @@ namespace UnityEngine
         /// <summary>Handler for calls that the code makes through AndroidJavaObject (the native app).</summary>
         public static Func<string, string, object[], object> AndroidCall;
 
+        /// <summary>The machine's hosts file: the start of a URL (scheme and host) to the address
+        /// that answers for it on this machine.</summary>
+        public static readonly Dictionary<string, string> HostAddresses = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
         public static void Configure(string dataFolder, string resourcesFolder, string streamingAssetsFolder)
         {
             DataFolder = dataFolder;
@@ -65,6 +69,7 @@ namespace UnityEngine
             CaughtExceptions.Clear();
             Assets.Clear();
             AndroidCall = null;
+            HostAddresses.Clear();
             _nextFrame.Clear();
             Time.Reset();
             SceneManager.Reset();

@@ -50,6 +50,9 @@ namespace UnityEngine
                     }
                     return response;
                 }
+                foreach (var host in Engine.HostAddresses)
+                    if (url.StartsWith(host.Key + "/", StringComparison.OrdinalIgnoreCase) || string.Equals(url, host.Key, StringComparison.OrdinalIgnoreCase))
+                        url = host.Value + url.Substring(host.Key.Length);
                 var request = new HttpRequestMessage(new HttpMethod(method), url);
                 if (body != null)
                 {

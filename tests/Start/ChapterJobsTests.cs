@@ -376,10 +376,13 @@ namespace Tests.Start
             Assert.Contains("gui: [Markers]", logs);
             Assert.Contains(logs, l => l.StartsWith("gui: [") && l.Contains("[Log]: "));
 
+            var episodes = Run("click GB Live", "wait 1");
+            Assert.Contains("gui: [Target: https://books.example]", episodes);
+            Assert.Contains("gui: [A rainy day, a new friend.: / Chapter 2]", episodes);
             Assert.Contains(Run("click Markers"), l => l.Contains("player name : Ann"));
-            var tools = Run("click Tools");
-            Assert.Contains("gui: [Open EndingCollectionUI]", tools);
-            Assert.Contains("gui: [Trigger FORCE Update]", tools);
+            Run("click Tools");
+            Assert.Contains("title: 未收集", Run("click Open EndingCollectionUI"));
+            Assert.Contains("headlineLabel: New version available", Run("click Trigger FORCE Update"));
         }
 
         [Fact]
