@@ -6,7 +6,7 @@ namespace ZALVITIX.Core.Utils
     /// Runs a set of IState objects. HandleEventAsync keeps handing the same event to the current
     /// state for as long as that state has a transition for it, so one event can pass through
     /// several states (Uninitialized, Initializing, Ready, Playing for Play). The promise resolves
-    /// with the state it stops in.
+    /// with the state it stops in. A transition made meanwhile by another event ends the chain.
     /// </summary>
     public abstract class StateMachine<T> where T : class, IState
     {
@@ -27,7 +27,9 @@ namespace ZALVITIX.Core.Utils
                     CurrentState = nextState;
                     nextState.Enter(currentEvent, state);
                 }
-                return HandleEventAsync(currentEvent);
+                // An event handled while entering (a trigger that ends the module as it starts
+                // playing) has moved on already, and this event stops where that one left off.
+                return CurrentState == nextState ? HandleEventAsync(currentEvent) : Promise<T>.Resolved(CurrentState);
             });
         }
 
