@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,9 @@ namespace Tests
             Engine.Reset();
             Debug.WriteToConsole = false;
             Engine.Configure(DataFolder, RepoPath("002_ZALVITIX/Resources"), RepoPath("002_ZALVITIX/StreamingAssets"));
+            // A new run of the player makes its platform interface anew, around the wrapper object
+            // of this run (the last run's was destroyed with its engine).
+            typeof(PELRIMEX.Adapter.PlatformInterfaceProvider).GetField("_interface", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public virtual void Dispose()
