@@ -34,7 +34,7 @@ namespace Host
 
             var session = new Session(data);
             if (args[0] == "chapter") ClientScenes.Start(session, input ?? Session.RepoPath("host/example/book.json"));
-            else throw new NotImplementedException("aldelix start");
+            else AldelixScenes.Start(session, input ?? Session.RepoPath("host/example/aldelix/native-block.json"));
             Console.WriteLine(ScreenText.Render());
 
             string line;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -59,10 +60,13 @@ namespace Host
                 if (input == null || child != input.textComponent?.transform) Walk(child, lines);
         }
 
+        /// <summary>Rich-text tags, which a text shows as its style, not as letters.</summary>
+        private static readonly Regex RichTextTags = new Regex("</?(color|b|i|size)(=[^>]*)?>");
+
         private static IEnumerable<string> Texts(Transform t)
         {
             var text = t.GetComponent<Text>();
-            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) yield return text.text;
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) yield return RichTextTags.Replace(text.text, "");
             var tmp = t.GetComponent<TMP_Text>();
             if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) yield return tmp.text;
         }

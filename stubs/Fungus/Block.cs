@@ -13,6 +13,10 @@ namespace Fungus
         [SerializeField] protected int itemId = -1;
         [SerializeField] protected List<Command> commandList = new List<Command>();
 
+        /// <summary>The fork's hook into the game: called with each command as it starts (the
+        /// game's auto-play checks it; its story review keeps each line said).</summary>
+        public static Action<Command> CommandStarting;
+
         private int executionCount;
         private bool executing;
         private int run;
@@ -108,6 +112,10 @@ namespace Fungus
                 activeCommand = command;
                 command.ParentBlock = this;
                 command.IsExecuting = true;
+                if (CommandStarting != null)
+                {
+                    CommandStarting(command);
+                }
                 command.OnEnter();
                 while (thisRun == run && jumpToCommandIndex < 0)
                 {

@@ -10,6 +10,13 @@ namespace Fungus
     public class SayDialog : MonoBehaviour
     {
         private Action onNextLine;
+        private float shownFor;
+
+        /// <summary>The fork's auto-play: while this answers true, a line goes on by itself after
+        /// AutoLineSeconds of game time.</summary>
+        public static Func<bool> AutoPlay;
+
+        public static float AutoLineSeconds = 2f;
 
         /// <summary>The dialog that Say commands write to.</summary>
         public static SayDialog ActiveSayDialog { get; set; }
@@ -48,12 +55,28 @@ namespace Fungus
             NameText = characterName;
             StoryText = text;
             onNextLine = onComplete;
+            shownFor = 0f;
         }
 
+        protected virtual void Update()
+        {
+            if (onNextLine == null || AutoPlay == null || !AutoPlay())
+            {
+                return;
+            }
+            shownFor += Time.deltaTime;
+            if (shownFor >= AutoLineSeconds)
+            {
+                NextLine();
+            }
+        }
+
+        /// <summary>Goes on from the line; the dialog fades out with it (the next line shows it again).</summary>
         public virtual void NextLine()
         {
             Action action = onNextLine;
             onNextLine = null;
+            SetActive(false);
             if (action != null)
             {
                 action();

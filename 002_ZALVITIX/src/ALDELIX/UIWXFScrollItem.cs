@@ -101,7 +101,7 @@ namespace ALDELIX
             // Marks the post as seen once it has been drawn.
             if (!wxf.isShow)
                 wxf.isShow = true;
-            Image wxImage = wxSprite.GetComponentInChildren<Image>();
+            Image wxImage = wxSprite.GetComponentInChildren<Image>(true);
             // The bundle path uses the lower-cased id, while the asset inside it is loaded by the
             // id as given.
             if (wxf.spriteId != null && wxf.spriteId.Length > 0) {
