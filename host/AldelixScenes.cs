@@ -40,6 +40,13 @@ namespace Host
                     StoryReviewManager.Instance.CacheReviewItem(new StoryReviewManager.ReviewItem { character = say.CharacterName, content = say.StoryText });
             };
             SayDialog.AutoPlay = () => AutoPlayManager.Instance.IsOn;
+            // A save of the game loads its chapter scene from the scene bundle under the reader.
+            Fungus.SaveManager.GameSceneLoader = (save, resume) =>
+            {
+                AssetBundleTool.Instance.LoadScene(save.SceneName, null, false, () => resume());
+                var reader = UIController.Instance.OpenPage<UIReaderPage>(PrefabPath.UI_Reader_Page);
+                reader.ChapterInfo = PlayerInfoController.Instance.GetChapterById(save.ChapterId);
+            };
             // A tap on the screen reaches the Wechat window's touch mask when it is shown, else
             // the say dialog's input.
             session.OnTap = () =>
@@ -53,17 +60,33 @@ namespace Host
                 foreach (var input in UnityEngine.Object.FindObjectsOfType<DialogInput>())
                     input.SetNextLineFlag();
             };
+            // The user opens the game again from the native app's screens.
+            session.OnOpen = () => Open(json);
             ClientScenes.Register();
             Register();
             SceneManager.LoadScene(ClientScenes.SplashScene);
-            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ClientInstaller>() != null && Time.time > 3f);
-            Engine.UnitySendMessage("PELRIMEXClient", "StartALDELIX", json);
+            Open(json);
+        }
+
+        /// <summary>Once the client is up, the native app sends StartALDELIX; the game opens its main page.</summary>
+        private static void Open(string nativeBlock)
+        {
+            var time = Time.time;
+            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ClientInstaller>() != null && Time.time > time + 3f);
+            Engine.UnitySendMessage("PELRIMEXClient", "StartALDELIX", nativeBlock);
             Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMainPage>() != null);
             Engine.RunFor(1f);
         }
 
         public static void Register()
         {
+            // The client's first scene, by the name the game loads when it goes back to the native app.
+            SceneManager.RegisterScene("Loading", ClientScenes.SplashScene, () =>
+            {
+                AutoWire.Add<SplashScreenInstaller>(new GameObject("SplashScreenInstaller"));
+                AutoWire.Add<ZALVITIX.Mobile.Control.ClientSceneManager>(new GameObject("ClientSceneManager"));
+                new GameObject("PELRIMEXClient").AddComponent<PELRIMEX.Adapter.PELRIMEXClient>();
+            });
             SceneManager.RegisterScene("ALDELIX_Main", MainScene, BuildMain);
             SceneManager.RegisterScene("ALDELIX_Chapter1", ChapterScene, BuildChapter);
             Engine.Assets["uicanvas/UICanvas"] = UICanvas;
@@ -121,7 +144,7 @@ namespace Host
         private static GameObject UICanvas()
         {
             var canvas = new GameObject("UICanvas", typeof(RectTransform), typeof(Canvas));
-            var loading = Node(canvas, "UILoadingWindow");
+            var loading = Node(canvas, "UILoadingWindow", typeof(Canvas));
             Node(loading, "bg/Slider", typeof(Slider));
             Node(loading, "bg/Slider/HandleSlideArea/Handle/progress", typeof(Text));
             Text("bg/loadText/tip1", loading, "正在加载剧情……");
@@ -134,7 +157,7 @@ namespace Host
 
         private static GameObject MainPage()
         {
-            var page = new GameObject("UIMainPage", typeof(RectTransform));
+            var page = new GameObject("UIMainPage", typeof(RectTransform), typeof(Opaque));
             Button(page, "LowerBtnList/StartRead", "Start");
             Button(page, "LowerBtnList/LastRead", "Load");
             Button(page, "LowerBtnList/ChoiceRead", "Chapters");
@@ -161,7 +184,7 @@ namespace Host
 
         private static GameObject ReaderPage()
         {
-            var page = new GameObject("UIReaderPage", typeof(RectTransform));
+            var page = new GameObject("UIReaderPage", typeof(RectTransform), typeof(Opaque));
             var reader = page.AddComponent<UIReaderPage>();
             var menu = Node(page, "RightMenu", typeof(DG.Tweening.DOTweenAnimation));
             Fields.Set(reader, "doTweenAnimation", menu.GetComponent<DG.Tweening.DOTweenAnimation>());
@@ -188,7 +211,7 @@ namespace Host
 
         private static GameObject WechatWindow()
         {
-            var window = new GameObject("UIWechatWindow", typeof(RectTransform));
+            var window = new GameObject("UIWechatWindow", typeof(RectTransform), typeof(Opaque));
             Node(window, "bg/Contacts", typeof(ToggleGroup));
             Node(window, "bg/Contacts/Content", typeof(ContentSizeFitter));
             Node(window, "bg/right/Messages/Content");
@@ -244,7 +267,7 @@ namespace Host
 
         private static GameObject PhoneCallWindow()
         {
-            var window = new GameObject("UIPhoneCallWindow", typeof(RectTransform));
+            var window = new GameObject("UIPhoneCallWindow", typeof(RectTransform), typeof(Opaque));
             Node(window, "Info/Portrait", typeof(Image));
             Node(window, "Info/Name", typeof(Text));
             Node(window, "Info/CallDuration", typeof(Text));
@@ -261,7 +284,7 @@ namespace Host
         /// <summary>The phone's home screen: its apps, each greyed when empty, two with red dots.</summary>
         private static GameObject PhoneWindow()
         {
-            var window = new GameObject("UIPhoneWindow", typeof(RectTransform));
+            var window = new GameObject("UIPhoneWindow", typeof(RectTransform), typeof(Opaque));
             Button(window, "bg/home", "Home");
             foreach (var app in new[] { "mailBtn:Mail", "wxBtn:Wechat", "phoneBtn:Calls", "wxfBtn:Feed" })
             {
@@ -278,7 +301,7 @@ namespace Host
         /// <summary>The mail app: received and sent tabs, one mail a page.</summary>
         private static GameObject MailWindow()
         {
-            var window = new GameObject("UIMailWindow", typeof(RectTransform));
+            var window = new GameObject("UIMailWindow", typeof(RectTransform), typeof(Opaque));
             Button(window, "bg/home", "Home");
             var group = Node(window, "bg/toggles", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
             foreach (var tab in new[] { "Toggle1:Received", "Toggle2:Sent" })
@@ -303,7 +326,7 @@ namespace Host
 
         private static GameObject CallRecordsWindow()
         {
-            var window = new GameObject("UIPhoneRecordsWindow", typeof(RectTransform));
+            var window = new GameObject("UIPhoneRecordsWindow", typeof(RectTransform), typeof(Opaque));
             Button(window, "bg/home", "Home");
             Node(window, "bg/list");
             window.AddComponent<UIPhoneCallRecordWindow>();
@@ -322,7 +345,7 @@ namespace Host
         /// of the player's post and the reply picker.</summary>
         private static GameObject FeedWindow()
         {
-            var window = new GameObject("UIWXFriendWindow", typeof(RectTransform));
+            var window = new GameObject("UIWXFriendWindow", typeof(RectTransform), typeof(Opaque));
             window.AddComponent<UIWXFriendWindow>()._itemList = new System.Collections.Generic.List<ScrollRectItem>();
             Button(window, "bg/home", "Home");
             Button(window, "bg/littlebg/wechatbg/edit", "Post");
@@ -352,7 +375,7 @@ namespace Host
 
         private static GameObject ImagePreview()
         {
-            var window = new GameObject("UIImgPreview", typeof(RectTransform), typeof(Image), typeof(Button));
+            var window = new GameObject("UIImgPreview", typeof(RectTransform), typeof(Opaque), typeof(Image), typeof(Button));
             var preview = window.AddComponent<UIImgPreview>();
             preview.image = Node(window, "image", typeof(Image)).GetComponent<Image>();
             EditorCall.On(window, preview, nameof(UIImgPreview.OnClick));
@@ -362,7 +385,7 @@ namespace Host
         /// <summary>The chapter list: six chapters a page, the chosen one described on the right.</summary>
         private static GameObject ChooseChapterPage()
         {
-            var page = new GameObject("UIChooseChapter", typeof(RectTransform));
+            var page = new GameObject("UIChooseChapter", typeof(RectTransform), typeof(Opaque));
             var chooser = page.AddComponent<UIChooseChapter>();
             Fields.Set(chooser, "btnReturn", Button(page, "btnReturn", "Return"));
             Fields.Set(chooser, "btnPrevious", Button(page, "btnPrevious", "Previous page"));
@@ -438,7 +461,7 @@ namespace Host
         /// <summary>The save and load window: six slots a page, twelve in all.</summary>
         private static GameObject SaveFileWindow()
         {
-            var window = new GameObject("UIStorySaveFile", typeof(RectTransform));
+            var window = new GameObject("UIStorySaveFile", typeof(RectTransform), typeof(Opaque));
             Button(window, "BackReader", "Back");
             Button(window, "PageReaderList/LeftReader", "Previous page");
             Button(window, "PageReaderList/RightReader", "Next page");
@@ -458,7 +481,7 @@ namespace Host
 
         private static GameObject StoryReviewWindow()
         {
-            var window = new GameObject("UIStoryReviewWindow", typeof(RectTransform));
+            var window = new GameObject("UIStoryReviewWindow", typeof(RectTransform), typeof(Opaque));
             var review = window.AddComponent<UIStoryReviewWindow>();
             Fields.Set(review, "textChapterId", Node(window, "textChapterId", typeof(Text)).GetComponent<Text>());
             Fields.Set(review, "textChapterTitle", Node(window, "textChapterTitle", typeof(Text)).GetComponent<Text>());
@@ -480,14 +503,15 @@ namespace Host
         /// its items and page buttons; a tab button carries a dot for news.</summary>
         private static GameObject NotebookWindow()
         {
-            var window = new GameObject("UINotebook", typeof(RectTransform));
+            var window = new GameObject("UINotebook", typeof(RectTransform), typeof(Opaque));
             Button(window, "LeftBtnList/ReturnRead", "Return");
-            foreach (var tab in new[] { "Music:Music", "GirlFriend:Recipes", "Date:Postcards", "GlassHouse:Diary" })
+            // The tab on top is the last panel: the music tab first.
+            foreach (var tab in new[] { "GirlFriend:Recipes", "Date:Postcards", "GlassHouse:Diary", "Music:Music" })
             {
                 var parts = tab.Split(':');
                 Button(window, "RightBtnList/" + parts[0] + "Read", parts[1]);
                 Node(window, "RightBtnList/" + parts[0] + "Read/Image", typeof(Image)).SetActive(false);
-                var panel = Node(window, "TabGroup/" + parts[0] + "Tab");
+                var panel = Node(window, "TabGroup/" + parts[0] + "Tab", typeof(Opaque));
                 Button(panel, "PageBtnList/LeftRead", "<");
                 Button(panel, "PageBtnList/RightRead", ">");
             }
@@ -505,7 +529,7 @@ namespace Host
 
         private static GameObject MusicDetail()
         {
-            var window = new GameObject("UIMusicDetail", typeof(RectTransform));
+            var window = new GameObject("UIMusicDetail", typeof(RectTransform), typeof(Opaque));
             Button(window, "LeftBtnList/ReturnRead", "Return");
             Button(window, "RightBtnList/ShareRead", "Share");
             Button(window, "PageBtnList/LeftRead", "<");
@@ -521,7 +545,7 @@ namespace Host
 
         private static GameObject PostcardDetail()
         {
-            var window = new GameObject("UIDateDetail", typeof(RectTransform));
+            var window = new GameObject("UIDateDetail", typeof(RectTransform), typeof(Opaque));
             Button(window, "LeftBtnList/ReturnRead", "Return");
             Button(window, "RightBtnList/ShareRead", "Share");
             Button(window, "RightBtnList/SaveRead", "Save picture");

@@ -10,7 +10,8 @@ namespace Host
     /// and answers the client's platform calls).
     ///   dotnet run --project host -- chapter [book.json] [--data folder] [--fresh]
     ///   dotnet run --project host -- aldelix [native-block.json] [--data folder] [--fresh]
-    /// Commands, one a line: tap | click &lt;button name or text&gt; | type &lt;text&gt; | wait &lt;seconds&gt; |
+    /// Commands, one a line: tap | click &lt;button name or text&gt; | type &lt;text&gt; |
+    /// slide &lt;name&gt; &lt;value&gt; | wait &lt;seconds&gt; | open (the game again, from the native app) |
     /// back | pause | resume | screen | quit
     /// </summary>
     public static class Program

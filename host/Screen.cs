@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using TMPro;
@@ -8,7 +9,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// What the screen shows: the texts, buttons and input fields of active UI objects (a canvas
+    /// What the screen shows: the texts, buttons, sliders and input fields of active UI objects (a canvas
     /// group at alpha 0 hides what is below it), then what the immediate-mode GUI drew.
     /// </summary>
     public static class ScreenText
@@ -53,22 +54,66 @@ namespace Host
                 var button = t.GetComponent<Button>();
                 if (button != null && button.enabled)
                     lines.Add("[" + t.name + "]" + (button.IsInteractable() ? "" : " (disabled)"));
+                var slider = t.GetComponent<Slider>();
+                if (slider != null && slider.enabled)
+                    lines.Add("slider " + t.name + ": " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
                 foreach (var text in Texts(t))
                     lines.Add(t.name + ": " + text.Replace("\n", " / "));
             }
             foreach (Transform child in t)
-                if (input == null || child != input.textComponent?.transform) Walk(child, lines);
+                if (input == null || child != input.textComponent?.transform)
+                    if (!Covered(child)) Walk(child, lines);
+        }
+
+        /// <summary>Whether a later active sibling that is opaque (see <see cref="Opaque"/>) hides it.</summary>
+        private static bool Covered(Transform t)
+        {
+            var parent = t.parent;
+            // A nested canvas is drawn in its own sorting order, over its siblings.
+            if (parent == null || t.GetComponent<Canvas>() != null) return false;
+            for (int i = parent.childCount - 1; i > t.GetSiblingIndex(); i--)
+            {
+                var sibling = parent.GetChild(i);
+                if (sibling.gameObject.activeInHierarchy && sibling.GetComponent<Opaque>() != null) return true;
+            }
+            return false;
+        }
+
+        /// <summary>Whether the object is on screen: active, not faded out, not covered.</summary>
+        public static bool IsShown(GameObject go)
+        {
+            if (!go.activeInHierarchy) return false;
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if ((group != null && group.enabled && group.alpha <= 0f) || Covered(t)) return false;
+            }
+            return true;
         }
 
         /// <summary>Rich-text tags, which a text shows as its style, not as letters.</summary>
         private static readonly Regex RichTextTags = new Regex("</?(color|b|i|size)(=[^>]*)?>");
 
+        /// <summary>A text as it reads on screen, without its rich-text tags.</summary>
+        public static string Plain(string text)
+        {
+            return text == null ? null : RichTextTags.Replace(text, "");
+        }
+
         private static IEnumerable<string> Texts(Transform t)
         {
             var text = t.GetComponent<Text>();
-            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) yield return RichTextTags.Replace(text.text, "");
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) yield return Plain(text.text);
             var tmp = t.GetComponent<TMP_Text>();
             if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) yield return tmp.text;
         }
+    }
+
+    /// <summary>
+    /// Marks a panel whose background is opaque and fills its parent: the siblings before it
+    /// (drawn under it) are hidden from the screen text.
+    /// </summary>
+    public class Opaque : MonoBehaviour
+    {
     }
 }

@@ -71,6 +71,10 @@ namespace Host
         /// <summary>What a tap on the screen does in the running game (set by the start).</summary>
         public Action OnTap;
 
+        /// <summary>What the native app does when the user opens the game again from its own
+        /// screens (set by the start).</summary>
+        public Action OnOpen;
+
         /// <summary>Runs one command of the user; false to end the run. An exception thrown by the
         /// game while it handles the input is logged, as Unity's event system does.</summary>
         public bool Command(string line)
@@ -106,6 +110,13 @@ namespace Host
                 case "type":
                     Type(argument);
                     break;
+                case "open":
+                    if (OnOpen == null) Console.WriteLine("(the native app has nothing to open)");
+                    else OnOpen();
+                    break;
+                case "slide":
+                    if (!Slide(argument)) Console.WriteLine("(nothing to slide: " + argument + ")");
+                    break;
                 case "wait":
                     Engine.RunFor(float.Parse(argument, CultureInfo.InvariantCulture));
                     return true;
@@ -121,7 +132,7 @@ namespace Host
                 case "screen":
                     return true;
                 default:
-                    Console.WriteLine("commands: tap | click <name or text> | type <text> | wait <seconds> | back | pause | resume | screen | quit");
+                    Console.WriteLine("commands: tap | click <name or text> | type <text> | slide <name> <value> | wait <seconds> | open | back | pause | resume | screen | quit");
                     return true;
             }
             Engine.RunFor(SettleSeconds);
@@ -149,7 +160,7 @@ namespace Host
         {
             foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
             {
-                if (!go.activeInHierarchy || !Names(go, what)) continue;
+                if (!ScreenText.IsShown(go) || !Names(go, what)) continue;
                 var button = go.GetComponentInParent<Button>();
                 if (button != null && button.isActiveAndEnabled)
                 {
@@ -173,9 +184,26 @@ namespace Host
         {
             if (string.Equals(go.name, what, StringComparison.OrdinalIgnoreCase)) return true;
             var text = go.GetComponent<Text>();
-            if (text != null && string.Equals(text.text?.Trim(), what, StringComparison.OrdinalIgnoreCase)) return true;
+            if (text != null && string.Equals(ScreenText.Plain(text.text)?.Trim(), what, StringComparison.OrdinalIgnoreCase)) return true;
             var tmp = go.GetComponent<TMP_Text>();
             return tmp != null && string.Equals(tmp.text?.Trim(), what, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Drags the shown slider (named, or in the object named) to the value.</summary>
+        public bool Slide(string argument)
+        {
+            var space = argument.LastIndexOf(' ');
+            if (space < 0) return false;
+            var name = argument.Substring(0, space);
+            var value = float.Parse(argument.Substring(space + 1), CultureInfo.InvariantCulture);
+            foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            {
+                var slider = go.GetComponentInChildren<Slider>();
+                if (slider == null || !ScreenText.IsShown(slider.gameObject) || !string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)) continue;
+                slider.value = value;
+                return true;
+            }
+            return false;
         }
 
         /// <summary>Types into the focused input field (or the only one shown) and submits.</summary>

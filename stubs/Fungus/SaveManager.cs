@@ -29,6 +29,10 @@ namespace Fungus
         /// host points this at it (for ALDELIX: CommonData.LocalArchiveDataPath + "FungusSaves/").</summary>
         public static Func<string> SavesFolder;
 
+        /// <summary>The fork's join for the game's own saves (Load with isALDELIX): loads the save
+        /// point's scene the game's way, then calls the given resume (unset: as any other save).</summary>
+        public static Action<SavePointData, Action> GameSceneLoader;
+
         private List<SavePointData> savePoints = new List<SavePointData>();
 
         public int NumSavePoints { get { return savePoints.Count; } }
@@ -81,6 +85,11 @@ namespace Fungus
             if (data == null)
             {
                 Debug.LogError("No save point " + savePointIndex + " in " + saveDataKey);
+                return;
+            }
+            if (isALDELIX && GameSceneLoader != null)
+            {
+                GameSceneLoader(data, delegate { Resume(data); });
                 return;
             }
             if (string.IsNullOrEmpty(data.SceneName) || data.SceneName == SceneManager.GetActiveScene().name)

@@ -168,8 +168,12 @@ namespace UnityEngine
             {
                 var dir = Path.Combine(Engine.ResourcesFolder, path);
                 if (Directory.Exists(dir))
-                    foreach (var file in Directory.GetFiles(dir))
+                {
+                    var files = Directory.GetFiles(dir);
+                    Array.Sort(files, StringComparer.Ordinal);
+                    foreach (var file in files)
                         if (LoadFile(file, typeof(T)) is T t) list.Add(t);
+                }
             }
             return list.ToArray();
         }
