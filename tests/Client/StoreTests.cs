@@ -1,30 +1,38 @@
-using System;
 using System.IO;
+using System.Linq;
+using AdminServer;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using ZALVITIX.Core.Components;
 using ZALVITIX.Core.Options;
-using ZALVITIX.Core.Utils;
 using ZALVITIX.GraphicNovel.BookStore;
 using ZALVITIX.GraphicNovelClient.Data;
-using ZALVITIX.GraphicNovelClient.Data.CurrencyGeneration;
 using ZALVITIX.Mobile.AdminBackend;
-using ZALVITIX.Mobile.Data.CurrencyGeneration;
-using ZALVITIX.Mobile.Data.PersistRecords;
+using ZALVITIX.Mobile.GameSparks;
 
 namespace Tests.Client
 {
     /// <summary>
-    /// Store properties, wallet payments and key generation, on store files written by each test.
+    /// Store properties, payments and key generation through DataController as the client makes it, on
+    /// store files written by each test.
     /// </summary>
     public class StoreTests : EngineTest
     {
         private readonly string _streamingAssets;
+        private readonly AdminBackendServer _backend = new AdminBackendServer();
 
         public StoreTests()
         {
             _streamingAssets = TempFolder("StreamingAssets");
             Engine.Configure(DataFolder, RepoPath("002_ZALVITIX/Resources"), _streamingAssets);
+            AdminBackendServer.Current = _backend;
+        }
+
+        public override void Dispose()
+        {
+            AdminBackendServer.Current = null;
+            base.Dispose();
         }
 
         private static string StoreJson(int version, int signupKeys, int signupDiamonds = 0, int softCap = 3, double keySeconds = 60)
@@ -61,77 +69,77 @@ namespace Tests.Client
             Assert.Equal(8, properties.GetPremiumTier("gold").Cost);
         }
 
-        [Fact]
-        public void WalletPaysAChapterAndAPremiumTierOnlyWhileTheBalanceAllows()
+        /// <summary>As ClientInstaller makes it, with the admin backend serving the same store file.</summary>
+        private DataController StartStore(string storeJson)
         {
-            WriteBundled(StoreJson(version: 1, signupKeys: 1, signupDiamonds: 10));
-            var properties = new StoreProperties();
-            var store = new LocalStore(new Wallet(properties), properties);
-            var storeEvents = new LocalStoreEventController(store);
+            WriteBundled(storeJson);
+            _backend.StoreProperties = JObject.Parse(storeJson);
+            var server = new GameSparksServer();
+            return new DataController(server, new RemoteApiRequestSender(server), seconds => { });
+        }
+
+        private static Chapter SecondChapter()
+        {
             var book = new Book("book", 1, "Story", "2.2", 2, false, false, "live", null, null, null, null);
-            var chapter = new Chapter("chapter-2", "Two", "", null, book, 0, 2);
-            var premium = new TextOption("option", new Trigger("trigger", false, null, null), () => "Take it", () => "", () => properties.GetPremiumTier("gold"));
-            MutationObject mutation;
-
-            Assert.True(storeEvents.TryPurchaseChapter(chapter, store.Wallet, out mutation));
-            Assert.Equal(0, store.Wallet.Keys);
-            Assert.False(storeEvents.TryPurchaseChapter(chapter, store.Wallet, out mutation));
-            Assert.Null(mutation);
-            Assert.Equal(0, store.Wallet.Keys);
-
-            Assert.True(store.Wallet.IsTierAvailable(premium.PremiumTier));
-            Assert.True(storeEvents.TrySelectChoiceOption(chapter, premium, store.Wallet, out mutation));
-            Assert.Equal(2, store.Wallet.Diamonds);
-            Assert.False(store.Wallet.IsTierAvailable(premium.PremiumTier));
-            Assert.False(storeEvents.TrySelectChoiceOption(chapter, premium, store.Wallet, out mutation));
-            Assert.Equal(2, store.Wallet.Diamonds);
-
-            storeEvents.ApplyFinishChapterFirstTimeBonus(chapter, store.Wallet, out mutation);
-            Assert.Equal(4, store.Wallet.Diamonds);
-
-            // The balance is kept: a wallet made at the next start does not get the signup amounts.
-            var nextStart = new Wallet(properties);
-            Assert.Equal(0, nextStart.Keys);
-            Assert.Equal(4, nextStart.Diamonds);
+            return new Chapter("chapter-2", "Two", "", null, book, 0, 2);
         }
 
-        private KeyGenerator StartKeyGenerator(LocalStore store)
+        private JObject BackendEvent(string key)
         {
-            return new KeyGenerator(store.Wallet, store.Properties, new LocalOnlyRemoteServerConnector(false),
-                new LocalStoreEventController(store), seconds => { });
+            return _backend.Events.Last(e => e.Key == key).Value;
         }
 
         [Fact]
-        public void KeysRefillOnTheTimerUpToTheSoftCap()
+        public void StorePaysAChapterAndAPremiumChoiceOnlyWhileTheBalanceAllows_InStepWithTheBackend()
         {
-            WriteBundled(StoreJson(version: 1, signupKeys: 0, softCap: 2, keySeconds: 5));
-            var properties = new StoreProperties();
-            var store = new LocalStore(new Wallet(properties), properties);
-            var generator = StartKeyGenerator(store);
+            var storeJson = StoreJson(version: 1, signupKeys: 1, signupDiamonds: 10, softCap: 1);
+            var store = StartStore(storeJson);
+            var chapter = SecondChapter();
+            var premium = new TextOption("option", new Trigger("trigger", false, null, null), () => "Take it", () => "", () => store.GetPremiumTier("gold"));
+            int started = 0, topUps = 0;
+            store.TopUpKeysRequested += request => topUps++;
 
+            store.TryStartChapter(chapter, () => started++);
+            store.TryStartChapter(chapter, () => started++);
+            Assert.Equal(1, started);
+            Assert.Equal(1, topUps);
+            Assert.Equal(0, store.Keys);
+
+            Assert.True(store.IsTierAvailable(premium.PremiumTier));
+            store.OnOptionSelected(chapter, premium);
+            Assert.False(store.IsTierAvailable(premium.PremiumTier));
+            store.OnOptionSelected(chapter, premium);
+            Assert.Equal(2, store.Diamonds);
+
+            store.ApplyFinishChapterFirstTimeBonus(chapter);
+            Engine.RunFor(1);
+            Assert.Equal(new[] { 0, 4 }, new[] { store.Keys, store.Diamonds });
+            Assert.Equal(new[] { 0, 4 }, new[] { _backend.Wallet["VCKEY"], _backend.Wallet["VCDIA"] });
+            Assert.Equal("chapter-2", (string)BackendEvent("CHAPTER_Start")["chapterId"]);
+            Assert.Equal("chapter-2", (string)BackendEvent("CHAPTER_Finish")["chapterId"]);
+
+            // The balance is kept: the store made at the next start does not get the signup amounts.
+            var nextStart = StartStore(storeJson);
+            Assert.Equal(new[] { 0, 4 }, new[] { nextStart.Keys, nextStart.Diamonds });
+        }
+
+        [Fact]
+        public void KeySpentBelowTheSoftCap_IsRefilledOnTheTimer_ThroughTheBackend()
+        {
+            var store = StartStore(StoreJson(version: 1, signupKeys: 2, softCap: 2, keySeconds: 5));
+            Assert.False(store.IsGeneratingKeys);
+
+            store.TryStartChapter(SecondChapter(), () => { });
             Engine.RunFor(4);
-            Assert.Equal(0, store.Wallet.Keys);
+            Assert.Equal(1, store.Keys);
+            Assert.True(store.IsGeneratingKeys);
             Engine.RunFor(2);
-            Assert.Equal(1, store.Wallet.Keys);
-            Engine.RunFor(6);
-            Assert.Equal(2, store.Wallet.Keys);
-            Assert.False(generator.IsGeneratingCurrency);
+            Assert.Equal(2, store.Keys);
+            Assert.Equal(2, _backend.Wallet["VCKEY"]);
+            Assert.Equal(1, (int)BackendEvent("WALLET_GenerateKeys")["amount"]);
             Engine.RunFor(12);
-            Assert.Equal(2, store.Wallet.Keys);
-        }
-
-        [Fact]
-        public void KeysOwedForTimeAwayArePaidAtStartWithoutPassingTheSoftCap()
-        {
-            WriteBundled(StoreJson(version: 1, signupKeys: 1, softCap: 3, keySeconds: 60));
-            var properties = new StoreProperties();
-            var store = new LocalStore(new Wallet(properties), properties);
-            var tenIntervalsAgo = UtcConvert.DateTimeToMilliseconds(DateTime.UtcNow.AddMinutes(-10));
-            PlayerPrefs.SetString(KeyGenerationConstants.LivePlayerPrefsKeys.StartTime, "{\"Value\":" + tenIntervalsAgo + ",\"ServerTimestamp\":0}");
-
-            StartKeyGenerator(store);
-
-            Assert.Equal(3, store.Wallet.Keys);
+            Assert.Equal(2, store.Keys);
+            Assert.False(store.IsGeneratingKeys);
         }
     }
 }

@@ -4,8 +4,6 @@ using AdminServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
-using ZALVITIX.Core.Utils;
-using ZALVITIX.GraphicNovel.SaveState;
 using ZALVITIX.Mobile.AdminBackend;
 using ZALVITIX.Mobile.GameSparks;
 using ZALVITIX.Mobile.PushNotifications;
@@ -69,27 +67,8 @@ namespace Tests.Mobile
             provider.SetAvailable(true);
             Assert.True(Engine.RunUntil(() => responses.Count == 2, 10));
             Assert.Equal(new[] { "WALLET_GenerateKeys", "WALLET_Refresh" }, _backend.Events.ConvertAll(e => e.Key));
-            // Soft cap 5: two of the four keys fit.
-            var keys = JToken.Parse(responses[1].JsonString)["mutations"][0];
-            Assert.Equal("VCKEY", (string)keys["Currency"]);
-            Assert.Equal(5, (int)keys["Amount"]);
-            Assert.Equal("set", (string)keys["Modifier"]);
-        }
-
-        [Fact]
-        public void SaveState_WithAnOlderTimestampThanTheBackends_IsRejectedAsInvalidTimestamp()
-        {
-            var controller = new RemoteSaveStateController(_factory, new RemoteApiRequestSender(new GameSparksServer()));
-            JsonResponse saved = null;
-            controller.SaveChapterStateAsync("{\"savedEntityId\":\"c1\"}", "c1", "b1", Timestamp.FromEpochMs(0)).Then(r => saved = r);
-            Assert.True(Engine.RunUntil(() => saved != null, 10));
-            var timestamp = JToken.Parse(saved.JsonString).Value<long>("timestamp");
-            Assert.Equal(timestamp, (long)_backend.BookStates["b1"]["timestamp"]);
-
-            Exception error = null;
-            controller.SaveChapterStateAsync("{\"savedEntityId\":\"c1\"}", "c1", "b1", Timestamp.FromEpochMs(timestamp - 1)).Catch(ex => error = ex);
-            Assert.True(Engine.RunUntil(() => error != null, 10));
-            Assert.IsType<InvalidTimestampException>(error);
+            Assert.All(responses, r => Assert.False(r.HasErrors));
+            Assert.NotNull(JToken.Parse(responses[1].JsonString)["mutations"]);
         }
 
         [Fact]

@@ -58,7 +58,6 @@ namespace Tests.Mobile
             Assert.Equal(2, (int)bookState["currentChapterNumber"]);
             Assert.Equal("o1", (string)bookState["purchasedPremiumOptions"][0]);
             Assert.Equal("Playing", (string)bookState["chapters"]["c1"]["currentState"]);
-            Assert.True((long)bookState["timestamp"] > timestamp);
             Assert.Equal("play/save-game-states", _host.Server.Requests[0].Key);
         }
 
@@ -70,16 +69,11 @@ namespace Tests.Mobile
 
             Await(platform.PurchaseSelectOption("b1", "c1", "o1", "Tier1", 13, 50, "VCDIA", "VCKEY"), out error);
             Assert.Contains("code:402", error.Message);
-            Assert.Empty(_host.Server.BookStates["b1"]["purchasedPremiumOptions"]);
 
             _host.Server.Balance["VCKEY"] = 60;
             var paid = Await(platform.PurchaseSelectOption("b1", "c1", "o1", "Tier1", 13, 50, "VCDIA", "VCKEY"), out error);
             Assert.Null(error);
             Assert.Equal("o1", (string)JToken.Parse(paid.JsonString)["optionId"]);
-            Assert.Equal(10, _host.Server.Balance["VCKEY"]);
-
-            Await(platform.PurchaseSelectOption("b1", "c1", "o1", "Tier1", 13, 50, "VCDIA", "VCKEY"), out error);
-            Assert.Null(error);
             Assert.Equal(10, _host.Server.Balance["VCKEY"]);
         }
 

@@ -94,7 +94,7 @@ namespace ZALVITIX.GraphicNovelClient.Data
 
                 if (CanSendToServer)
                 {
-                    var req = this._requestFactory.CreateSelectOptionRequest(chapter.Book.ID, chapter.ID, option.ID, option.PremiumTier.ID);
+                    var req = this._requestFactory.CreateSelectOptionRequest(option.ID, option.PremiumTier.ID, chapter.ID, chapter.Book.ID);
                     this._requestSender.Send(req, response =>
                     {
                         this.HandleMutationResponse(response, mutation);
@@ -120,7 +120,7 @@ namespace ZALVITIX.GraphicNovelClient.Data
 
                 if (CanSendToServer)
                 {
-                    var req = this._requestFactory.CreateStartChapterRequest(chapter.Book.ID, chapter.ID);
+                    var req = this._requestFactory.CreateStartChapterRequest(chapter.ID, chapter.Book.ID);
                     this._requestSender.Send(req, response =>
                     {
                         this.HandleMutationResponse(response, mutation);
@@ -146,7 +146,7 @@ namespace ZALVITIX.GraphicNovelClient.Data
             {
                 if (CanSendToServer)
                 {
-                    var req = this._requestFactory.CreateRestartChapterRequest(chapter.Book.ID, chapter.ID);
+                    var req = this._requestFactory.CreateRestartChapterRequest(chapter.ID, chapter.Book.ID);
                     this._requestSender.Send(req, response =>
                     {
                         this.HandleMutationResponse(response, mutation);
@@ -173,7 +173,7 @@ namespace ZALVITIX.GraphicNovelClient.Data
 
             if (CanSendToServer)
             {
-                var req = this._requestFactory.CreateFinishChapterRequest(chapter.Book.ID, chapter.ID);
+                var req = this._requestFactory.CreateFinishChapterRequest(chapter.ID, chapter.Book.ID);
                 this._requestSender.Send(req, response =>
                 {
                     this.HandleMutationResponse(response, mutation);
