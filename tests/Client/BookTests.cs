@@ -98,7 +98,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void ProgressSaved_IsRestoredIntoTheBookAtTheNextStart()
+        public void ProgressSaved_IsRestoredIntoTheBookAtTheNextStart_AndARestartKeepsPurchases()
         {
             VersionedPlayerPrefs.Init(1);
             var host = new NativeHost();
@@ -127,6 +127,15 @@ namespace Tests.Client
             Assert.Equal(1, restored.GetChapterCompletionCount("ch-1"));
             Assert.True(restored.IsPremiumOptionAlreadyPurchased("option-7"));
             Assert.True(restored.IsPinned);
+
+            // Restarting the book clears the chapters only, and later saves still reach the native app.
+            nextStart.ResetSavedProgressForBook("book-1");
+            var reset = nextStart.GetSaveStateDetailForBook("book-1");
+            Assert.Empty(reset.ChapterSaveStates);
+            Assert.Equal(new[] { "option-7" }, reset.PurchasedPremiumOptions);
+            Assert.Equal(1, reset.ChapterCompletionCounts["ch-1"]);
+            nextStart.SaveNonChapterBookState(restored.GetSaveState() as BookSaveState, "book-1");
+            Assert.True(Engine.RunUntil(() => host.Server.Requests.Count == 5, 60));
             Assert.Empty(Engine.CaughtExceptions);
         }
     }

@@ -21,6 +21,12 @@ namespace Tests.Client
 {
     public class VersionAndOfferTests : EngineTest
     {
+        public override void Dispose()
+        {
+            AdminBackendServer.Current = null;
+            base.Dispose();
+        }
+
         /// <summary>Popups as the player sees them: the ID and properties of each one shown.</summary>
         private class Popups : IOverlayWindowController
         {
@@ -64,6 +70,8 @@ namespace Tests.Client
             };
             var local = MobileAppSettings.Instance.GamesparksAPIVersion;
 
+            Assert.Null(check(new JObject { { "GS_version", local }, { "GS_minSupportedVersion", local }, { "CL_version", Application.version } }));
+
             var forced = check(new JObject { { "GS_version", local + 1 }, { "GS_minSupportedVersion", local + 1 } });
             Assert.Equal("Your version is not up-to-date", forced.DialogText);
             Assert.False(forced.CanBeDismissed);
@@ -73,9 +81,6 @@ namespace Tests.Client
             Assert.Null(check(optional));
             optional["CL_build"] = 42;
             Assert.NotNull(check(optional));
-
-            Assert.Null(check(new JObject { { "GS_version", local }, { "GS_minSupportedVersion", local }, { "CL_version", Application.version } }));
-            AdminBackendServer.Current = null;
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using NativeApp;
 using Newtonsoft.Json.Linq;
 using PELRIMEX;
@@ -10,16 +11,41 @@ namespace Tests.Mobile
 {
     public class PlayStatisticsTests : EngineTest
     {
+        public PlayStatisticsTests()
+        {
+            ForgetProcessSingletons();
+        }
+
+        public override void Dispose()
+        {
+            ForgetProcessSingletons();
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// The app makes its platform interface and play-data store once per process; each test is a
+        /// launch of its own, so they are made afresh (a kept interface would answer to a destroyed receiver).
+        /// </summary>
+        private static void ForgetProcessSingletons()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(PlatformInterfaceProvider).GetField("_interface", flags).SetValue(null, null);
+            typeof(PELRIMEXPlayDataStorage).GetField("_instance", flags).SetValue(null, null);
+        }
+
         [Fact]
         public void TapsAndReadingTime_AreSentOnExitAndEveryTenMinutes_AndKeptUntilTheHostConfirms()
         {
             var host = new NativeHost();
             host.Attach();
-            // The platform interface is made once per process; its replies come to this object.
-            _ = AndroidPlatformWrapper.Instance;
+            // Totals an earlier launch could not send go out at start.
+            PlayerPrefs.SetString("PrefKey_PlayDataSave", "{\"book-0\":{\"bookID\":\"book-0\",\"stayTime\":12.6,\"clickCount\":4}}");
             var statistics = PELRIMEXStatistics.Instance;
-            Engine.Frame();
-            System.Func<JObject[]> sent = () => host.Server.PlayData.Where(d => (string)d["gameId"] == "book-1").ToArray();
+            System.Func<string, JObject[]> sentFor = book => host.Server.PlayData.Where(d => (string)d["gameId"] == book).ToArray();
+            System.Func<JObject[]> sent = () => sentFor("book-1");
+            Assert.True(Engine.RunUntil(() => sentFor("book-0").Length == 1, 10));
+            Assert.Equal(13, (int)sentFor("book-0")[0]["playTime"]);
+            Assert.Equal(4, (int)sentFor("book-0")[0]["clickNum"]);
 
             statistics.OnChapterStarted("book-1");
             Engine.RunFor(5);
@@ -44,6 +70,9 @@ namespace Tests.Mobile
             Assert.Equal(2, sent().Length);
             Assert.Equal(2, (int)sent()[1]["playTime"]);
             Assert.Equal(2, (int)sent()[1]["clickNum"]);
+            statistics.TriggerOneClick();
+            Engine.RunFor(600);
+            Assert.Equal(3, sent().Length);
         }
     }
 }

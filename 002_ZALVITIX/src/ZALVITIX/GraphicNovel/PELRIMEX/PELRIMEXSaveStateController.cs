@@ -57,7 +57,7 @@ namespace ZALVITIX.GraphicNovel.PELRIMEX
 
     public RSG.IPromise<JsonResponse> ResetBookStateAsync(string bookID, Timestamp timestamp)
     {
-      return null;
+      return RSG.Promise<JsonResponse>.Rejected(new Exception("PELRIMEXSaveStateController->ResetBookStateAsync: No Implement."));
     }
 
     #endregion
