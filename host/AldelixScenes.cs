@@ -28,7 +28,6 @@ namespace Host
         {
             var example = session.PrepareExample(Path.GetDirectoryName(Path.GetFullPath(nativeBlockFile)));
             var json = File.ReadAllText(Path.Combine(example, Path.GetFileName(nativeBlockFile)));
-            if (Environment.GetEnvironmentVariable("ALDEBUG") != null) Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error || Environment.GetEnvironmentVariable("ALDEBUG") == "all") Console.Error.WriteLine("DBG " + t + " " + m + " " + (t == LogType.Exception ? st : "")); };
             // The game's fork of Fungus keeps its saves beside the player's data, stops auto-play at
             // the commands that wait for the player, keeps each line said for the story review and
             // plays on by itself while auto-play is on.

@@ -63,6 +63,9 @@ namespace Tests.AldelixStart
             Fungus.Block.CommandStarting = null;
             Fungus.SayDialog.AutoPlay = null;
             Fungus.SaveManager.GameSceneLoader = null;
+            // The game turns Unity's logging down when it starts.
+            Debug.unityLogger.logEnabled = true;
+            Debug.unityLogger.filterLogType = LogType.Log;
             base.Dispose();
         }
     }
