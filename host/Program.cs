@@ -10,9 +10,10 @@ namespace Host
     /// and answers the client's platform calls).
     ///   dotnet run --project host -- chapter [book.json] [--data folder] [--fresh]
     ///   dotnet run --project host -- aldelix [native-block.json] [--data folder] [--fresh]
-    /// Commands, one a line: tap | click &lt;button name or text&gt; | type &lt;text&gt; | wait &lt;seconds&gt; |
-    /// back | pause | resume | open (the native app opens the book again) | console (a developer
-    /// switches the debug console on; "click Debug" opens it) | screen | quit
+    /// Commands, one a line: tap | click &lt;button name or text&gt; | type &lt;text&gt; |
+    /// slide &lt;name&gt; &lt;value&gt; | wait &lt;seconds&gt; | open (the game again, from the native app) |
+    /// console (a developer switches the chapter client's debug console on; "click Debug" opens it) |
+    /// back | pause | resume | screen | quit
     /// </summary>
     public static class Program
     {
@@ -38,7 +39,7 @@ namespace Host
             Console.SetOut(Console.Error);
             var session = new Session(data);
             if (args[0] == "chapter") ClientScenes.Start(session, input ?? Session.RepoPath("host/example/book.json"));
-            else throw new NotImplementedException("aldelix start");
+            else AldelixScenes.Start(session, input ?? Session.RepoPath("host/example/aldelix/native-block.json"));
             foreach (var request in session.NewServerRequests()) Session.Out.WriteLine(request);
             Session.Out.WriteLine(ScreenText.Render());
 
