@@ -18,7 +18,7 @@ namespace Tests.Start
     public class ChapterJobsTests : EngineTest
     {
         // The sample chapter, played up to a point (see host/example: chapter1/episode.json).
-        private static readonly string[] ToNameInput = Repeat("tap", 7);
+        private static readonly string[] ToNameInput = Repeat("tap", 7).Concat(new[] { "wait 1", "tap" }).ToArray();
         private static readonly string[] ToChoice = ToNameInput.Concat(new[] { "type Ann", "click confirmButton", "tap", "click Close", "click confirmButton" }).ToArray();
         private static readonly string[] ToGift = ToChoice.Concat(new[] { "click Yes, let's go!", "tap", "wait 3", "tap", "wait 3", "tap" }).ToArray();
         private static readonly string[] ToOutfit = ToGift.Concat(new[] { "click option1", "click Give it" }).ToArray();
@@ -82,25 +82,34 @@ namespace Tests.Start
             var progress = _shown.ToString().Split('\n').Where(l => l.Contains("(loading)")).ToList();
             Assert.Contains(progress, l => l.Contains("Loading Chapter ...") && System.Text.RegularExpressions.Regex.IsMatch(l, "percentText: [1-9][0-9]?%"));
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "AssetPackages", "pk-img-bg-street")));
-            Assert.Contains("textLabel: Rain falls on the quiet street.", ScreenText.Lines());
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", ScreenText.Lines());
         }
 
         [Fact]
-        public void Narration_ShowsEachKindOfLineInTheMessageBox_AndATapContinues()
+        public void Narration_ShowsEachKindOfLineInTheMessageBox_TheFirstTapFinishesTheTextAndTheNextContinues()
         {
             StartChapter();
             Assert.Contains("titleLabel: Tutorial", Run("tap"));
             var info = Run("tap");
             Assert.Contains("titleLabel: Chapter 1", info);
-            Assert.Contains("textLabel: Meeting Leo", info);
+            Assert.Contains("messageLabel: Meeting Leo", info);
             var npc = Run("tap");
             Assert.Contains("titleLabel: Leo", npc);
             Assert.Contains("headlineLabel: Phone", npc);
             Assert.Contains("titleLabel: Mia", Run("tap"));
             var offScreen = Run("tap");
             Assert.Contains("titleLabel: A voice", offScreen);
-            Assert.Contains("textLabel: Leo! Come here!", offScreen);
-            Assert.Contains("textLabel: Leo runs off, then comes back a minute later.", Run("tap"));
+            Assert.Contains("messageLabel: Leo! Come here!", offScreen);
+
+            Assert.Contains("messageLabel: Leo runs off, then comes back a minute later.", Run("tap"));
+
+            // A line reveals letter by letter: the first tap finishes it, the next goes on.
+            Session.SettleSeconds = 0.35f;
+            var revealing = Run("tap");
+            Assert.Contains(revealing, l => l.StartsWith("messageLabel: He holds out") && !l.EndsWith("gone."));
+            Assert.Contains("messageLabel: He holds out a small blue umbrella and asks you to keep it until tomorrow, when the rain will be gone.", Run("tap"));
+            Session.SettleSeconds = 0.5f;
+            Assert.Contains("messageLabel: What is your name?", Run("tap"));
         }
 
         [Fact]
@@ -118,7 +127,7 @@ namespace Tests.Start
 
             var next = Run("click confirmButton");
             Assert.DoesNotContain("image: picture pk-img-letter", next);
-            Assert.Contains("textLabel: Will you come to the park with me?", next);
+            Assert.Contains("messageLabel: Will you come to the park with me?", next);
         }
 
         [Fact]
@@ -149,7 +158,7 @@ namespace Tests.Start
             Assert.DoesNotContain(park, l => l.EndsWith("picture pk-img-bg-street"));
             Assert.Equal("left", locations.CurrentLocation.CurrentZone.ID);
 
-            Assert.Contains("textLabel: There is a gift stand by the gate.", Run("tap"));
+            Assert.Contains("messageLabel: There is a gift stand by the gate.", Run("tap"));
             Assert.Equal("right", locations.CurrentLocation.CurrentZone.ID);
         }
 
@@ -179,7 +188,7 @@ namespace Tests.Start
             Assert.Contains("label: Yes, let's go!", Run("wait 9"));
             var timedOut = Run("wait 1");
             Assert.DoesNotContain("label: Yes, let's go!", timedOut);
-            Assert.Contains("textLabel: Leo walks beside you in silence.", timedOut);
+            Assert.Contains("messageLabel: Leo walks beside you in silence.", timedOut);
         }
 
         [Fact]
@@ -207,7 +216,7 @@ namespace Tests.Start
 
             Assert.Contains("confirmLabel: Blue coat", Run("click option2"));
             var wearing = Run("click Blue coat");
-            Assert.Contains("textLabel: How do I look, Leo?", wearing);
+            Assert.Contains("messageLabel: How do I look, Leo?", wearing);
             Assert.Contains("outfitRenderer: picture pk-img-outfit-blue", wearing);
         }
 
@@ -216,7 +225,7 @@ namespace Tests.Start
         {
             StartChapter();
             Assert.Contains("input inputfield: Mia", Run(ToNameInput));
-            Assert.Contains("textLabel: Nice to meet you, Mia!", Run("type   ", "click confirmButton"));
+            Assert.Contains("messageLabel: Nice to meet you, Mia!", Run("type   ", "click confirmButton"));
         }
 
         [Fact]
@@ -230,7 +239,7 @@ namespace Tests.Start
             Assert.Equal("game/premium", _session.App.Server.Requests.Last().Key);
             Assert.Equal("o-coffee", (string)charge["optionType"]);
             Assert.Contains("label: Buy Leo a coffee first.", refused);
-            Assert.Contains("textLabel: Will you come to the park with me?", refused);
+            Assert.Contains("messageLabel: Will you come to the park with me?", refused);
         }
 
         [Fact]
@@ -245,7 +254,7 @@ namespace Tests.Start
             Assert.Contains("label: Buy Leo a coffee first.", choice);
             Assert.DoesNotContain("labelPremiumAmount: 5", choice);
 
-            Assert.Contains("textLabel: Leo walks beside you in silence.", Run("click Buy Leo a coffee first."));
+            Assert.Contains("messageLabel: Leo walks beside you in silence.", Run("click Buy Leo a coffee first."));
             Assert.DoesNotContain("game/premium", Routes());
         }
 
@@ -279,7 +288,7 @@ namespace Tests.Start
 
             var ended = Run("click hangUpBtn");
             Assert.DoesNotContain("name: Leo", ended);
-            Assert.Contains("textLabel: The call ends. The rain has stopped.", ended);
+            Assert.Contains("messageLabel: The call ends. The rain has stopped.", ended);
         }
 
         [Fact]
@@ -292,21 +301,24 @@ namespace Tests.Start
 
             Run("wait 1", "click buttonContinue", "wait 5");
             Assert.Equal(1, _session.App.NextChapterRequests);
-            Assert.Contains("textLabel: The next morning, the sun is out.", ScreenText.Lines());
+            Assert.Contains("messageLabel: The next morning, the sun is out.", ScreenText.Lines());
 
-            var last = Run("tap", "tap", "tap", "tap");
+            // Chapter 2's choice has a timed option that disables itself: when its time is up the
+            // choice stays with the user.
+            Assert.Contains("label: Let's go!", Run("tap", "wait 6"));
+            var last = Run("click Let's go!", "tap", "tap", "tap", "tap");
             Assert.Contains("labelQuestion: 第2章已结束", last);
             Assert.DoesNotContain("[buttonContinue]", last);
             Run("click buttonQuit");
             Assert.Equal(new[] { true }, _session.App.PlatformShows);
-            Assert.DoesNotContain("textLabel: The end of the sample book.", ScreenText.Lines());
+            Assert.DoesNotContain("messageLabel: The end of the sample book.", ScreenText.Lines());
         }
 
         [Fact]
         public void SaveAndResume_ProgressIsSavedAndTheSameBookResumesThere()
         {
             StartChapter();
-            Run(ToChoice.Take(10).ToArray());
+            Run(ToChoice.Take(12).ToArray());
             Assert.Contains("play/save-chapter-states", Routes());
             Run("quit");
             _session.Quit();
@@ -315,7 +327,7 @@ namespace Tests.Start
 
             var again = StartChapter();
             Assert.Contains("titleLabel: An old photo", ScreenText.Lines());
-            Assert.DoesNotContain("textLabel: Rain falls on the quiet street.", ScreenText.Lines());
+            Assert.DoesNotContain("messageLabel: Rain falls on the quiet street.", ScreenText.Lines());
         }
 
         [Fact]
@@ -363,7 +375,7 @@ namespace Tests.Start
 
             var back = Run("click backButton");
             Assert.DoesNotContain("audioHeadlineLabel: Sound", back);
-            Assert.Contains("textLabel: Rain falls on the quiet street.", back);
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", back);
         }
 
         [Fact]

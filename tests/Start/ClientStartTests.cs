@@ -14,12 +14,12 @@ namespace Tests.Start
             var session = new Session(DataFolder);
             ClientScenes.Start(session, Session.RepoPath("host/example/book.json"));
 
-            Assert.Contains("textLabel: Rain falls on the quiet street.", ScreenText.Lines());
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", ScreenText.Lines());
             Assert.Empty(UnityEngine.Engine.CaughtExceptions);
 
             session.Command("tap");
 
-            Assert.Contains("textLabel: Tap the screen to read on.", ScreenText.Lines());
+            Assert.Contains("messageLabel: Tap the screen to read on.", ScreenText.Lines());
         }
     }
 }

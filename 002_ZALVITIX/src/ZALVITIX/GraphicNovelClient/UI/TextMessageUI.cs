@@ -86,8 +86,9 @@ namespace ZALVITIX.GraphicNovelClient.UI
             // If we're displaying the same text, immediately display it - don't run the whole animation
             bool isSameTextLabel = !string.IsNullOrEmpty(_titleLabel.text) && _titleLabel.text == messageTitle
                                    || string.IsNullOrEmpty(_titleLabel.text) && string.IsNullOrEmpty(messageText);
-            bool isSameMessageLabel = !string.IsNullOrEmpty(_textLabel.text) && _textLabel.text == messageText
-                                      || string.IsNullOrEmpty(_textLabel.text) && string.IsNullOrEmpty(messageText);
+            string shownText = _textLabel != null ? _textLabel.text : _messageLabel.text;
+            bool isSameMessageLabel = !string.IsNullOrEmpty(shownText) && shownText == messageText
+                                      || string.IsNullOrEmpty(shownText) && string.IsNullOrEmpty(messageText);
 
             if (isSameTextLabel && isSameMessageLabel)
             {
@@ -368,7 +369,8 @@ namespace ZALVITIX.GraphicNovelClient.UI
 
         private void SetTextLabel(string messageText)
         {
-            _textLabel.gameObject.SetActive(_textLabel != null);
+            if (_textLabel != null)
+                _textLabel.gameObject.SetActive(true);
             _messageLabel.gameObject.SetActive(_textLabel == null);
 
             if (_textLabel == null)
