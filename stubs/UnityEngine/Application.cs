@@ -40,9 +40,7 @@ namespace UnityEngine
 
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get; set; } = "1.0.0";
-        public static string productName { get { return "ZALVITIX"; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool runInBackground { get; set; }
@@ -53,7 +51,6 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Path.Combine(Engine.DataFolder ?? Path.GetTempPath(), "persistent"); } }
         public static string temporaryCachePath { get { return Path.Combine(Engine.DataFolder ?? Path.GetTempPath(), "cache"); } }
         public static string streamingAssetsPath { get { return Engine.StreamingAssetsFolder; } }
-        public static string dataPath { get { return Engine.DataFolder; } }
 
         /// <summary>URLs the code asked the device to open (a stand-in record; nothing is opened).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
@@ -100,7 +97,6 @@ namespace UnityEngine
         public static int height { get; set; } = 1920;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static float dpi { get { return 420f; } }
     }
 
     public static class SystemInfo

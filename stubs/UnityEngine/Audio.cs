@@ -70,12 +70,6 @@ namespace UnityEngine
             _pausedAt = -1f;
         }
 
-        public void PlayDelayed(float delay)
-        {
-            _startedAt = Time.time + delay;
-            _pausedAt = -1f;
-        }
-
         public void Stop()
         {
             _startedAt = -1f;
@@ -85,13 +79,6 @@ namespace UnityEngine
         public void Pause()
         {
             if (_startedAt >= 0f && _pausedAt < 0f) _pausedAt = Time.time;
-        }
-
-        public void UnPause()
-        {
-            if (_pausedAt < 0f) return;
-            _startedAt += Time.time - _pausedAt;
-            _pausedAt = -1f;
         }
 
         public void PlayOneShot(AudioClip shot)
@@ -132,11 +119,6 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value)
         {
             return _parameters.TryGetValue(name, out value);
-        }
-
-        public AudioMixerGroup[] FindMatchingGroups(string subPath)
-        {
-            return new[] { new AudioMixerGroup { name = subPath, audioMixer = this } };
         }
     }
 }

@@ -77,8 +77,6 @@ namespace UnityEngine
 
         public static ILogger logger { get { return _logger; } }
 
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { _logger.Write(LogType.Log, message?.ToString() ?? "Null", null); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { _logger.LogFormat(LogType.Log, null, format, args); }

@@ -68,7 +68,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public int clickCount { get; set; } = 1;
         public InputButton button { get; set; }
-        public int pointerId { get; set; }
     }
 
     public class EventSystem : UIBehaviour

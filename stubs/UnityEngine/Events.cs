@@ -8,7 +8,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -42,18 +41,6 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             foreach (var listener in _listeners.ToArray()) ((UnityAction<T0>)listener)(arg0);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { _listeners.Remove(call); }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (var listener in _listeners.ToArray()) ((UnityAction<T0, T1>)listener)(arg0, arg1);
         }
     }
 }

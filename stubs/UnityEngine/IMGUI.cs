@@ -13,8 +13,6 @@ namespace UnityEngine
         public float fixedHeight { get; set; }
         public int fontSize { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
-        public bool richText { get; set; }
 
         public static implicit operator GUIStyle(string str)
         {
@@ -26,7 +24,6 @@ namespace UnityEngine
     {
         public GUIStyle box { get; set; } = new GUIStyle();
         public GUIStyle label { get; set; } = new GUIStyle();
-        public GUIStyle textField { get; set; } = new GUIStyle();
         public GUIStyle textArea { get; set; } = new GUIStyle();
         public GUIStyle button { get; set; } = new GUIStyle();
         public GUIStyle horizontalScrollbar { get; set; } = new GUIStyle();

@@ -58,16 +58,6 @@ namespace UnityEngine
             return (ReturnType)Dispatch(methodName, args);
         }
 
-        public void CallStatic(string methodName, params object[] args)
-        {
-            Dispatch(methodName, args);
-        }
-
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
-        {
-            return (ReturnType)Dispatch(methodName, args);
-        }
-
         public FieldType GetStatic<FieldType>(string fieldName)
         {
             if (typeof(FieldType) == typeof(AndroidJavaObject)) return (FieldType)(object)new AndroidJavaObject(_className + "." + fieldName);

@@ -152,7 +152,6 @@ namespace UnityEngine
         public string error { get { return _response.error; } }
         public byte[] bytes { get { return _response.data; } }
         public string text { get { return Encoding.UTF8.GetString(_response.data); } }
-        public Dictionary<string, string> responseHeaders { get { return _response.headers; } }
 
         public Texture2D texture
         {
@@ -303,8 +302,6 @@ namespace UnityEngine.Networking
             _path = path;
         }
 
-        public bool removeFileOnAbort { get; set; }
-
         internal override void Receive(byte[] bytes)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_path)));
@@ -425,19 +422,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get { return _response != null && _response.networkError; } }
         public bool isHttpError { get { return _response != null && !_response.networkError && _response.code >= 400; } }
         public string error { get { return _response?.error; } }
-        public long responseCode { get { return _response?.code ?? 0; } }
-        public float downloadProgress { get { return isDone ? 1f : 0f; } }
-        public ulong downloadedBytes { get { return (ulong)(_response?.data.Length ?? 0); } }
-
-        public void SetRequestHeader(string name, string value)
-        {
-            _headers[name] = value;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            return _response != null && _response.headers.TryGetValue(name.ToUpperInvariant(), out string v) ? v : null;
-        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

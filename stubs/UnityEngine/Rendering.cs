@@ -9,16 +9,10 @@ namespace UnityEngine
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
     public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
     public class Texture : Object
     {
         public virtual int width { get; set; } = 1;
         public virtual int height { get; set; } = 1;
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -174,7 +168,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { _properties[name] = value; }
         public Color GetColor(string name) { return _properties.TryGetValue(name, out object v) ? (Color)v : Color.white; }
         public void SetVector(string name, Vector4 value) { _properties[name] = value; }
-        public Vector4 GetVector(string name) { return _properties.TryGetValue(name, out object v) ? (Vector4)v : Vector4.zero; }
         public void SetFloat(string name, float value) { _properties[name] = value; }
         public float GetFloat(string name) { return _properties.TryGetValue(name, out object v) ? (float)v : 0f; }
         public void SetTexture(string name, Texture value) { _properties[name] = value; }
@@ -184,7 +177,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material();
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public Bounds bounds { get; set; }
@@ -209,8 +201,6 @@ namespace UnityEngine
         public bool flipY { get; set; }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public static Camera main
@@ -232,31 +222,18 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         private Rect? _pixelRect;
         public Rect pixelRect { get { return _pixelRect ?? new Rect(0, 0, Screen.width, Screen.height); } set { _pixelRect = value; } }
-        public int cullingMask { get; set; } = -1;
         public float depth { get; set; }
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
 
         public void Render()
         {
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
     public sealed class Canvas : Behaviour
     {
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public Canvas rootCanvas { get { var root = this; foreach (var c in GetComponentsInParent<Canvas>()) root = c; return root; } }
-
-        public static void ForceUpdateCanvases()
-        {
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -286,23 +263,12 @@ namespace UnityEngine
         /// <summary>The last state that the code asked to play or cross-fade to (a stand-in record).</summary>
         public string CurrentState { get; private set; }
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
 
         public void Play(string stateName) { CurrentState = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { CurrentState = stateName; }
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { CurrentState = stateName; }
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { CurrentState = stateName; }
-        public void SetTrigger(string name) { _parameters[name] = true; }
-        public void ResetTrigger(string name) { _parameters.Remove(name); }
-        public void SetBool(string name, bool value) { _parameters[name] = value; }
-        public bool GetBool(string name) { return _parameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
-        public void SetInteger(string name, int value) { _parameters[name] = value; }
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
     }
 
     [Serializable]

@@ -32,12 +32,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
         public bool IsValid() { return data != null; }
-        public int rootCount { get { return data == null ? 0 : Engine.Roots(data).Count; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return data == null ? new GameObject[0] : Engine.Roots(data).ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) { return ReferenceEquals(a.data, b.data); }
         public static bool operator !=(Scene a, Scene b) { return !ReferenceEquals(a.data, b.data); }
@@ -97,10 +91,6 @@ namespace UnityEngine.SceneManagement
             foreach (var load in pending) load();
         }
 
-        public static int sceneCount { get { return _loaded.Count; } }
-
-        public static int sceneCountInBuildSettings { get { return _registered.Count; } }
-
         public static Scene GetActiveScene()
         {
             return new Scene(SceneForNewObjects);
@@ -113,11 +103,6 @@ namespace UnityEngine.SceneManagement
             _active = scene.data;
             activeSceneChanged?.Invoke(new Scene(old), scene);
             return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(_loaded[index]);
         }
 
         public static Scene GetSceneByName(string name)
