@@ -63,12 +63,6 @@ namespace FullSerializer
             get { return new Exception("fsResult " + (_failed ? "failed" : "has warnings") + ": " + FormattedMessages); }
         }
 
-        public fsResult AssertSuccess()
-        {
-            if (_failed) throw AsException;
-            return this;
-        }
-
         public fsResult AssertSuccessWithoutWarnings()
         {
             if (_failed || HasWarnings) throw AsException;

@@ -25,8 +25,6 @@ namespace Fungus
 
         public string StoryText { get; private set; }
 
-        public bool IsWaitingForInput { get { return onNextLine != null; } }
-
         /// <summary>The active dialog, else the first in the scene, else a new one (with its DialogInput).</summary>
         public static SayDialog GetSayDialog()
         {

@@ -74,10 +74,6 @@ namespace SimpleJSON
             set { ((JValue)Token).Value = value; }
         }
 
-        public int AsInt { get { return (int)AsDouble; } }
-
-        public float AsFloat { get { return (float)AsDouble; } }
-
         public double AsDouble
         {
             get
@@ -87,18 +83,7 @@ namespace SimpleJSON
             }
         }
 
-        public bool AsBool
-        {
-            get
-            {
-                bool result;
-                return bool.TryParse(Value, out result) ? result : !string.IsNullOrEmpty(Value);
-            }
-        }
-
         public JSONObject AsObject { get { return this as JSONObject; } }
-
-        public JSONArray AsArray { get { return this as JSONArray; } }
 
         public virtual void Add(string aKey, JSONNode aItem)
         {

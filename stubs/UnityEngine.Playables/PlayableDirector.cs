@@ -29,14 +29,6 @@ namespace UnityEngine.Playables
         public virtual double duration { get; set; }
 
         public virtual IEnumerable<PlayableBinding> outputs { get { return _outputs; } }
-
-        /// <summary>Stand-in API (a timeline's track): adds an output with the given stream name.</summary>
-        public PlayableBinding AddOutput(string streamName)
-        {
-            var binding = new PlayableBinding(streamName, new ScriptableObject { name = streamName });
-            _outputs.Add(binding);
-            return binding;
-        }
     }
 
     /// <summary>A Behaviour in Unity; a MonoBehaviour here so that the frames advance it.</summary>
@@ -77,11 +69,6 @@ namespace UnityEngine.Playables
         public void SetGenericBinding(Object key, Object value)
         {
             if (key != null) _bindings[key] = value;
-        }
-
-        public Object GetGenericBinding(Object key)
-        {
-            return key != null && _bindings.TryGetValue(key, out Object value) ? value : null;
         }
 
         private void Update()

@@ -36,12 +36,6 @@ namespace UnityEngine.Video
             _targets[trackIndex] = source;
         }
 
-        public AudioSource GetTargetAudioSource(ushort trackIndex)
-        {
-            AudioSource source;
-            return _targets.TryGetValue(trackIndex, out source) ? source : null;
-        }
-
         /// <summary>Tracks are enabled as a clip has them.</summary>
         public bool IsAudioTrackEnabled(ushort trackIndex)
         {
