@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using NativeApp;
 using Newtonsoft.Json.Linq;
 using PELRIMEX;
@@ -11,28 +10,6 @@ namespace Tests.Mobile
 {
     public class PlayStatisticsTests : EngineTest
     {
-        public PlayStatisticsTests()
-        {
-            ForgetProcessSingletons();
-        }
-
-        public override void Dispose()
-        {
-            ForgetProcessSingletons();
-            base.Dispose();
-        }
-
-        /// <summary>
-        /// The app makes its platform interface and play-data store once per process; each test is a
-        /// launch of its own, so they are made afresh (a kept interface would answer to a destroyed receiver).
-        /// </summary>
-        private static void ForgetProcessSingletons()
-        {
-            var flags = BindingFlags.NonPublic | BindingFlags.Static;
-            typeof(PlatformInterfaceProvider).GetField("_interface", flags).SetValue(null, null);
-            typeof(PELRIMEXPlayDataStorage).GetField("_instance", flags).SetValue(null, null);
-        }
-
         [Fact]
         public void TapsAndReadingTime_AreSentOnExitAndEveryTenMinutes_AndKeptUntilTheHostConfirms()
         {
