@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (outside code): the immediate-mode GUI. Nothing is drawn: each
-// OnGUI pass records the labels and buttons it shows (GUI.Drawn), and a button whose text the host
-// clicked (GUI.Click) returns true once.
+// OnGUI pass records the labels and buttons it shows (GUI.Drawn), and a button whose text (or its
+// first line) the host clicked (GUI.Click) returns true once.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -43,7 +43,7 @@ namespace UnityEngine
         /// <summary>Stand-in record of what the last OnGUI passes showed, as "[text]" for buttons.</summary>
         public static readonly List<string> Drawn = new List<string>();
 
-        /// <summary>Stand-in API: the next button drawn with this text is clicked.</summary>
+        /// <summary>Stand-in API: the next button drawn with this text, or with it as its first line, is clicked.</summary>
         public static void Click(string text)
         {
             _clicks.Add(text);
@@ -52,7 +52,7 @@ namespace UnityEngine
         internal static bool Pressed(string text)
         {
             Drawn.Add("[" + text + "]");
-            return _clicks.Remove(text);
+            return _clicks.Remove(text) || _clicks.Remove(text.Split('\n')[0]);
         }
 
         public static GUISkin skin { get; set; } = new GUISkin();

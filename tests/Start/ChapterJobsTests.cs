@@ -42,12 +42,12 @@ namespace Tests.Start
             return Enumerable.Repeat(command, times).ToArray();
         }
 
-        private Session StartChapter(Action<Session> beforeStart = null)
+        private Session StartChapter(Action<Session> beforeStart = null, string book = "host/example/book.json")
         {
             Session.Out = _shown;
             _session = new Session(DataFolder);
             beforeStart?.Invoke(_session);
-            ClientScenes.Start(_session, Session.RepoPath("host/example/book.json"));
+            ClientScenes.Start(_session, Session.RepoPath(book));
             return _session;
         }
 
@@ -128,6 +128,27 @@ namespace Tests.Start
             var next = Run("click confirmButton");
             Assert.DoesNotContain("image: picture pk-img-letter", next);
             Assert.Contains("messageLabel: Will you come to the park with me?", next);
+        }
+
+        [Fact]
+        public void Images_TwoOfTheSameKindInARowBothShow()
+        {
+            // The sample with its letter made a picture of the same kind as the photo before it.
+            var book = TempFolder("book");
+            foreach (var file in Directory.GetFiles(RepoPath("host/example"), "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(book, Path.GetRelativePath(RepoPath("host/example"), file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            var episode = Path.Combine(book, "chapter1", "episode.json");
+            File.WriteAllText(episode, File.ReadAllText(episode).Replace("\"fullscreen-image\"", "\"image\"").Replace("\"i-letter\", \"referencedAssetProperties\": []}",
+                "\"i-letter\", \"referencedAssetProperties\": []}, {\"type\": \"localized-text\", \"usage\": \"title\", \"textContentId\": \"t-photo-title\"}, {\"type\": \"localized-text\", \"usage\": \"confirm\", \"textContentId\": \"t-photo-ok\"}"));
+            StartChapter(book: Path.Combine(book, "book.json"));
+            Run(ToNameInput.Concat(new[] { "type Ann", "click confirmButton", "tap" }).ToArray());
+
+            Assert.Contains("image: picture pk-img-letter", Run("click Close"));
+            Assert.Contains("messageLabel: Will you come to the park with me?", Run("click Close"));
         }
 
         [Fact]
@@ -376,6 +397,47 @@ namespace Tests.Start
             var back = Run("click backButton");
             Assert.DoesNotContain("audioHeadlineLabel: Sound", back);
             Assert.Contains("messageLabel: Rain falls on the quiet street.", back);
+        }
+
+        [Fact]
+        public void BackKey_ClosesTheSettingsPopup_ThenGoesBackAsTheAppBarsBackButton()
+        {
+            StartChapter();
+            Assert.Contains("audioHeadlineLabel: Sound", Run("click settingsButton"));
+            var back = Run("back", "wait 0.5");
+            Assert.DoesNotContain("audioHeadlineLabel: Sound", back);
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", back);
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", Run("back"));
+            Assert.Empty(Engine.CaughtExceptions);
+        }
+
+        [Fact]
+        public void VersionCheck_AForcedUpdateIsPromptedAtTheStart()
+        {
+            var local = ZALVITIX.Mobile.MobileAppSettings.Instance.GamesparksAPIVersion;
+            List<string> shownWhenTheChapterLoads = null;
+            StartChapter(session =>
+            {
+                AdminBackendServer.Current.Versions = new JObject { { "GS_version", local + 1 }, { "GS_minSupportedVersion", local + 1 } };
+                var app = Engine.AndroidCall;
+                Engine.AndroidCall = (type, method, args) =>
+                {
+                    if (method == "httpRequest" && (string)args[0] == "play/get-game-states") shownWhenTheChapterLoads = ScreenText.Lines();
+                    return app(type, method, args);
+                };
+            });
+            Assert.Contains("headlineLabel: New version available", shownWhenTheChapterLoads);
+            Assert.Contains(shownWhenTheChapterLoads, l => l.EndsWith("Your version is not up-to-date"));
+        }
+
+        [Fact]
+        public void DebugConsole_APortalEpisodePicksAndPlays()
+        {
+            StartChapter();
+            Run("console", "click Debug", "click GB Live", "wait 1");
+            Run("click A rainy day, a new friend.:", "wait 40");
+            Assert.DoesNotContain(ScreenText.Lines(), l => l.StartsWith("percentText"));
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", ScreenText.Lines());
         }
 
         [Fact]

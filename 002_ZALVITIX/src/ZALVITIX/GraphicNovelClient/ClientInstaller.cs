@@ -156,6 +156,7 @@ namespace ZALVITIX.GraphicNovelClient
         private DebugController _debugController;
         private GameSparksServer _gameSparksServer;
         private IAudioSFXPlayer _sfxPlayer;
+        private AndroidBackwardsNavigationController _backwardsNavigationController;
 
         public BookStoreController bookStoreController => _bookStoreController;
 
@@ -311,9 +312,14 @@ namespace ZALVITIX.GraphicNovelClient
             var popupController = new StackedOverlayWindowController(_popupControllerSettings);
 
             CoreUIController coreUIController = new CoreUIController(_coreUIControllerSettings, screenController, popupController, _appBarUIController);
+            // The back key goes through coreUIController alone, which walks its popups, screens
+            // and windows itself.
+            _backwardsNavigationController = new AndroidBackwardsNavigationController();
+            _backwardsNavigationController.RegisterBackwardsNavigator(coreUIController);
 
             var iapResultController = new IAPResultController(coreUIController, _sfxPlayer);
             var versionUpdateController = new VersionUpdateController(coreUIController, adminBackendApiSender);
+            versionUpdateController.UpdateCurrentVersion();
             var choiceComponentListener = new ChoiceComponentListener(
                 _sfxPlayer,
                 _textChoiceUIController,
@@ -608,6 +614,11 @@ namespace ZALVITIX.GraphicNovelClient
             // Connects the audio mixer to volume settings through the mixer's "MasterVolume"
             // parameter.
             AudioSettingsUtils.SetMixer(_audioMixer, "MasterVolume");
+        }
+
+        private void OnDestroy()
+        {
+            _backwardsNavigationController.Dispose();
         }
         /// <summary>
         /// Unity passes true when the app goes to the background and false when it returns. Only

@@ -15,13 +15,15 @@ namespace ZALVITIX.GraphicNovelClient.DebugConsole
 {
     /// <summary>
     /// Fills the debug console: "GB Live" lists the episodes of the gamebook portal chosen in the
-    /// Tools page, and a picked episode is played from that portal; "Markers" and "Tools" work on
-    /// the episode in play. The overview and "Logs" pages are the console's own.
+    /// Tools page, and a picked episode is exported from that portal and played from the cache;
+    /// "Markers" and "Tools" work on the episode in play. The overview and "Logs" pages are the
+    /// console's own.
     /// </summary>
     public class DebugController
     {
         private readonly PELRIMEXEpisodePlaybackController _episodePlaybackController;
         private readonly GamebookPortalEpisodeSource _portalEpisodeSource;
+        private readonly PELRIMEXCacheEpisodeSource _cacheEpisodeSource;
 
         /// <summary>
         /// Raised with the episode ID before the picked episode starts loading.
@@ -46,6 +48,8 @@ namespace ZALVITIX.GraphicNovelClient.DebugConsole
             episodeMetadataDeserializer.SetDeserializer("pelrimex", new GraphicNovelEpisodeMetadataDeserializer(portal.Url));
             _portalEpisodeSource = new GamebookPortalEpisodeSource(episodeCacheWriter, episodeReader, loginController,
                 assetManager, assetPackageRepository, episodeMetadataDeserializer, 120.0f);
+            _cacheEpisodeSource = new PELRIMEXCacheEpisodeSource(runtimeCacheController.EpisodeCacheReader,
+                episodeReader, assetManager, assetPackageRepository);
 
             var episodesPage = new DebugGamebookEpisodes(portal.Url, GamebookConstants.LoginInfo.Username,
                 GamebookConstants.LoginInfo.Password, _portalEpisodeSource, loginController);
@@ -64,9 +68,15 @@ namespace ZALVITIX.GraphicNovelClient.DebugConsole
         {
             DebugEpisodeSelected?.Invoke(episodeID);
 
+            // The portal source exports and caches the episode; it is then played from the cache,
+            // as the client plays a cached episode (that source sets the episode's asset-ID map).
             _portalEpisodeSource.SetStrategy(tryToFetchLatest);
-            _episodePlaybackController.SetEpisodeSource(_portalEpisodeSource);
-            _episodePlaybackController.LoadAndPlayEpisodeAsync(episodeID)
+            _portalEpisodeSource.LoadEpisodeAsync(episodeID)
+                .Then(episode =>
+                {
+                    _episodePlaybackController.SetEpisodeSource(_cacheEpisodeSource);
+                    return _episodePlaybackController.LoadAndPlayEpisodeAsync(episode.ID);
+                })
                 .Done(null, ex => Debug.LogErrorFormat("{0}: debug episode {1} failed: {2}", GetType().Name, episodeID, ex));
         }
 

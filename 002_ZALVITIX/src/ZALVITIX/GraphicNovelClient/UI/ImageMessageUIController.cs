@@ -113,17 +113,22 @@ namespace ZALVITIX.GraphicNovelClient.UI
 		private void OnClickConfirmButton()
 		{
 			var confirmedMessageUI = _currMessageUI;
-			// Listeners are told about the confirmation before the out transition starts.
+			// Listeners are told about the confirmation before the out transition starts. The
+			// views are reused, so a picture shown by the confirmation is told by _currMessageUI
+			// being set again.
+			_currMessageUI = null;
 			if (Confirmed != null)
 			{
 				Confirmed();
 			}
+			bool showedNext = _currMessageUI != null;
+			_currMessageUI = _currMessageUI ?? confirmedMessageUI;
 
 			// Without an out transition the confirmed message is hidden at once, unless the
 			// confirmation showed the next picture.
 			if (_transitionOutDirector == null || _transitionOutDirector.playableAsset == null)
 			{
-				if (_currMessageUI == confirmedMessageUI) Reset();
+				if (!showedNext) Reset();
 				return;
 			}
 			Hide();
