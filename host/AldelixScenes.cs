@@ -40,9 +40,21 @@ namespace Host
             };
             SayDialog.AutoPlay = () => AutoPlayManager.Instance.IsOn;
             // A save of the game loads its chapter scene from the scene bundle under the reader.
+            // Once it is up, what the game's Save wrote beside the slot is read back through the
+            // game's readers: the Wechat and call logs and the scene data, then the story goes on
+            // at the saved command, then the review (last, so the line said again is not listed
+            // twice).
             Fungus.SaveManager.GameSceneLoader = (save, resume) =>
             {
-                AssetBundleTool.Instance.LoadScene(save.SceneName, null, false, () => resume());
+                AssetBundleTool.Instance.LoadScene(save.SceneName, null, false, () =>
+                {
+                    var slotFiles = ALDELIX.SaveManager.Instance.GetSavePointPath(save.SavePointKey) + save.SavePointKey;
+                    WechatManager.Instance.ReadData(slotFiles + "_Wechat.json");
+                    PhoneCallDataManager.Instance.ReadData(slotFiles + "_Phonecall.json");
+                    ALDELIX.SaveManager.Instance.LoadAndRestoreData(save.SavePointKey);
+                    resume();
+                    StoryReviewManager.Instance.Load(save.SavePointKey);
+                });
                 var reader = UIController.Instance.OpenPage<UIReaderPage>(PrefabPath.UI_Reader_Page);
                 reader.ChapterInfo = PlayerInfoController.Instance.GetChapterById(save.ChapterId);
             };
@@ -128,9 +140,10 @@ namespace Host
             new GameObject("Startup").AddComponent<Startup>();
         }
 
-        /// <summary>A chapter scene: the stage, the story's dialogs and its flowchart.</summary>
+        /// <summary>A chapter scene: its camera, the stage, the story's dialogs and its flowchart.</summary>
         private static void BuildChapter()
         {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             Node(new GameObject("Stage"), "Canvas", typeof(Canvas));
             var say = new GameObject("SayDialog");
             say.AddComponent<SayDialog>();

@@ -41,6 +41,7 @@ namespace Host
             Add<PhoneCallHungupCommand>(reply);
             Add<MessageSendCallMethod>(reply, "name", CommonData.MUSIC_COLLECT_PLAYERPREFS_KEY, "content", "收集到音乐海报《晚风》", "sprite", Art("01"));
             Add<MessageSendCallMethod>(reply, "name", CommonData.DATE_COLLECT_PLAYERPREFS_KEY, "content", "收集到明信片《海边》", "sprite", Art("postcard01"));
+            Add<WXFPostCommand>(reply, "characterName", "小路", "desc", "排练结束，等你们来！");
             const string post = "今晚的演出，谢谢大家！";
             Add<WXFPostCommand>(reply, "characterName", "李秋", "desc", post, "spriteId", "stage");
             Add<WXFReplyCommand>(reply, "characterName", "小路", "toName", "李秋", "desc", "太好听了！", "toDesc", post);

@@ -154,6 +154,7 @@ namespace UnityEngine
             {
                 var texture = new Texture2D(2, 2);
                 texture.LoadImage(File.ReadAllBytes(file));
+                texture.name = Path.GetFileNameWithoutExtension(file);
                 asset = type == typeof(Sprite) ? (Object)Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)) : texture;
             }
             if (asset == null || !type.IsInstanceOfType(asset)) return null;
@@ -184,7 +185,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Unity's JSON rules: public fields and [SerializeField] fields, no properties.</summary>
+    /// <summary>Unity's JSON rules: public fields and [SerializeField] fields, no properties, no
+    /// constructor that takes arguments.</summary>
     public static class JsonUtility
     {
         private class UnityFieldsResolver : DefaultContractResolver
@@ -201,6 +203,15 @@ namespace UnityEngine
                     }
                 }
                 return members;
+            }
+
+            /// <summary>A class without a parameterless constructor is made without running one.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator == null && !objectType.IsAbstract)
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                return contract;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

@@ -109,6 +109,14 @@ namespace Tests.AldelixStart
         }
 
         [Fact]
+        public void AMailClosedEarlyLeavesTheNextMailUpForItsOwnTime()
+        {
+            Start();
+            Run(ReadToTheCallsEnd.Take(13).ToArray());
+            Assert.Contains("desc: 收到，按时交稿。", Run("click UIFungusMail", "click New mail", "wait 3"));
+        }
+
+        [Fact]
         public void PhoneCallGoesFromIncomingThroughTheDialogueToHangUpAndIsKeptInTheRecords()
         {
             Start();
@@ -143,6 +151,16 @@ namespace Tests.AldelixStart
         }
 
         [Fact]
+        public void FeedRowsStayInOrderAfterThePlayerPosts()
+        {
+            Start();
+            Run(ReadToTheCallsEnd);
+            Assert.Equal(new[] { "name: 李秋", "name: 小路" }, Run("wait 10", "click Return", "wait 1", "click Phone", "click Feed").Where(l => l.StartsWith("name: ")));
+            var screen = Run("click Post", "click Send");
+            Assert.Equal(new[] { "name: altenia", "name: 李秋", "name: 小路" }, screen.Where(l => l.StartsWith("name: ")));
+        }
+
+        [Fact]
         public void NotebookTabsShowWhatTheStoryUnlockedAndItsDetailsOpen()
         {
             Start();
@@ -164,6 +182,26 @@ namespace Tests.AldelixStart
         }
 
         [Fact]
+        public void NotebookDiaryShowsItsPageAndItsNewMarkStaysClearedOnceSeen()
+        {
+            // A player whose saved data holds one diary page, not yet seen.
+            var info = new PlayerInfo { playerChapter = new PlayerChapter { chapterId = 1, chapters = ChaptersList.listChapters } };
+            info.noteVariables["notebook_glasshouse"] = 1;
+            info.noteVariables["notebook_glasshouse_mark"] = 1;
+            Directory.CreateDirectory(Path.GetDirectoryName(ArchiveFile("playerInfo.json")));
+            File.WriteAllText(ArchiveFile("playerInfo.json"), FullSerializerAPI.Serialize(typeof(PlayerInfo), info, false, true));
+            Start();
+            System.Func<bool> diaryMark = () => Object.FindObjectOfType<UINotebook>().transform.Find("RightBtnList/GlassHouseRead/Image").gameObject.activeSelf;
+
+            Run("click Notebook");
+            Assert.True(diaryMark());
+            Assert.Contains("LeftImage: picture diary01", Run("click Diary"));
+
+            Run("click Return", "click Notebook");
+            Assert.False(diaryMark());
+        }
+
+        [Fact]
         public void SlotsSaveTheStoryPointWithAScreenshotAndLoadingResumesThereButLockedOnesStayUnpaid()
         {
             Start();
@@ -179,6 +217,24 @@ namespace Tests.AldelixStart
             screen = Run("click Load", "click Next page", "click LeftTopReader");
             Assert.Contains(Session.App.Server.Requests, request => request.Key == "game/dedult");
             Assert.False(PlayerInfoController.Instance.GetPlayerInfo().hasUnlockedSavePoints);
+        }
+
+        [Fact]
+        public void LoadingASlotPutsBackTheReviewWechatAndCallsItsSaveWrote()
+        {
+            Start();
+            // Three lines read and saved in slot 2; then on through Wechat and the call, back to the main page.
+            Run("click Start", "wait 3", "tap", "tap", "click Save", "wait 1", "click RightTopReader", "click Back");
+            Assert.True(File.Exists(ArchiveFile("FungusSaves/SavePointIndex_2/JXBHEADER_2_SceneData.json")));
+            Run(ReadToTheCallsEnd.Skip(4).Concat(new[] { "wait 10", "tap", "click Return", "wait 1" }).ToArray());
+
+            Assert.Contains("gui: 让我想想……", Run("click Load", "click RightTopReader", "wait 3"));
+            var review = Run("click Review").Where(l => l.StartsWith("say: ")).ToList();
+            Assert.Equal(new[] { "say: 好久不见，欢迎回国。", "say: 今晚乐队有演出，你会来吗？", "say: 让我想想……" }, review);
+            var phone = Run("click Return", "click Menu", "click Phone");
+            Assert.DoesNotContain("[wxBtn]", phone);
+            Assert.DoesNotContain("[phoneBtn]", phone);
+            Assert.Empty(Engine.CaughtExceptions);
         }
 
         [Fact]

@@ -141,6 +141,7 @@ namespace ALDELIX
 
                 // Scene data goes in first; the screenshot move and the log writes below assume
                 // the fresh, empty folder.
+                SaveDataInfo = SaveDataInfo.Create(flowchart);
                 SaveData(tSavePointKey);
                 if (isALDELIX) {
                     RenameScreenshotFile(tSavePointKey);
@@ -208,7 +209,7 @@ namespace ALDELIX
 
         private void SaveData(string savePointKey)
         {
-            // SaveDataInfo must be set by the caller before Save; otherwise the slot gets no scene
+            // Save sets SaveDataInfo from the saved flowchart; without it the slot gets no scene
             // data file.
             if (SaveDataInfo == null)
             {
@@ -318,7 +319,8 @@ namespace ALDELIX
         public void LoadSavePoint(int savePointIndex, bool isALDELIX = false)
         {
             Fungus.SaveManager data = FungusManager.Instance.SaveManager;
-            // The isALDELIX flag is passed through to the Fungus manager's Load.
+            // The isALDELIX flag is passed through to the Fungus manager's Load, whose join puts
+            // back what Save wrote beside the slot once its scene is up.
             data.Load(DEFAULT_SAVE_DATA_KEY, savePointIndex, isALDELIX);
         }
 

@@ -1025,6 +1025,7 @@ namespace ALDELIX
                     DisplaceRect(3);
                     TabRectList[3].GetComponentByPath<Image>("Image").gameObject.SetActive(false);
                     PlayerPrefs.SetInt("notebook_glasshouse_mark", 0);
+                    PlayerInfoController.Instance.SaveNoteVariable("notebook_glasshouse_mark", 0);
                     break;
 
                 case BtnTag.MUSIC_ITEM:

@@ -169,7 +169,7 @@ namespace ALDELIX
 
         /// <summary>
         /// Lays out the first min feed entries. The first visible entry reuses child 0 as the
-        /// template, and later entries are new copies of it.
+        /// template, later entries reuse the rows already there, and new copies of it follow.
         /// </summary>
         public void AddItem(int min)
         {
@@ -202,10 +202,12 @@ namespace ALDELIX
                     {
                         o = content.GetChild(i).gameObject;
                     }
-
-                    o = Instantiate(item);
-                    o.transform.SetParent(content, true);
-                    o.GetComponent<RectTransform>().localScale = Vector3.one;
+                    else
+                    {
+                        o = Instantiate(item);
+                        o.transform.SetParent(content, true);
+                        o.GetComponent<RectTransform>().localScale = Vector3.one;
+                    }
                     _itemList.Add(o.GetComponent<ScrollRectItem>());
 
                     CreateItem(length, o.GetComponent<ScrollRectItem>());

@@ -104,6 +104,8 @@ namespace Fungus
 
 		private void OnContinue(Mail mail = null)
 		{
+			// A mail closed early stops its timer, which would otherwise close the next one.
+			CancelInvoke("ContinueDelay");
 			eventDispatcher.RemoveListener<Mail>(OnContinue);
 			Continue();
 		}
