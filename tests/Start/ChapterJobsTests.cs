@@ -412,22 +412,14 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void VersionCheck_AForcedUpdateIsPromptedAtTheStart()
+        public void VersionCheck_AForcedUpdateIsPromptedOverTheLoadedChapterAndStays()
         {
             var local = ZALVITIX.Mobile.MobileAppSettings.Instance.GamesparksAPIVersion;
-            List<string> shownWhenTheChapterLoads = null;
-            StartChapter(session =>
-            {
-                AdminBackendServer.Current.Versions = new JObject { { "GS_version", local + 1 }, { "GS_minSupportedVersion", local + 1 } };
-                var app = Engine.AndroidCall;
-                Engine.AndroidCall = (type, method, args) =>
-                {
-                    if (method == "httpRequest" && (string)args[0] == "play/get-game-states") shownWhenTheChapterLoads = ScreenText.Lines();
-                    return app(type, method, args);
-                };
-            });
-            Assert.Contains("headlineLabel: New version available", shownWhenTheChapterLoads);
-            Assert.Contains(shownWhenTheChapterLoads, l => l.EndsWith("Your version is not up-to-date"));
+            StartChapter(session => AdminBackendServer.Current.Versions = new JObject { { "GS_version", local + 1 }, { "GS_minSupportedVersion", local + 1 } });
+            Assert.Contains("messageLabel: Rain falls on the quiet street.", ScreenText.Lines());
+            var shown = Run("tap", "tap", "back");
+            Assert.Contains("headlineLabel: New version available", shown);
+            Assert.Contains(shown, l => l.EndsWith("Your version is not up-to-date"));
         }
 
         [Fact]

@@ -319,7 +319,6 @@ namespace ZALVITIX.GraphicNovelClient
 
             var iapResultController = new IAPResultController(coreUIController, _sfxPlayer);
             var versionUpdateController = new VersionUpdateController(coreUIController, adminBackendApiSender);
-            versionUpdateController.UpdateCurrentVersion();
             var choiceComponentListener = new ChoiceComponentListener(
                 _sfxPlayer,
                 _textChoiceUIController,
@@ -502,9 +501,11 @@ namespace ZALVITIX.GraphicNovelClient
             _episodePlaybackController.EpisodeLoadStarted += (string episode) => bookLoadingScreenController.ShowBookLoadingScreen(null);
             _episodePlaybackController.EpisodeLoadFinished += (IEpisode episode) => bookLoadingScreenController.HideBookLoadingScreen();
             // Once loading has finished, every window is closed, the app bar switches to in-game
-            // mode and the stage is reset, so nothing from the book store stays on screen.
+            // mode and the stage is reset, so nothing from the book store stays on screen. The version
+            // check runs after that, so an update prompt stays over the loaded chapter.
             _episodePlaybackController.EpisodeLoadFinished += (IEpisode episode) => {
                 coreUIController.HideAllWindows();
+                versionUpdateController.UpdateCurrentVersion();
                 _appBarUIController.SetState(AppBarState.InGame);
                 _stageController.ResetState();
             };
