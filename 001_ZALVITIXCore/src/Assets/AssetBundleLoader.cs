@@ -43,12 +43,16 @@ namespace ZALVITIX.Core.Assets
 
         private void StartLoadingAssetBundle()
         {
-            // A failed download or load leaves the queue untouched and the loading flag set,
-            // because the final step runs only on success.
+            // A failed download or load rejects every queued request and clears the loading flag.
             _isLoading = true;
             _downloader.DownloadAssetPackageAsync()
                 .Then(metadata => LoadLocalAssetBundleAsync(metadata.AbsolutePath))
                 .Then(assetBundle => HandleLoadedAssetBundle(assetBundle))
+                .Catch(ex =>
+                {
+                    _isLoading = false;
+                    RejectPendingPromises(ex);
+                })
                 .Done(() => _isLoading = false);
         }
 
