@@ -71,15 +71,15 @@ namespace ZALVITIX.Core.Assets
                 return;
             }
 
-            CurrentAssetInputInstance = imageAssetInstance;
             SetSpriteFromAssetInstance(imageAssetInstance);
         }
 
         private void SetSpriteFromAssetInstance(IImageAssetInstance assetInstance)
         {
-            // hasChanged is computed after CurrentAssetInputInstance was already set by
-            // SetAssetInputInstance, so here it is true only when that property is null.
+            // hasChanged is computed before CurrentAssetInputInstance is replaced by the new
+            // instance.
             bool hasChanged = CurrentAssetInputInstance == null || assetInstance != CurrentAssetInputInstance;
+            CurrentAssetInputInstance = assetInstance;
 
             // Sprite and scale are applied on every call, even when the same instance is passed
             // again.
