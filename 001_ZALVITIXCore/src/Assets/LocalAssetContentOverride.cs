@@ -28,6 +28,9 @@ namespace ZALVITIX.Core.Assets
             };
             // Both lists get the same entry so OnValidate sees equal counts and does not reset the
             // overrides.
+            if (_previousValues == null) {
+                _previousValues = new List<AssetContentData>(_assetContentOverrides);
+            }
             _assetContentOverrides.Add(data);
             _previousValues.Add(data);
         }
