@@ -109,6 +109,11 @@ namespace ZALVITIX.Core.Assets
 
         private IPromise<IAssetInstance> SetupAssetInstanceAsync(T assetInstance)
         {
+            if (assetInstance == null)
+            {
+                return Promise<IAssetInstance>.Rejected(new Exception(string.Format("Asset object is not of type {0}", typeof(T))));
+            }
+
             return assetInstance.InitAsync(AssetID, Name, AssetProperties)
                 .Then(() => PerformCustomInitialization(assetInstance))
                 .Then(() => Promise<IAssetInstance>.Resolved(assetInstance));
