@@ -101,10 +101,22 @@ namespace ZALVITIX.Core.Authentication
                 
                 // A GraphQL reply can carry errors in a 200 response, so the body is inspected
                 // even when the request itself succeeded.
-                var error = GetError(www.text);
+                string error;
+                string sessionId = null;
+                try
+                {
+                    error = GetError(www.text);
+                    if (error == null)
+                    {
+                        sessionId = GetSessionLoginHash(www.text);
+                    }
+                }
+                catch (Exception e)
+                {
+                    error = e.Message;
+                }
                 if (error == null)
                 {
-                    var sessionId = GetSessionLoginHash(www.text);
                     // The session is carried as a ready-made cookie header built from the returned
                     // hash.
                     var cookieHeader = "SESSION_ID=" + sessionId;
