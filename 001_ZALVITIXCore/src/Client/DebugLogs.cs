@@ -31,7 +31,7 @@ namespace ZALVITIX.Core.Client
         public DebugLogs()
         {
             _logString = new Stack<LogMessage>();
-            // The threaded callback can run off the main thread while Draw enumerates the same
+            // The threaded callback can run off the main thread while Draw reads the same
             // stack.
             Application.logMessageReceivedThreaded += OnUnityDebugCallback;
         }
@@ -42,7 +42,11 @@ namespace ZALVITIX.Core.Client
             // afterwards.
             GUI.skin.box.alignment = TextAnchor.UpperLeft;
             _scroll = GUILayout.BeginScrollView(_scroll);
-            foreach (var logMessage in _logString) {
+            LogMessage[] logMessages;
+            lock (_logString) {
+                logMessages = _logString.ToArray();
+            }
+            foreach (var logMessage in logMessages) {
                 // Very long messages are cut to 10000 characters before drawing.
                 string cleanedLog = logMessage.Message.Length > 10000 ? logMessage.Message.Substring(0, 10000) : logMessage.Message;
                 GUI.contentColor = logMessage.Color;
@@ -52,8 +56,10 @@ namespace ZALVITIX.Core.Client
             GUILayout.EndScrollView();
 
             if (GUILayout.Button("Clear All", GUILayout.Height(60))) {
-                _lastLogString = string.Empty;
-                _logString.Clear();
+                lock (_logString) {
+                    _lastLogString = string.Empty;
+                    _logString.Clear();
+                }
             }
 
             DrawCompleteDebugPage();
@@ -63,6 +69,7 @@ namespace ZALVITIX.Core.Client
         {
             // Drops a message identical to the one just before it, so a repeated log in a row
             // shows once.
+            lock (_logString)
             if (_lastLogString != logString) {
                 _lastLogString = logString;
                 string message = logString;
