@@ -64,8 +64,13 @@ namespace ZALVITIX.Core
 			_conditions = new List<ICondition>(_conditionPelrimex.Count);
 			foreach (var id in _conditionPelrimex)
 			{
-				// The resolver's result is stored as returned, including null.
+				// Resolved conditions are stored; unresolved IDs are skipped.
 				var condition = _getCondition(id);
+				if (condition == null)
+				{
+					Debug.LogWarning("ConditionGroup " + ID + " could not resolve condition " + id);
+					continue;
+				}
 				_conditions.Add(condition);
 			}
 		}
