@@ -40,8 +40,8 @@ namespace ZALVITIX.Core.Episodes
     }
 
     /// <summary>
-    /// Resolves with the file ID of the newest export whose status is DONE or WARNING, or an empty
-    /// string when none qualifies.
+    /// Resolves with the file ID of the newest export whose status is DONE or WARNING, and rejects
+    /// when none qualifies.
     /// </summary>
     private IPromise<string> FetchLatestExport(string episodeID)
     {
@@ -52,15 +52,19 @@ namespace ZALVITIX.Core.Episodes
       var postData = Encoding.UTF8.GetBytes(query);
       var www = new WWW(_session.Url + _graphQlUriPath, postData, GamebookPortalHelper.GetRequestHeaders(_session.Cookie));
 
-      WWWRunner.RunWWW(www, () => OnFinishRequestFetchAllExports(www, promise));
+      WWWRunner.RunWWW(www, () =>
+      {
+        try { OnFinishRequestFetchAllExports(www, promise); }
+        catch (Exception ex) { promise.Reject(ex); }
+      });
       return promise;
     }
 
     private void OnFinishRequestFetchAllExports(WWW www, Promise<string> promise)
     {
-      // IsExportStatusOk looks only at the first export in the list, so the request is rejected
-      // when that one is unfinished even if an older export is done.
-      if (string.IsNullOrEmpty(www.error) && IsExportStatusOk(www.text))
+      // Each export's status is checked in the loop below, so an unfinished first export does not
+      // hide an older export that is done.
+      if (string.IsNullOrEmpty(www.error))
       {
         var exports = JToken.Parse(www.text).Value<JObject>("data").Value<JArray>("exports");
         var lastFileID = string.Empty;
@@ -84,6 +88,11 @@ namespace ZALVITIX.Core.Episodes
         }
 
         Debug.Log($"Found previous export from {lastExport} with file id {lastFileID} to fetch!");
+        if (string.IsNullOrEmpty(lastFileID))
+        {
+          promise.Reject(new Exception($"No finished export found with {www.url}"));
+          return;
+        }
         promise.Resolve(lastFileID);
       }
       else
