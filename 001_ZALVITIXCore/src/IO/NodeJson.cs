@@ -21,7 +21,7 @@ namespace ZALVITIX.Core.IO
         /// Returns null and logs an error when the JSON or the schema cannot be parsed, or when the
         /// JSON fails the schema.
         /// </summary>
-        public NodeJson Create(string rawJson, string rawSchema)
+        public static NodeJson Create(string rawJson, string rawSchema)
         {
             JToken json = null;
             try
