@@ -49,8 +49,13 @@ namespace ZALVITIX.Core.Nodes
             IPromise<IModuleState> nextInitPromise = destinationModule.Initialize();
             bool initProcessHasNext = true;
 
-            // The flag clears only when initialization resolves.
-            nextInitPromise.Done((s) => initProcessHasNext = false);
+            // The flag clears once initialization resolves or rejects; a rejection is logged and
+            // the transition goes on.
+            nextInitPromise.Done((s) => initProcessHasNext = false, (ex) =>
+            {
+                Debug.LogErrorFormat("{0} caught error while initializing destination module: {1}", GetType().Name, ex);
+                initProcessHasNext = false;
+            });
 
             bool hasNext = true;
 
@@ -71,10 +76,10 @@ namespace ZALVITIX.Core.Nodes
             //Post-init state: switch the modules and let the post-init transition effect play now
             bool runPostTransitionEffect = false;
             // onSwitchNodes runs only after the old module finishes uninitializing. On rejection
-            // the error is only logged, and the post effect and Play wait on the flag below.
+            // the error is logged and the post effect and Play still run.
             SwitchNodes(transition).Then(s =>
                 onSwitchNodes(transition.DestinationNode)
-            ).Done(() => { runPostTransitionEffect = true; }, (ex) => Debug.LogErrorFormat("{0} caught error while switching nodes: {1}", GetType().Name, ex));
+            ).Done(() => { runPostTransitionEffect = true; }, (ex) => { Debug.LogErrorFormat("{0} caught error while switching nodes: {1}", GetType().Name, ex); runPostTransitionEffect = true; });
 
             while (!runPostTransitionEffect)
                 yield return null;
