@@ -38,7 +38,7 @@ namespace ALDELIX
                 {
                     // When Resources returns no clip, it is loaded from a bundle named by the
                     // lower-cased resource, using the asset name as given.
-                    AudioClip clip = Resources.Load<AudioClip>(System.IO.Path.Combine("Wechat/Voice/VO4", string.Empty));
+                    AudioClip clip = Resources.Load<AudioClip>("Wechat/Voice/VO4/" + msg.resource);
                     if (clip == null)
                     {
                         string voi = msg.resource.ToLower();
