@@ -208,7 +208,7 @@ namespace ALDELIX{
 						// index 0 loads "record_02", index 8 loads "record_10", index 9 loads
 						// "record_11".
 						string audioName=(index+2).ToString();
-						if(index<9)
+						if(index<8)
 								audioName="0"+audioName;
 						audioName="record_"+audioName;
 						AudioClip clip=Resources.Load<AudioClip>("Audios/"+audioName);
