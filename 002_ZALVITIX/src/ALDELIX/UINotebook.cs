@@ -685,6 +685,9 @@ namespace ALDELIX
                 else
                 {
                     musicItemList[i].enabled = false;
+                    musicItemTextList[i].text = string.Empty;
+                    musicItemBtnList[i].interactable = false;
+                    musicItemBtnList[i].GetComponentByPath<Image>("Image").gameObject.SetActive(false);
                 }
             }
             // 修改按钮状态
@@ -781,6 +784,7 @@ namespace ALDELIX
                 else
                 {
                     dateItemList[i].enabled = false;
+                    dateItemBtnList[i].interactable = false;
                     dateItemList[i].GetComponentByPath<Image>("Image").gameObject.SetActive(false);
                 }
             }
