@@ -241,6 +241,7 @@ namespace ALDELIX
                 if (i >= tableList.childCount) {
                     textTransform = Instantiate(wxTextObj).transform;
                     textTransform.SetParent(wxTextObj.transform.parent);
+                    textTransform.localScale = Vector3.one;
 
                 }
                 else {
