@@ -277,8 +277,8 @@ namespace PELRIMEX.Adapter
         [MonoPInvokeCallback(typeof(PlatformAPI.CallbackDelegate))]
         private static void ShareImageCallback(String responseJson)
         {
-            Debug.Log("SetUserDataToSvrCallback:" + responseJson);
-            PlatformInterfactUtils.ParsePlatformJsonStr(responseJson, SetUserDataPromise);
+            Debug.Log("ShareImageCallback:" + responseJson);
+            PlatformInterfactUtils.ParsePlatformJsonStr(responseJson, ShareImagePromise);
         }
 
         /**  保存图片到相册*/
