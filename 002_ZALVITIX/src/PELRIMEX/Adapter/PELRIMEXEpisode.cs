@@ -604,9 +604,9 @@ namespace PELRIMEX.Adapter
                     // Every transition target is recorded as a child, including nodes already
                     // visited. This lets the prepare step reach all next branches of a node.
                     parent.Children.Add(childNode);
-                    // Only nodes already in the output are skipped. This stops the loop from going
-                    // round graph cycles forever.
-                    bool notVisit = output.Exists(item => { return item.ID == childNode.ID; });
+                    // Nodes already in the output or waiting in the queue are skipped. This stops
+                    // the loop from going round graph cycles forever.
+                    bool notVisit = output.Exists(item => { return item.ID == childNode.ID; }) || new List<AssetPackagesNode>(queueNode).Exists(item => { return item.ID == childNode.ID; });
                     if (!notVisit)
                     {
                         queueNode.Enqueue(childNode);
