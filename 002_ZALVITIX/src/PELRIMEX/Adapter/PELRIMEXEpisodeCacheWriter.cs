@@ -626,6 +626,13 @@ namespace PELRIMEX.Adapter
         // 下载事件相关：下载失败，reject promise
         private void OnOneTaskFailed(string url, string downloadPath, string errMsg)
         {
+            // 忽略尚未创建或已结束的_cachePromise对应的回调
+            if (_cachePromise == null || _cachePromise.CurState>0)
+            {
+                Debug.Log("OnOneTaskFailed -> not my request" + url);
+                return;
+            }
+
             // The first failure resets the shared manager, which stops the rest of the batch.
             _downloadManager.Reset();
 
