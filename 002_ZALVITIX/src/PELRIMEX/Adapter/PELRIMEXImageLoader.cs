@@ -126,6 +126,10 @@ namespace PELRIMEX.Adapter
 
             int start = url.LastIndexOf("/") + 1;
             int end = url.LastIndexOf(".");
+            if (end < start)
+            {
+                end = url.Length;
+            }
             string code = url.Substring(start, end - start);
             return code;
         }
