@@ -322,14 +322,13 @@ namespace PELRIMEX.Adapter
         /// </returns>
         public override bool Equals(object obj)
         {
-            // Equality only matches objects of type Module compared by ID; an PELRIMEXModule argument
-            // fails this type check and compares unequal.
-            if( obj == null || ( obj is Module ) == false )
+            // Equality only matches objects of type PELRIMEXModule compared by ID.
+            if( obj == null || ( obj is PELRIMEXModule ) == false )
             {
                 return false;
             }
 
-            return ID == ( (Module)obj ).ID;
+            return ID == ( (PELRIMEXModule)obj ).ID;
         }
 
         public bool HasResolvedDependencies
