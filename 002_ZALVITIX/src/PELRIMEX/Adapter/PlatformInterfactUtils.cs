@@ -22,10 +22,15 @@ namespace PELRIMEX.Adapter
             if (promise != null)
             {
                 PlatformResponse response = DeserializePlatformJsonStr(jsonStr);
+                if (response == null)
+                {
+                    promise.Reject(new Exception("Platform Response Error, empty response"));
+                    return;
+                }
 
                 if (response.code == PlatformResponse.CODE_SUCCESS)
                 {
-                    string UnityData = response.data.ToString();
+                    string UnityData = response.data != null ? response.data.ToString() : "{}";
                     JsonResponse jsonResponse = new JsonResponse(UnityData);
 
                     // Exceptions thrown by resolve handlers are logged here so they never travel
@@ -59,8 +64,8 @@ namespace PELRIMEX.Adapter
         }
 
         /// <summary>
-        /// Returns null when the JSON is empty or has no values, which makes the caller fail on
-        /// response.code. Malformed text throws from JToken.Parse.
+        /// Returns null when the JSON is empty or has no values, and the caller then rejects the
+        /// promise. Malformed text throws from JToken.Parse.
         /// </summary>
         public static PlatformResponse DeserializePlatformJsonStr(string jsonStr)
         {
