@@ -85,15 +85,14 @@ namespace PELRIMEX
 			}
 
 			Texture2D screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
-			// The read rect uses the screen size while the texture is width by height, so both
-			// sizes matter for what is captured.
+			// The read rect and the texture are both width by height, matching the render texture.
 			camera.pixelRect = new Rect(0, 0, Screen.width, Screen.height);
 			camera.targetTexture = rt;
 			camera.Render();
 
 			yield return new WaitForEndOfFrame(); 
 			RenderTexture.active = rt;
-			screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+			screenShot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 			screenShot.Apply();
 
 			camera.targetTexture = null;
