@@ -70,20 +70,22 @@ namespace ZALVITIX.Core.Utils
                 case HTTPRequestStates.Finished:
                     if (resp.IsSuccess)
                     {
+                        bool written = false;
                         try
                         {
                             // The whole body is held in memory and written in one call.
                             System.IO.File.WriteAllBytes(_downloadPath, resp.Data);
+                            written = true;
                         }
                         catch(Exception e)
                         {
                             Debug.Log("BestHttpDownloaded -> write error:" + e.Message);
+                            OnDownloadFailed("Write error: " + e.Message);
                         }
                         finally
                         {
-                            // Success is reported even when the write throws, so the callback can
-                            // fire with a missing or partial file.
-                            OnDownloadSuccess();
+                            // Success is reported only when the write completed.
+                            if (written) OnDownloadSuccess();
                         }
                     }
                     else // If not we have an error on the server side (500, 404, etc.)
