@@ -44,9 +44,9 @@ namespace ZALVITIX.GraphicNovel.Assets
                     .Then(() =>
                     {
                         endLocation.SetSortingOrderForeground();
-                        // This fade-in is not returned, so the transition resolves as the second
-                        // half starts rather than when it ends.
-                        endLocation.FadeInAsync(halfDuration);
+                        // This fade-in is returned, so the transition resolves when the second
+                        // half ends.
+                        return endLocation.FadeInAsync(halfDuration);
                     });
             }
 
