@@ -105,6 +105,7 @@ namespace ZALVITIX.GraphicNovel.Assets
         /// <param name="targetEmotionSprite">The target emotion sprite that was set for transition.</param>
         private void FinishEmotionTransition(Sprite targetEmotionSprite)
         {
+            _transitionCoroutine = null;
             _currentExpressionSprite = targetEmotionSprite;
 
             _spriteRenderer.sprite = targetEmotionSprite;
@@ -232,6 +233,11 @@ namespace ZALVITIX.GraphicNovel.Assets
                 }
                 else if (_spriteRenderer != null)
                 {
+                    if (_transitionCoroutine != null)
+                    {
+                        StopCoroutine(_transitionCoroutine);
+                        FinishEmotionTransition(targetEmotionSprite);
+                    }
                     _spriteRenderer.sprite = targetEmotionSprite;
                     _currentExpressionSprite = targetEmotionSprite;
                 }
@@ -247,7 +253,7 @@ namespace ZALVITIX.GraphicNovel.Assets
         {
             //First, check to see if we even need to do animation, won't do anything if the base and new face
             //are the same
-            if (_currentExpressionSprite != targetEmotionSprite)
+            if (_currentExpressionSprite != targetEmotionSprite || _transitionCoroutine != null)
             {
                 //Have to get the data we'll need for the lerp
                 _transitionDuration = AnimationSettingsManager.CharacterPlayableData.EmotionColorDuration;
