@@ -34,7 +34,7 @@ namespace ZALVITIX.GraphicNovel.Assets
                 {
                     // A different instance of the same asset takes the current zone, then replaces
                     // the start on screen, so the pan begins from the same view.
-                    endLocation.SetZone(startLocation.CurrentZone?.ID);
+                    endLocation.SetZoneCapability(startLocation.CurrentZone?.ID);
                     startLocation.Hide();
                     endLocation.Show();
                 }
