@@ -100,10 +100,13 @@ namespace ZALVITIX.GraphicNovel.BookStore
                 return false;
             }
 
-            // The remote data is cached even when it is not newer; the result only reports whether
+            // The remote data is cached only when it is newer; the result reports whether
             // it was newer.
             bool isNewData = _latestLocalBookStoreData == null || _latestLocalBookStoreData.Timestamp < remoteBookStoreData.Timestamp;
-            _latestLocalBookStoreData = remoteBookStoreData;
+            if (isNewData)
+            {
+                _latestLocalBookStoreData = remoteBookStoreData;
+            }
 
             return isNewData;
         }
