@@ -44,11 +44,20 @@ namespace ZALVITIX.GraphicNovel.BookStore {
 
             var allBooksRequest = _requestFactory.CreateGetAllBooksRequest();
 
-            // The promise is only resolved from this callback; if the sender never calls back, or
-            // parsing throws, it stays pending.
+            // The promise is only settled from this callback; if the sender never calls back, it
+            // stays pending.
             _requestSender.Send(allBooksRequest, (response) =>
             {
-                var bookStoreData = ReadBookStoreDataFromResponseJson(response.JsonString);
+                BookStoreData bookStoreData;
+                try
+                {
+                    bookStoreData = ReadBookStoreDataFromResponseJson(response.JsonString);
+                }
+                catch (Exception e)
+                {
+                    result.Reject(e);
+                    return;
+                }
 
                 result.Resolve(bookStoreData);
             });
