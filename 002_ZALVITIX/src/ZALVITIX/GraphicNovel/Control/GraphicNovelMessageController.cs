@@ -67,6 +67,8 @@ namespace ZALVITIX.GraphicNovel.Control
                 handler.TryHandleMessage(message, reverse);
             }
 
+            LogDisplayedMessage(message);
+
             if (ShowMessageEvent != null)
             {
                 this.ShowMessageEvent(message);
