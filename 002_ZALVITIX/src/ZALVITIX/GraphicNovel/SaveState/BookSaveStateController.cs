@@ -439,9 +439,9 @@ namespace ZALVITIX.GraphicNovel.SaveState
         private void OnFinishRemoteUpdate()
         {
             _isSendingRemoteUpdate = false;
-            // Runs only one queued task; that task sets the flag again, and its own completion
+            // Runs queued tasks until one sets the flag again; that task's own completion
             // runs the next one.
-            if (_pendingRemoteUpdateTasks.Count > 0)
+            while (!_isSendingRemoteUpdate && _pendingRemoteUpdateTasks.Count > 0)
             {
                 _pendingRemoteUpdateTasks.Dequeue()();
             }
