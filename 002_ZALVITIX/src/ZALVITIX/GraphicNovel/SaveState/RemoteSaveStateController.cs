@@ -121,9 +121,17 @@ namespace ZALVITIX.GraphicNovel.SaveState
                 return new System.Exception("No internet connection");
             }
 
-            // This assumes ErrorsJsonString is a JSON object with an integer "code"; a parse
-            // failure throws inside the send callback.
-            var errors = JToken.Parse(response.ErrorsJsonString);
+            // This assumes ErrorsJsonString is a JSON object with an integer "code"; if it cannot
+            // be parsed, the raw errors string is kept as the message.
+            JToken errors;
+            try
+            {
+                errors = JToken.Parse(response.ErrorsJsonString);
+            }
+            catch (System.Exception)
+            {
+                return new System.Exception(response.ErrorsJsonString);
+            }
 
             // Error code 3 maps to InvalidTimestampException so that callers can tell a stale
             // timestamp from other failures.
