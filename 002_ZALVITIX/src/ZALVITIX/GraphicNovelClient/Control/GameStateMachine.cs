@@ -39,6 +39,7 @@ namespace ZALVITIX.GraphicNovelClient.Control
 
         public void Init()
         {
+            LoadSavedState();
             // A state that cannot start, such as loading, falls back to the book store so Init
             // never starts it.
             if (!CurrentState.IsValidStartState)
