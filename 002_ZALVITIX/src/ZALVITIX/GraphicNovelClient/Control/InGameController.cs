@@ -130,7 +130,10 @@ namespace ZALVITIX.GraphicNovelClient.Control
 			_locationController.Reset();
 			_chapterInGameController.Reset();
 			_idleReminderUIController.Reset();
-			_endingCollectionUIController.Hide();
+			if (_endingCollectionUIController != null)
+			{
+				_endingCollectionUIController.Hide();
+			}
 			
 			LoadingBlocker.Instance?.Hide(false);
 			// Playback is stopped and unloaded after the UI teardown, so that UnloadUnusedAssets
