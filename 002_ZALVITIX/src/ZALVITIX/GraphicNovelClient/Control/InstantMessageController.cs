@@ -100,6 +100,8 @@ namespace ZALVITIX.GraphicNovelClient.Control
 				messageHandler.TryHandleMessage(message, reverse);
 			}
 
+			LogDisplayedMessage(message);
+
 			if (ShowMessageEvent != null)
 			{
 				ShowMessageEvent(message);
