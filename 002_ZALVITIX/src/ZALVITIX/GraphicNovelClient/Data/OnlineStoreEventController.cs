@@ -229,7 +229,8 @@ namespace ZALVITIX.GraphicNovelClient.Data
             if (_offlineMutations.Count > 0)
             {
                 var req = this._requestFactory.CreateSendMutationQueueRequest(JsonUtility.ToJson(new JsonQueueData(_offlineMutations)), this._timestamp);
-                this._requestSender.Send(req, HandleOfflineMutationQueue);
+                var sent = new List<MutationObject>(_offlineMutations);
+                this._requestSender.Send(req, response => HandleOfflineMutationQueue(response, sent));
                 return true;
             }
             else if (HasSavedOfflineQueue)
@@ -240,7 +241,8 @@ namespace ZALVITIX.GraphicNovelClient.Data
                     // Sends the stored string as is, so the payload matches exactly what
                     // LoadSavedQueue just read.
                     var req = _requestFactory.CreateSendMutationQueueRequest(PlayerPrefs.GetString(_playerPrefsKey), this._timestamp);
-                    this._requestSender.Send(req, HandleOfflineMutationQueue);
+                    var sent = new List<MutationObject>(_offlineMutations);
+                    this._requestSender.Send(req, response => HandleOfflineMutationQueue(response, sent));
                     return true;
                 }
                 else
@@ -281,10 +283,10 @@ namespace ZALVITIX.GraphicNovelClient.Data
             });
         }
 
-        void HandleOfflineMutationQueue(IRemoteApiResponse response)
+        void HandleOfflineMutationQueue(IRemoteApiResponse response, List<MutationObject> sentMutations)
         {
-            // Only connection failures keep the queue; any server answer, even an error, clears it
-            // below, so rejected mutations are not retried.
+            // Only connection failures keep the queue; any server answer, even an error, clears the
+            // sent mutations below, so rejected mutations are not retried.
             if (response.IsNoInternetResponse || response.IsConnectionErrorResponse)
             {
                 Debug.LogWarningFormat("{0}: Could not connect. Keeping mutation in queue", this.GetType().Name);
@@ -300,8 +302,8 @@ namespace ZALVITIX.GraphicNovelClient.Data
             }
 
             this.GetTimestampFromResponse(response);
-            _offlineMutations.Clear();
-            DeleteSavedQueue();
+            _offlineMutations.RemoveAll(sentMutations.Contains);
+            if (_offlineMutations.Count > 0) SaveOfflineQueue(); else DeleteSavedQueue();
 
             var key = "walletMutations";
             var success = TryApplyMutationsFromResponse(response, key);
