@@ -78,6 +78,8 @@ namespace ZALVITIX.GraphicNovelClient.UI
                                bool setGrayOverlay = false)
         {
             _screenController.ShowWindow(windowID, windowProperties);
+            if (setGrayOverlay)
+                _screenController.SetWindowGrayOverlayActive(windowID, true);
         }
         
         public void SetScreenGrayOverlayActive(string windowID, bool value) 
