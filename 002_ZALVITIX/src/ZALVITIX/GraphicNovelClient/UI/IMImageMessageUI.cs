@@ -23,8 +23,8 @@ namespace ZALVITIX.GraphicNovelClient.UI
             var width = rect.rect.width;
             var height = rect.rect.height;
             var max=600f;
-            // A square image larger than 600 satisfies neither branch and stays at native size.
-            if (width>height && width>max)
+            // A square image larger than 600 takes the first branch and is capped at 600x600.
+            if (width>=height && width>max)
             {
                 // Example: a 1200x800 image becomes 600x400.
                 rect.sizeDelta = new Vector2(max,max*height/width);
