@@ -60,6 +60,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
 
         IMDialogGroupUI _currGroup;
         bool _bFirstMessageInGroup;
+        bool _currGroupIsNarration;
 
         /// <summary>
         /// The interactable flag works as the shown state, so calling Enable again does not replay
@@ -122,11 +123,13 @@ namespace ZALVITIX.GraphicNovelClient.UI
         
         IMBaseMessageUI AddMessageUI(GameObject prefab, IIMMessageInterface message)
         {
-            // A new group starts whenever the speaker's name changes, so two speakers with the
-            // same name share a group.
-            if (_currGroup == null || _currGroup.Character?.Name != message.Character?.Name)
+            // A new group starts whenever the speaker's name changes or a non-narrative message
+            // follows narration, so two speakers with the same name share a group.
+            if (_currGroup == null || _currGroup.Character?.Name != message.Character?.Name
+                || (_currGroupIsNarration && !(message is MessengerNarrativeMessage)))
             {
                 CreateDialogGroup(message.Character);
+                _currGroupIsNarration = false;
                 _currGroup.ShowArrow(message is MessengerDialogueMessage);
             }
 
@@ -137,6 +140,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
                 _currGroup.SetGroupChildControlWidth(true);
                 _currGroup.ShowPortrait(false);
                 _currGroup.SetGroupPadding(new RectOffset(40,40,20,20));
+                _currGroupIsNarration = true;
             }
 
             var msg = GameObject.Instantiate(prefab, _currGroup.RectTransform).GetComponent<IMBaseMessageUI>();
