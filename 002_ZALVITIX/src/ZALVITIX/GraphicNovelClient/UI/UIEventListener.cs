@@ -19,6 +19,10 @@ namespace ZALVITIX.GraphicNovelClient.UI
             {
                 Debug.Log("OnScroll, distance:" + f + ", delta:" + d.ToString());
             }
+            else
+            {
+                _tapUI.OnPointerClick(eventData);
+            }
         }
     }
 }
