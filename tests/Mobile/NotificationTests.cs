@@ -40,7 +40,7 @@ namespace Tests.Mobile
             Assert.Equal(4, pending.Count);
             Assert.All(pending, n => Assert.Equal("Stories", n.Title));
             Assert.Equal(new[] { "a", "b", "c", "come back" }, pending.Select(n => n.Message).OrderBy(m => m));
-            Assert.All(pending.Where(n => n.Message != "come back"), n => Assert.InRange(n.DueUtc.Hour, 8, 22));
+            Assert.All(pending.Where(n => n.Message != "come back"), n => Assert.InRange(n.DueUtc.ToLocalTime().Hour, 8, 22));
             Assert.InRange((pending.Max(n => n.DueUtc) - DateTime.UtcNow).TotalDays, 6.9, 8.1);
 
             var ids = pending.Select(n => n.Id).ToList();

@@ -234,8 +234,8 @@ namespace ZALVITIX.Mobile
                     timeUtc = DateTime.UtcNow.AddMinutes(reminderDaysCount);
                 }
 
-                // The hour window is applied to the UTC hour, not the player's local hour.
-                timeUtc = GetAllowedTime(timeUtc);
+                // The hour window is applied to the player's local hour, then converted back to UTC.
+                timeUtc = GetAllowedTime(timeUtc.ToLocalTime()).ToUniversalTime();
 
                 // An empty text list throws here. Used texts are removed so the reminders differ,
                 // but the last one is kept so later reminders can reuse it.
