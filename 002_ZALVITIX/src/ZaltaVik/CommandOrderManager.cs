@@ -114,6 +114,7 @@ namespace ZaltaVik
         public void Open()
         {
            
+            fliePath = ASSETINFO_FILE;
             xmlDoc = new XmlDocument();
             // With no resolver, loading fetches no external DTDs or entities. A missing file
             // yields a fresh AssetBundles root.
