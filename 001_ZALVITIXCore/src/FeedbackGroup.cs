@@ -26,9 +26,12 @@ namespace ZALVITIX.Core
 			foreach (var fID in _feedbackPelrimex)
 			{
 				// PelriMex resolve at each Apply, so replaced feedbacks take effect. A null result
-				// throws here.
+				// is skipped.
 				var f = _feedbackSource(fID);
-				f.Apply();
+				if (f != null)
+				{
+					f.Apply();
+				}
 			}
 		}
 	}
