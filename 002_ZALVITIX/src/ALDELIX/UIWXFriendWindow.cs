@@ -249,6 +249,7 @@ namespace ALDELIX
                 {
                     now = Instantiate(tempItem).transform;
                     now.SetParent(tempItem.transform.parent);
+                    now.localScale = Vector3.one;
                 }
                 else
                 {
