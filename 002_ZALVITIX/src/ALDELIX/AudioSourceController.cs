@@ -61,6 +61,7 @@ namespace ALDELIX
                     audio.volume = PlayerInfoController.Instance.GetSoundVolume();
                     audios.Add(audio);
                 }
+                audio.volume = PlayerInfoController.Instance.GetSoundVolume();
             }
             audio.clip = clip;
             audio.loop = loop;
