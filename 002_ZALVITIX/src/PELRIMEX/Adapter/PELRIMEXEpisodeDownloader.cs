@@ -86,7 +86,7 @@ namespace PELRIMEX.Adapter
             {
                 return FileDownloader
                 .DownloadFileAsync(this._downloadUrl, downloadPath)
-                .Then(() => (_cacheWriter as DownloadableCacheWriter).CacheEpisodeAndAssetsAsync(downloadPath, this._downloadCode))
+                .Then(() => _cacheWriter.CacheEpisodeAndAssetsAsync(downloadPath, this._downloadCode))
                 .Then((EpisodeMetadata metadata) => metadata.ID);
             }
         }
@@ -172,6 +172,10 @@ namespace PELRIMEX.Adapter
 
             int start = url.LastIndexOf("/") + 1;
             int end = url.LastIndexOf(".");
+            if (end < start)
+            {
+                end = url.Length;
+            }
             string code = url.Substring(start, end - start);
             return code;
         }
