@@ -39,9 +39,10 @@ namespace ZALVITIX.Mobile.Networking
 		protected override WebRequest GetWebRequest(Uri address)
 		{
 			WebRequest request = base.GetWebRequest(address);
-			// The parameterless constructor leaves _timeout at 0, which gives every request a 0 ms
-			// timeout.
-			request.Timeout = _timeout;
+			// The parameterless constructor leaves _timeout at 0, in which case the request keeps its
+			// default timeout.
+			if (_timeout != 0)
+				request.Timeout = _timeout;
 			return request;
 		}
 	}
