@@ -98,7 +98,15 @@ namespace ZALVITIX.GraphicNovel.PELRIMEX
         return new Exception("No internet connection");
       }
 
-      JToken errors = JToken.Parse(response.ErrorsJsonString);
+      JToken errors;
+      try
+      {
+        errors = JToken.Parse(response.ErrorsJsonString);
+      }
+      catch(Exception)
+      {
+        return new Exception(response.ErrorsJsonString);
+      }
       int errorCode = errors.Value<int>("code");
       if(errorCode == _invalidTimestampErrorCode)
       {
