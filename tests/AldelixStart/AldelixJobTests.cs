@@ -171,11 +171,14 @@ namespace Tests.AldelixStart
             screen = Run("click OK");
             Assert.Contains("Text: 晚风", screen);
             Assert.Contains("[LeftBottomRead] (disabled)", screen);
+            // Slots past the last record stay shut, so a tap there finds nothing to play.
+            Assert.Contains("[RightTopRead] (disabled)", screen);
             Assert.Contains("MusicTextRead: 晚风", Run("click 晚风"));
 
             screen = Run("click Return", "click Postcards");
             Assert.Contains("[LeftTopRead]", screen);
             Assert.Contains("[LeftMidRead] (disabled)", screen);
+            Assert.Contains("[LeftBottomRead] (disabled)", screen);
             Assert.Contains("[SaveRead]", Run("click LeftTopRead"));
             Assert.DoesNotContain("Text: 晚风", Run("click Return", "click Recipes"));
             Assert.Empty(Engine.CaughtExceptions);

@@ -57,6 +57,12 @@ namespace Tests.Start
             return ScreenText.Lines();
         }
 
+        private PELRIMEX.Adapter.PELRIMEXEpisode Episode()
+        {
+            var installer = UnityEngine.Object.FindObjectOfType<ZALVITIX.GraphicNovelClient.ClientInstaller>();
+            return (PELRIMEX.Adapter.PELRIMEXEpisode)Host.Fields.Get<PELRIMEX.Adapter.PELRIMEXEpisodePlaybackController>(installer, "_episodePlaybackController").CurrentEpisode;
+        }
+
         private List<string> Routes()
         {
             return _session.App.Server.Requests.Select(r => r.Key.Trim()).ToList();
@@ -83,6 +89,9 @@ namespace Tests.Start
             Assert.Contains(progress, l => l.Contains("Loading Chapter ...") && System.Text.RegularExpressions.Regex.IsMatch(l, "percentText: [1-9][0-9]?%"));
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "AssetPackages", "pk-img-bg-street")));
             Assert.Contains("messageLabel: Rain falls on the quiet street.", ScreenText.Lines());
+            // Nodes that two branches lead to are ordered once, so the prepared span reaches on.
+            var order = Episode().AssetPackagesNodeList.Select(n => n.ID).ToList();
+            Assert.Equal(order.Distinct(), order);
         }
 
         [Fact]
@@ -247,6 +256,9 @@ namespace Tests.Start
             StartChapter();
             Assert.Contains("input inputfield: Mia", Run(ToNameInput));
             Assert.Contains("messageLabel: Nice to meet you, Mia!", Run("type   ", "click confirmButton"));
+            // The modules left behind stop being updated; only the one now playing is.
+            var updated = Host.Fields.Get<HashSet<ZALVITIX.Core.Modules.IModule>>(Host.Fields.Get<object>(Episode(), "_nodeGraph"), "_modulesToUpdate");
+            Assert.Equal(new[] { "m-greet" }, updated.Select(m => m.ID));
         }
 
         [Fact]
