@@ -135,7 +135,10 @@ namespace Tests.Client
             Assert.Equal(new[] { "option-7" }, reset.PurchasedPremiumOptions);
             Assert.Equal(1, reset.ChapterCompletionCounts["ch-1"]);
             nextStart.SaveNonChapterBookState(restored.GetSaveState() as BookSaveState, "book-1");
-            Assert.True(Engine.RunUntil(() => host.Server.Requests.Count == 5, 60));
+            // A finished chapter queued behind that save holds back no save queued after it.
+            nextStart.SaveFinishChapter("book-1", "ch-1");
+            nextStart.SaveNonChapterBookState(restored.GetSaveState() as BookSaveState, "book-1");
+            Assert.True(Engine.RunUntil(() => host.Server.Requests.Count == 7, 60));
             Assert.Empty(Engine.CaughtExceptions);
         }
     }
