@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -135,6 +136,15 @@ namespace Tests.Core
             Assert.True(Marker<bool>(episode, "door"));
             Assert.Equal("Ada", Marker<string>(episode, "name"));
             Assert.Equal(new[] { "courage", "door", "name" }, applied);
+
+            // Groups pass over an ID that the episode lacks and decide on the rest.
+            File.WriteAllText(Path.Combine(_folder, "episode.json"), Data.Episode
+                .Replace("[\"shut\",\"bold\"]", "[\"gone\",\"shut\",\"bold\"]").Replace("[\"more\",", "[\"gone\",\"more\","));
+            client = NewClient();
+            events = Play(client);
+            Engine.RunUntil(() => events.Contains("m2"), 100);
+            Assert.Equal("n2", client.Playback.CurrentEpisode.CurrentNode.ID);
+            Assert.Equal("Ada", Marker<string>(client.Playback.CurrentEpisode, "name"));
         }
 
         [Fact]
