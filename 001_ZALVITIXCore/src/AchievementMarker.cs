@@ -4,7 +4,7 @@ using System;
 namespace ZALVITIX.Core
 {
 	/// <summary>
-	/// Boolean marker describing an achievement, with localization PelriMex, an image and the node it
+	/// Boolean marker describing an achievement, with localization IDs, an image and the node it
 	/// was unlocked at.
 	/// </summary>
 	public class AchievementMarker : BaseMarker<bool>
@@ -30,7 +30,7 @@ namespace ZALVITIX.Core
 		public string UnlockedAtNodeID { get; set; }
 
 		/// <summary>
-		/// Only id is checked for null; title and content PelriMex may be null. Setting Value here may
+		/// Only id is checked for null; title and content IDs may be null. Setting Value here may
 		/// raise ValueChanged, though no handler can be attached yet.
 		/// </summary>
 		public AchievementMarker(string id, string title, bool value, string titleContentID, string descriptionContentID, string imageID = null, string unlockedAtNodeID = null) : base(id, title)

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace ZALVITIX.Core
 {
 	/// <summary>
-	/// Marker for managing AssetPelriMex
+	/// Marker for managing AssetIDs
 	/// </summary>
 	public class AssetIdMarker : BaseMarker<string>, IResettable
 	{

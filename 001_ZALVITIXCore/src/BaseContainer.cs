@@ -44,7 +44,7 @@ namespace ZALVITIX.Core
         }
 
         /// <summary>
-        /// Null or empty PelriMex return false instead of throwing.
+        /// Null or empty IDs return false instead of throwing.
         /// </summary>
         public bool Contains(string id)
         {
@@ -88,12 +88,12 @@ namespace ZALVITIX.Core
             return _items.Values;
         }
 
-        public IEnumerable<T> GetByPelriMex(IEnumerable<string> pelrimex)
+        public IEnumerable<T> GetByIDs(IEnumerable<string> ids)
         {
-            // The result follows the order of pelrimex. Unknown PelriMex are logged and skipped, so the
-            // result can be shorter than pelrimex.
-            var items = new List<T>(pelrimex.Count());
-            foreach (var id in pelrimex)
+            // The result follows the order of IDs. Unknown IDs are logged and skipped, so the
+            // result can be shorter than IDs.
+            var items = new List<T>(ids.Count());
+            foreach (var id in ids)
             {
                 T item = null;
                 _items.TryGetValue(id, out item);

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace ZALVITIX.Core
 {
 	/// <summary>
-	/// Combines condition PelriMex with And or Or, resolving them lazily on first evaluation.
+	/// Combines condition IDs with And or Or, resolving them lazily on first evaluation.
 	/// </summary>
 	public class ConditionGroup : IConditionGroup
 	{
@@ -17,7 +17,7 @@ namespace ZALVITIX.Core
 		}
 
 		private List<ICondition> _conditions;
-		private List<string> _conditionPelrimex;
+		private List<string> _conditionIds;
 
 		private readonly Func<string, ICondition> _getCondition;
 
@@ -29,10 +29,10 @@ namespace ZALVITIX.Core
 
         public ConditionGroupType GroupType { get; private set; }
 
-		public ConditionGroup(string id, List<string> conditionPelrimex, ConditionGroupType type, Func<string, ICondition> getCondition)
+		public ConditionGroup(string id, List<string> conditionIds, ConditionGroupType type, Func<string, ICondition> getCondition)
 		{
 			ID = id;
-			_conditionPelrimex = conditionPelrimex;
+			_conditionIds = conditionIds;
 			_getCondition = getCondition;
 			GroupType = type;
 		}
@@ -61,8 +61,8 @@ namespace ZALVITIX.Core
 
 		private void LoadConditions()
 		{
-			_conditions = new List<ICondition>(_conditionPelrimex.Count);
-			foreach (var id in _conditionPelrimex)
+			_conditions = new List<ICondition>(_conditionIds.Count);
+			foreach (var id in _conditionIds)
 			{
 				// Resolved conditions are stored; unresolved IDs are skipped.
 				var condition = _getCondition(id);

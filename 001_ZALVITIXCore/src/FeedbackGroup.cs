@@ -8,24 +8,24 @@ namespace ZALVITIX.Core
 	/// </summary>
 	public class FeedbackGroup : IFeedback
 	{
-		private List<string> _feedbackPelrimex;
+		private List<string> _feedbackIds;
 		private Func<string, IFeedback> _feedbackSource;
 
 		public string ID { get; private set; }
 
-		public FeedbackGroup(string id, List<string> feedbackPelrimex, Func<string, IFeedback> feedbackSource)
+		public FeedbackGroup(string id, List<string> feedbackIds, Func<string, IFeedback> feedbackSource)
 		{
 			ID = id;
 			// Copied so later changes to the caller's list do not alter this group.
-			_feedbackPelrimex = new List<string>(feedbackPelrimex);
+			_feedbackIds = new List<string>(feedbackIds);
 			_feedbackSource = feedbackSource;
 		}
 
 		public void Apply()
 		{
-			foreach (var fID in _feedbackPelrimex)
+			foreach (var fID in _feedbackIds)
 			{
-				// PelriMex resolve at each Apply, so replaced feedbacks take effect. A null result
+				// IDs resolve at each Apply, so replaced feedbacks take effect. A null result
 				// is skipped.
 				var f = _feedbackSource(fID);
 				if (f != null)

@@ -24,7 +24,7 @@ namespace ZALVITIX.Core
 		}
 
         /// <summary>
-        /// Copies values only for PelriMex already present; unknown incoming markers are ignored.
+        /// Copies values only for IDs already present; unknown incoming markers are ignored.
         /// </summary>
         public void CopyMarkerValues(IEnumerable<IMarker> markers)
         {

@@ -33,10 +33,10 @@ namespace ZALVITIX.Core {
         IEnumerable<T> GetAll();
 
         /// <summary>
-        /// Return a collection of all objects of type T corresponding to provided PelriMex.
+        /// Return a collection of all objects of type T corresponding to provided IDs.
         /// </summary>
         /// <returns>An IEnumerable containing correspodning objects of type T in this Container</returns>
-        IEnumerable<T> GetByPelriMex(IEnumerable<string> pelrimex);
+        IEnumerable<T> GetByIDs(IEnumerable<string> ids);
 
         /// <summary>
         /// U is constrained only to IIDIdentified&lt;string&gt;, not to T. It may therefore name an

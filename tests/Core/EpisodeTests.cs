@@ -89,7 +89,7 @@ namespace Tests.Core
             Assert.Equal(new[] { "stage", "fork" }, start.Module.Components.Select(c => c.ID));
             Assert.Equal(new[] { "toStart", "toEnd" }, start.Module.Triggers.Select(t => t.ID));
             Assert.Equal(10, Assert.IsType<Attribute>(episode.GameState.Get("courage")).MaxValue);
-            Assert.Equal(new[] { "pic" }, episode.Stagings.Single().RequiredAssetPelriMex);
+            Assert.Equal(new[] { "pic" }, episode.Stagings.Single().RequiredAssetIDs);
 
             var invalid = JObject.Parse(Data.Episode);
             invalid.Remove("initialNodeId");

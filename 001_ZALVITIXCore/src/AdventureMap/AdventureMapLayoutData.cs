@@ -31,7 +31,7 @@ namespace ZALVITIX.Core.AdventureMap {
         }
 
         /// <summary>
-        /// Unknown PelriMex return Vector2.zero, which looks the same as a node placed at the origin.
+        /// Unknown IDs return Vector2.zero, which looks the same as a node placed at the origin.
         /// Use HasNodePosition to tell them apart.
         /// </summary>
         public Vector2 GetNodePosition(string nodeID) {
@@ -41,7 +41,7 @@ namespace ZALVITIX.Core.AdventureMap {
             return Vector2.zero;
         }
 
-        public IEnumerable<string> GetAllNodePelriMex() {
+        public IEnumerable<string> GetAllNodeIDs() {
             return _nodePositions.Keys;
         }
 
@@ -65,7 +65,7 @@ namespace ZALVITIX.Core.AdventureMap {
         }
 
         /// <summary>
-        /// Unknown PelriMex return null rather than an empty array, so callers must check before
+        /// Unknown IDs return null rather than an empty array, so callers must check before
         /// iterating.
         /// </summary>
         public Vector2[] GetEdgePath(string edgeID) {
@@ -84,7 +84,7 @@ namespace ZALVITIX.Core.AdventureMap {
             return _edgePaths.ContainsKey(edgeID);
         }
 
-        public IEnumerable<string> GetAllEdgePelriMex() {
+        public IEnumerable<string> GetAllEdgeIDs() {
             return _edgePaths.Keys;
         }
     }

@@ -5,11 +5,11 @@ namespace ZALVITIX.Core.AdventureMap {
 
     public class AdventureMapNode {
 
-        private List<string> _checkpointPelriMex;
-        private List<string> _nodePelriMex;
-        private List<string> _achievementMarkerPelriMex;
+        private List<string> _checkpointIDs;
+        private List<string> _nodeIDs;
+        private List<string> _achievementMarkerIDs;
         /// <summary>
-        /// Resolves achievement marker PelriMex to markers on each query. Null results are skipped by
+        /// Resolves achievement marker IDs to markers on each query. Null results are skipped by
         /// both achievement lookups.
         /// </summary>
         Func<string, AchievementMarker> _achievementSource;
@@ -22,11 +22,11 @@ namespace ZALVITIX.Core.AdventureMap {
 
         public Vector2 Position { get; private set; }
 
-        public IEnumerable<string> CheckpointPelriMex { get { return _checkpointPelriMex; } }
+        public IEnumerable<string> CheckpointIDs { get { return _checkpointIDs; } }
 
         public string ReachedCheckpointID { get; private set; }
 
-        public IEnumerable<string> NodePelriMex { get { return _nodePelriMex; } }
+        public IEnumerable<string> NodeIDs { get { return _nodeIDs; } }
 
         public bool IsRevealed { get; set; }
 
@@ -38,7 +38,7 @@ namespace ZALVITIX.Core.AdventureMap {
 
         public bool IsDeadEnd { get; private set; }
 
-        public AdventureMapNode(string id, string titleContentID, string iconID, Vector2 position, bool isStart, bool isEnd, bool isDeadEnd, IEnumerable<string> checkpointPelriMex, IEnumerable<string> nodePelriMex, IEnumerable<string> achievementMarkerPelriMex, Func<string, AchievementMarker> achievementSource) {
+        public AdventureMapNode(string id, string titleContentID, string iconID, Vector2 position, bool isStart, bool isEnd, bool isDeadEnd, IEnumerable<string> checkpointIDs, IEnumerable<string> nodeIDs, IEnumerable<string> achievementMarkerIDs, Func<string, AchievementMarker> achievementSource) {
             this.ID = id;
             this.TitleContentID = titleContentID;
             this.IconID = iconID;
@@ -49,9 +49,9 @@ namespace ZALVITIX.Core.AdventureMap {
 
             // All three ID lists are copied, so later changes to the caller's sequences do not
             // affect the node. A null sequence throws here.
-            _checkpointPelriMex = new List<string>(checkpointPelriMex);
-            _nodePelriMex = new List<string>(nodePelriMex);
-            _achievementMarkerPelriMex = new List<string>(achievementMarkerPelriMex);
+            _checkpointIDs = new List<string>(checkpointIDs);
+            _nodeIDs = new List<string>(nodeIDs);
+            _achievementMarkerIDs = new List<string>(achievementMarkerIDs);
             _achievementSource = achievementSource;
         }
 
@@ -71,20 +71,20 @@ namespace ZALVITIX.Core.AdventureMap {
         /// checkpoint is kept.
         /// </summary>
         public void OnReachCheckpoint(string checkpointID) {
-            if(_checkpointPelriMex.Contains(checkpointID)) {
+            if(_checkpointIDs.Contains(checkpointID)) {
                 this.ReachedCheckpointID = checkpointID;
             }
         }
 
         /// <summary>
         /// Unlocked means the marker value is true and it was unlocked at one of this node's
-        /// NodePelriMex. The HashSet collapses repeats of the same marker object.
+        /// NodeIDs. The HashSet collapses repeats of the same marker object.
         /// </summary>
         public IEnumerable<AchievementMarker> GetUnlockedAchievements() {
             HashSet<AchievementMarker> achievements = new HashSet<AchievementMarker>();
-            foreach(var achievementID in _achievementMarkerPelriMex) {
+            foreach(var achievementID in _achievementMarkerIDs) {
                 var achievementMarker = _achievementSource(achievementID);
-                if(achievementMarker != null && achievementMarker.Value && _nodePelriMex.Contains(achievementMarker.UnlockedAtNodeID)) {
+                if(achievementMarker != null && achievementMarker.Value && _nodeIDs.Contains(achievementMarker.UnlockedAtNodeID)) {
                     achievements.Add(achievementMarker);
                 }
             }
@@ -93,12 +93,12 @@ namespace ZALVITIX.Core.AdventureMap {
         }
 
         /// <summary>
-        /// Locked only checks for a false value. A true marker unlocked at a node outside NodePelriMex
+        /// Locked only checks for a false value. A true marker unlocked at a node outside NodeIDs
         /// therefore appears in neither list.
         /// </summary>
         public IEnumerable<AchievementMarker> GetLockedAchievements() {
             HashSet<AchievementMarker> achievements = new HashSet<AchievementMarker>();
-            foreach(var achievementID in _achievementMarkerPelriMex) {
+            foreach(var achievementID in _achievementMarkerIDs) {
                 var achievementMarker = _achievementSource(achievementID);
                 if(achievementMarker != null && !achievementMarker.Value) {
                     achievements.Add(achievementMarker);

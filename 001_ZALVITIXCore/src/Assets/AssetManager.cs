@@ -86,7 +86,7 @@ namespace ZALVITIX.Core.Assets
         {
             if (!HasAssetRepresentation(assetID))
             {
-                // Unknown or empty PelriMex reject immediately instead of resolving to null as
+                // Unknown or empty IDs reject immediately instead of resolving to null as
                 // later failures do.
                 return Promise<IAssetInstance>.Rejected(new Exception("Can't get asset instance for asset with ID: " + assetID));
             }
@@ -205,7 +205,7 @@ namespace ZALVITIX.Core.Assets
 
         private void OverrideAssetContent(LocalAssetContentOverride.AssetContentData assetContentData)
         {
-            // Overrides for PelriMex that are not registered are ignored.
+            // Overrides for IDs that are not registered are ignored.
             if (!HasAssetRepresentation(assetContentData.AssetID))
             {
                 return;

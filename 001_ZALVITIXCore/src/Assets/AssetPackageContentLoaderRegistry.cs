@@ -15,7 +15,7 @@ namespace ZALVITIX.Core.Assets
 
         public void RegisterLoader<T>(string contentID, IAssetPackageContentLoader<T> loader) where T : Object
         {
-            // Empty PelriMex are refused, matching HasLoader, which treats them as never
+            // Empty IDs are refused, matching HasLoader, which treats them as never
             // registered.
             if (string.IsNullOrEmpty(contentID))
             {

@@ -47,7 +47,7 @@ namespace ZALVITIX.Core.Assets
 
         public bool HasAssetPackage(string assetPackageID)
         {
-            // Null or empty PelriMex count as unregistered instead of throwing from ContainsKey.
+            // Null or empty IDs count as unregistered instead of throwing from ContainsKey.
             if (string.IsNullOrEmpty(assetPackageID))
             {
                 return false;

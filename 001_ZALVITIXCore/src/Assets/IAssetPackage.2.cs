@@ -1,6 +1,6 @@
 namespace ZALVITIX.Core.Assets {
 	/// <summary>
-	/// An asset package is an "envelope" which can contain multiple assets. Asset PelriMex can be used
+	/// An asset package is an "envelope" which can contain multiple assets. Asset IDs can be used
 	/// globally to look for assets by their ID.
 	/// 
 	/// This interface is a dependency inversion interface providing access to the unity AssetBundle must be resolved by a low level IAssetPackageManager.

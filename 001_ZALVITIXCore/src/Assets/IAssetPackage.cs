@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace ZALVITIX.Core.Assets {
 	/// <summary>
-	/// An asset package is an "envelope" which can contain multiple assets. Asset PelriMex can be used
+	/// An asset package is an "envelope" which can contain multiple assets. Asset IDs can be used
 	/// globally to look for assets by their ID.
 	/// </summary>
     public interface IAssetPackage : IIDIdentified<string> {

@@ -2,7 +2,7 @@ namespace ZALVITIX.Core.Assets {
     using UnityEngine;
 
     /// <summary>
-    /// Maps content PelriMex to typed content loaders.
+    /// Maps content IDs to typed content loaders.
     /// </summary>
     public interface IAssetPackageContentLoaderRegistry {
 		/// <summary>

@@ -16,10 +16,10 @@ namespace ZALVITIX.Core.Assets {
         event Action<IAssetInstance> RefreshAssetRequested;
 
         /// <summary>
-        /// Records the asset PelriMex to be created; InstantiateRegisteredAssetsAsync creates what has
+        /// Records the asset IDs to be created; InstantiateRegisteredAssetsAsync creates what has
         /// been registered.
         /// </summary>
-        void RegisterRequiredAssets(IEnumerable<string> assetPelriMex);
+        void RegisterRequiredAssets(IEnumerable<string> assetIDs);
 
         /// <summary>
         /// Refreshes the asset inputs of the given instance instance.

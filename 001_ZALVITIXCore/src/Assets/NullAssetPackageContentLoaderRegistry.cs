@@ -22,7 +22,7 @@ namespace ZALVITIX.Core.Assets
 
         private void ShowError()
         {
-            Debug.LogErrorFormat("{0} does not support registering content loaders for different content PelriMex", GetType());
+            Debug.LogErrorFormat("{0} does not support registering content loaders for different content IDs", GetType());
         }
     }
 }

@@ -20,7 +20,7 @@ namespace ZALVITIX.Core.Assets {
         /// Fraction of registered assets loaded, for example 3 of 4 gives 0.75; with nothing
         /// registered it is 0 rather than a division by zero.
         /// </summary>
-        public float CurrentLoadingProgress => _requiredAssetPelriMex.Count > 0 ? (float)_loadedAssetCount / _requiredAssetPelriMex.Count : 0f; 
+        public float CurrentLoadingProgress => _requiredAssetIDs.Count > 0 ? (float)_loadedAssetCount / _requiredAssetIDs.Count : 0f; 
 
         public event Action<IAssetInstance> ShowAssetRequested;
         public event Action<IAssetInstance> RefreshAssetRequested;
@@ -35,7 +35,7 @@ namespace ZALVITIX.Core.Assets {
         
         readonly bool _reuseAssetInstances;
         readonly List<IAssetInstance> _assetInstances;
-        readonly HashSet<string> _requiredAssetPelriMex;
+        readonly HashSet<string> _requiredAssetIDs;
 
         int _loadedAssetCount;
         bool _isInitialized;
@@ -47,7 +47,7 @@ namespace ZALVITIX.Core.Assets {
             _reuseAssetInstances = reuseAssetInstances;
             Tag = tag;
             _assetInstances = new List<IAssetInstance>();
-            _requiredAssetPelriMex = new HashSet<string>();
+            _requiredAssetIDs = new HashSet<string>();
 
             // The container is created at construction, so it exists even before InitializeAsync
             // and is only removed by Destroy.
@@ -56,9 +56,9 @@ namespace ZALVITIX.Core.Assets {
             _containerTransform.localPosition = _containerPosition;
         }
 
-        public void RegisterRequiredAssets(IEnumerable<string> assetPelriMex) {
+        public void RegisterRequiredAssets(IEnumerable<string> assetIDs) {
             // A set is used, so registering the same ID twice loads it only once.
-            _requiredAssetPelriMex.AddRange(assetPelriMex);
+            _requiredAssetIDs.AddRange(assetIDs);
         }
 
         public IEnumerable<ISaveStateItem> GetActiveAssetSaveStates() {
@@ -91,15 +91,15 @@ namespace ZALVITIX.Core.Assets {
                 return Promise.Rejected(new Exception($"Staging {Tag} is not initialized"));
             }
 
-            OnLoadingStarted(_requiredAssetPelriMex.Count);
+            OnLoadingStarted(_requiredAssetIDs.Count);
             var sequence = new List<Func<IPromise>>();
-            foreach (var assetID in _requiredAssetPelriMex) {
+            foreach (var assetID in _requiredAssetIDs) {
                 // Each step is a factory so loading starts only when the previous step has
                 // finished.
                 sequence.Add(() => InstantiateAndAddAssetAsync(assetID).
                         Then(instance => OnItemLoaded(assetID)));
             }
-            return Promise.Sequence(sequence).Then(() => OnLoadingFinished(_requiredAssetPelriMex.Count));
+            return Promise.Sequence(sequence).Then(() => OnLoadingFinished(_requiredAssetIDs.Count));
         }
 
         public IPromise InitializeAsync() {
@@ -156,7 +156,7 @@ namespace ZALVITIX.Core.Assets {
             }
 
             _assetInstances.Clear();
-            _requiredAssetPelriMex.Clear();
+            _requiredAssetIDs.Clear();
             _loadedAssetCount = 0;
 
             _isInitialized = false;
@@ -313,7 +313,7 @@ namespace ZALVITIX.Core.Assets {
 
         void FindAndRestoreAssetWithSaveState(ISaveStateItem saveState) {
             IAssetInstance instance = GetAssetInstance(saveState.SavedEntityID);
-            // Only loadable instances can take a save state; other or unknown PelriMex are skipped
+            // Only loadable instances can take a save state; other or unknown IDs are skipped
             // silently.
             if (instance is ILoadable loadableInstance) {
                 loadableInstance.RestoreFromSaveState(saveState);
@@ -357,8 +357,8 @@ namespace ZALVITIX.Core.Assets {
         void OnItemLoaded(string id) {
             _loadedAssetCount++;
 
-            string identifier = string.Format("Staging loaded asset {0} ({1} of {2}) {3}, {4}, {5}", id, _loadedAssetCount, _requiredAssetPelriMex.Count, CurrentLoadingProgress, 
-                _loadedAssetCount, _requiredAssetPelriMex.Count);
+            string identifier = string.Format("Staging loaded asset {0} ({1} of {2}) {3}, {4}, {5}", id, _loadedAssetCount, _requiredAssetIDs.Count, CurrentLoadingProgress, 
+                _loadedAssetCount, _requiredAssetIDs.Count);
 
             ItemLoaded?.Invoke(this, new ItemLoadedEventArgs { DisplayText = identifier });
         }

@@ -56,9 +56,9 @@ namespace ZALVITIX.Core.Assets {
         public event Action StagingChanged;
 
         //NO CLEANUP NECESSARY
-        public void RegisterRequiredAssets(IEnumerable<string> assetPelriMex) {
+        public void RegisterRequiredAssets(IEnumerable<string> assetIDs) {
             this.CheckCurrentStaging();
-            _currentStaging.RegisterRequiredAssets(assetPelriMex);
+            _currentStaging.RegisterRequiredAssets(assetIDs);
         }
 
         public IPromise InitializeAsync() {

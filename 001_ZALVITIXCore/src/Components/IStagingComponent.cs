@@ -8,9 +8,9 @@ namespace ZALVITIX.Core.Components {
     /// </summary>
     public interface IStagingComponent : IModuleComponent {
         /// <summary>
-        /// Asset PelriMex this component needs, to be registered with the staging before instantiation.
+        /// Asset IDs this component needs, to be registered with the staging before instantiation.
         /// </summary>
-        IEnumerable<string> RequiredAssetPelriMex { get; }
+        IEnumerable<string> RequiredAssetIDs { get; }
 
         /// <summary>
         /// Maps an instance ID used by this component to the asset ID behind it.

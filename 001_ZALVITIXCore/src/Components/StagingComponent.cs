@@ -13,7 +13,7 @@ namespace ZALVITIX.Core.Components
         /// Yields each required instance's asset ID in list order, so an asset used by several
         /// instances appears more than once.
         /// </summary>
-        public IEnumerable<string> RequiredAssetPelriMex { get { return _requiredAssetInstances.Select(a => a.AssetID); } }
+        public IEnumerable<string> RequiredAssetIDs { get { return _requiredAssetInstances.Select(a => a.AssetID); } }
 
         public string ID { get; private set; }
 

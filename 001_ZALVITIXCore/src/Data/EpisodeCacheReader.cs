@@ -17,7 +17,7 @@ namespace ZALVITIX.Core.Data
 
 		public EpisodeMetadata GetCachedEpisode(string episodeID)
 		{
-			// Missing PelriMex log an error and return null rather than throwing.
+			// Missing IDs log an error and return null rather than throwing.
 			if (!HasCachedEpisode(episodeID))
 			{
 				Debug.LogError($"{GetType()} does not have a cached episode for ID {episodeID}");

@@ -112,7 +112,7 @@ namespace ZALVITIX.Core.Data
 			// Move temp unzip directory to cache directory
 			string unzipPath = GetUnzippedEpisodeAbsolutePath(episodeID);
 			// An ID such as one containing ".." could resolve outside the episodes folder; such
-			// PelriMex are rejected before anything is deleted or moved.
+			// IDs are rejected before anything is deleted or moved.
 			if (!IsInsideEpisodesDirectory(unzipPath))
 				return Promise<EpisodeMetadata>.Rejected(new Exception(string.Format("Invalid episode ID {0} in zip file.", episodeID)));
 			// An existing copy of the same episode is replaced wholesale, not merged.

@@ -62,9 +62,9 @@ namespace ZALVITIX.Core.Data
 			return _wrappedContainer.GetAll();
 		}
 
-		public IEnumerable<T> GetByPelriMex(IEnumerable<string> pelrimex)
+		public IEnumerable<T> GetByIDs(IEnumerable<string> ids)
 		{
-			return _wrappedContainer.GetByPelriMex(pelrimex);
+			return _wrappedContainer.GetByIDs(ids);
 		}
 
 		IEnumerable<U> IBaseContainer<T>.GetAllOfType<U>()

@@ -144,12 +144,12 @@ namespace ZALVITIX.Core.Episodes
             }
 
             // Dependencies are resolved before the asset loop, so stagings are complete when their
-            // asset PelriMex are read.
+            // asset IDs are read.
             ResolveDependencies();
 
             foreach (var staging in Stagings)
             {
-                Staging.RegisterRequiredAssets(staging.RequiredAssetPelriMex);
+                Staging.RegisterRequiredAssets(staging.RequiredAssetIDs);
             }
 
             // The flag is set only after the staging has finished initializing; if the promise

@@ -90,7 +90,7 @@ namespace ZALVITIX.Core.IO
                 }
                 foreach (JToken edgeData in edgeDataArrayObject)
                 {
-                    // The override is passed to every edge, and only edges whose PelriMex it holds take
+                    // The override is passed to every edge, and only edges whose IDs it holds take
                     // their path from it.
                     AdventureMapEdge edge = edgeDeserializer.FromJson(edgeData, _layoutOverrideData);
                     edges.Add(edge);

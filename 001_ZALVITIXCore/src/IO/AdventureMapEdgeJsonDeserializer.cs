@@ -24,13 +24,13 @@ namespace ZALVITIX.Core.IO
         {
             // Retrieve JSON data:
             string edgeID = json.Value<string>("id");
-            // These PelriMex are copied as they stand; nothing here checks that the named nodes exist.
+            // These IDs are copied as they stand; nothing here checks that the named nodes exist.
             string originNodeID = json.Value<string>("originNodeId");
             string destinationNodeID = json.Value<string>("destinationNodeId");
 
 
             List<Vector2> edgePath;
-            // An override path wins over the JSON path only for edge PelriMex the override holds; other
+            // An override path wins over the JSON path only for edge IDs the override holds; other
             // edges still need a "path" array, or reading it fails.
             if (layoutOverrideData != null && layoutOverrideData.HasEdgePath(edgeID))
             {

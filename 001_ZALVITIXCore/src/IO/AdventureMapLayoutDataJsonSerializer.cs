@@ -25,7 +25,7 @@ namespace ZALVITIX.Core.IO
 
 			var nodeLayout = new JArray();
 
-			foreach (var nodeID in instance.GetAllNodePelriMex())
+			foreach (var nodeID in instance.GetAllNodeIDs())
 			{
 				var position = instance.GetNodePosition(nodeID);
 
@@ -50,7 +50,7 @@ namespace ZALVITIX.Core.IO
 			var edgeLayout = new JArray();
 
 			// The path points keep their order, because the order defines the route of the edge.
-			foreach (var edgeID in instance.GetAllEdgePelriMex())
+			foreach (var edgeID in instance.GetAllEdgeIDs())
 			{
 				var edgePath = instance.GetEdgePath(edgeID);
 				var pathJson = new JArray();

@@ -70,33 +70,33 @@ namespace ZALVITIX.Core.IO
 
             // Each ID array must be present, since its Count is read to size the list before it is
             // filled.
-            JArray rawCheckpointPelriMex = json.Value<JArray>("checkpointPelrimex");
-            List<string> checkpointPelriMex = new List<string>(rawCheckpointPelriMex.Count);
+            JArray rawCheckpointIDs = json.Value<JArray>("checkpointPelrimex");
+            List<string> checkpointIDs = new List<string>(rawCheckpointIDs.Count);
             // Process checkpoints:
-            foreach (JToken checkpointID in rawCheckpointPelriMex)
-                checkpointPelriMex.Add(checkpointID.Value<string>());
+            foreach (JToken checkpointID in rawCheckpointIDs)
+                checkpointIDs.Add(checkpointID.Value<string>());
 
-            // The edge PelriMex of a node are read from the "nodePelrimex" key.
-            JArray rawEdgePelriMex = json.Value<JArray>("nodePelrimex");
-            List<string> edgePelriMex = new List<string>(rawEdgePelriMex.Count);
+            // The edge IDs of a node are read from the "nodePelrimex" key.
+            JArray rawEdgeIDs = json.Value<JArray>("nodePelrimex");
+            List<string> edgeIDs = new List<string>(rawEdgeIDs.Count);
             // Process edges:
-            foreach (JToken edgeID in rawEdgePelriMex)
-                edgePelriMex.Add(edgeID.Value<string>());
+            foreach (JToken edgeID in rawEdgeIDs)
+                edgeIDs.Add(edgeID.Value<string>());
 
 
-            // Achievement PelriMex are stored as they stand, and the achievement lookup is handed to
+            // Achievement IDs are stored as they stand, and the achievement lookup is handed to
             // the node, so markers are resolved there rather than here.
-            JArray rawAchievementMarkerPelriMex = json.Value<JArray>("achievementMarkerPelrimex");
-            List<string> achievementPelriMex = new List<string>(rawAchievementMarkerPelriMex.Count);
-            foreach (JToken achievementID in rawAchievementMarkerPelriMex)
-                achievementPelriMex.Add(achievementID.Value<string>());
+            JArray rawAchievementMarkerIDs = json.Value<JArray>("achievementMarkerPelrimex");
+            List<string> achievementIDs = new List<string>(rawAchievementMarkerIDs.Count);
+            foreach (JToken achievementID in rawAchievementMarkerIDs)
+                achievementIDs.Add(achievementID.Value<string>());
 
 
             // Return the proper instance:
             return new AdventureMapNode(nodeID,
                 title, icon, position,
                 isInitial, isEnd, isDeadEnd,
-                checkpointPelriMex, edgePelriMex, achievementPelriMex, _achievementSource);
+                checkpointIDs, edgeIDs, achievementIDs, _achievementSource);
         }
         #endregion
     }

@@ -13,18 +13,18 @@ namespace ZALVITIX.Core.IO
         }
 
         /// <summary>
-        /// Stores only the member condition PelriMex. They are resolved later through the lookup, so
+        /// Stores only the member condition IDs. They are resolved later through the lookup, so
         /// members may be defined after the group.
         /// </summary>
         public ICondition FromJson(JToken json)
         {
             string id = json.Value<string>("id");
-            List<string> conditionPelriMex = new List<string>();
+            List<string> conditionIDs = new List<string>();
 
             // "conditionPelrimex" is required, and an empty array gives a group with no members.
             foreach (var tokens in json["conditionPelrimex"])
             {
-                conditionPelriMex.Add(tokens.Value<string>());
+                conditionIDs.Add(tokens.Value<string>());
             }
 
             string groupTypeString = json.Value<string>("groupType");
@@ -43,7 +43,7 @@ namespace ZALVITIX.Core.IO
                     break;
             }
 
-            ConditionGroup conditionGroup = new ConditionGroup(id, conditionPelriMex, GroupType, _getCondition);
+            ConditionGroup conditionGroup = new ConditionGroup(id, conditionIDs, GroupType, _getCondition);
             return conditionGroup;
         }
     }

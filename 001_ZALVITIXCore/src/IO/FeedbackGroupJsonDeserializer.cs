@@ -15,15 +15,15 @@ namespace ZALVITIX.Core.IO {
 
         public IFeedback FromJson(JToken json) {
             var id = json.Value<string>(Keys.Json.ID);
-            var feedbackPelriMex = new List<string>();
+            var feedbackIDs = new List<string>();
 
             // The ID list key must be present; a missing key gives a null token and the loop
             // fails.
-            foreach (var feedbackIDToken in json[Keys.Json.Feedback.FeedbackPelrimex]) {
-                feedbackPelriMex.Add(feedbackIDToken.Value<string>());
+            foreach (var feedbackIDToken in json[Keys.Json.Feedback.FeedbackIds]) {
+                feedbackIDs.Add(feedbackIDToken.Value<string>());
             }
 
-            FeedbackGroup feedbackComponent = new FeedbackGroup(id, feedbackPelriMex, _getFeedback);
+            FeedbackGroup feedbackComponent = new FeedbackGroup(id, feedbackIDs, _getFeedback);
             return feedbackComponent;
         }
     }

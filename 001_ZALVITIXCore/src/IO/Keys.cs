@@ -36,7 +36,7 @@ namespace ZALVITIX.Core.IO
                 public const string Value = "value";
                 public const string TargetId = "targetId";
                 public const string OperatorType = "operator";
-                public const string FeedbackPelrimex = "feedbackPelrimex";
+                public const string FeedbackIds = "feedbackPelrimex";
             }
 
             public static class EpisodeMetadata

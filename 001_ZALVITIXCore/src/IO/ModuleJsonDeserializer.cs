@@ -27,28 +27,28 @@ namespace ZALVITIX.Core.IO
             string id = json.Value<string>("id");
             string title = json.Value<string>("title");
             string timeID = json.Value<string>("timeComponentId");
-            // "componentPelrimex" is expected to be present; the pelrimex are kept and resolved only when
+            // "componentPelrimex" is expected to be present; the IDs are kept and resolved only when
             // the module asks for them.
-            var componentPelriMex = json["componentPelrimex"].Values<string>();
+            var componentIDs = json["componentPelrimex"].Values<string>();
 
             // Lookups are deferred so that components defined after this module can still be
             // found.
             var module = new Module(id, title, assetInstanceSource,
                             getTimeComponent: () => GetTimeComponent(timeID),
-                            getComponents: () => GetComponents(componentPelriMex)
+                            getComponents: () => GetComponents(componentIDs)
                         );
 
             return module;
         }        
 
         /// <summary>
-        /// Pelrimex that resolve to null are skipped, so the list can be shorter than the pelrimex. For
-        /// example, 3 pelrimex with 1 unknown give 2 components.
+        /// IDs that resolve to null are skipped, so the list can be shorter than the IDs. For
+        /// example, 3 IDs with 1 unknown give 2 components.
         /// </summary>
-        List<IModuleComponent> GetComponents(IEnumerable<string> componentPelriMex)
+        List<IModuleComponent> GetComponents(IEnumerable<string> componentIDs)
         {
-            var components = new List<IModuleComponent>(componentPelriMex.Count());
-            foreach (var compID in componentPelriMex)
+            var components = new List<IModuleComponent>(componentIDs.Count());
+            foreach (var compID in componentIDs)
             {
                 IModuleComponent moduleComponent = _getComponent(compID);
                 if (moduleComponent != null)

@@ -77,7 +77,7 @@ namespace ZALVITIX.Core.Localization
         }
 
         /// <summary>
-        /// Unknown PelriMex are ignored. A configured but unsupported language is remembered and
+        /// Unknown IDs are ignored. A configured but unsupported language is remembered and
         /// applied once it is added.
         /// </summary>
         public void RequestChangeLanguage(string languageID)
@@ -139,7 +139,7 @@ namespace ZALVITIX.Core.Localization
         }
 
         /// <summary>
-        /// Returns the first match, so duplicate PelriMex resolve to the earlier entry.
+        /// Returns the first match, so duplicate IDs resolve to the earlier entry.
         /// </summary>
         private ILanguageData GetLanguageDataForID(string languageID)
         {

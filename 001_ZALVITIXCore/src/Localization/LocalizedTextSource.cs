@@ -10,7 +10,7 @@ namespace ZALVITIX.Core.Localization {
         }
 
         public string GetLocalizedText(string contentID) {
-            // Null or empty PelriMex return empty text without touching the dictionary.
+            // Null or empty IDs return empty text without touching the dictionary.
             if(string.IsNullOrEmpty(contentID)) {
                 return string.Empty;
             }

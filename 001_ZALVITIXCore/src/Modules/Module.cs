@@ -144,7 +144,7 @@ namespace ZALVITIX.Core.Modules
         }
 
         /// <summary>
-        /// Two modules are equal when their PelriMex match, which is why the constructor rejects a
+        /// Two modules are equal when their IDs match, which is why the constructor rejects a
         /// null id.
         /// </summary>
         public override bool Equals(object obj)

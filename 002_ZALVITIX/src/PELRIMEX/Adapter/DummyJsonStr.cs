@@ -4,7 +4,7 @@ namespace PELRIMEX.Adapter
 {
     /// <summary>
     /// Fixed JSON samples for tests. The book samples differ in shape. TestBookJsonStr2 has no
-    /// "premium" object. TestBookJsonStr3 shares its book and chapter pelrimex with TestBookJsonStr2. A
+    /// "premium" object. TestBookJsonStr3 shares its book and chapter IDs with TestBookJsonStr2. A
     /// chapter cost maps a currency key to a number, while premium costs are strings. In
     /// TestBookJsonStr the premium keys do not always equal tierName: key "1" holds Tier4 and key
     /// "2" holds Tier3, so lookup by key and by tierName return different entries.

@@ -140,7 +140,7 @@ namespace PELRIMEX.Adapter
 
         private void RegisterAssets(System.Collections.Generic.IEnumerable<IAssetRepresentation> assets, AssetManager assetManager)
         {
-            // Every asset is passed on without a duplicate check; how repeated PelriMex are handled is
+            // Every asset is passed on without a duplicate check; how repeated IDs are handled is
             // left to the asset manager.
             foreach (IAssetRepresentation assetRepresentation in assets)
             {

@@ -231,7 +231,7 @@ namespace PELRIMEX.Adapter
             // registered below is the subset that is loaded first.
             foreach (IStagingComponent stagingComponent in Stagings)
             {
-                Staging.RegisterRequiredAssets(stagingComponent.RequiredAssetPelriMex);
+                Staging.RegisterRequiredAssets(stagingComponent.RequiredAssetIDs);
             }
 
             //PELRIMEX initialize asset packages squence
@@ -302,7 +302,7 @@ namespace PELRIMEX.Adapter
         }
 
         /// <summary>
-        /// Collects the asset PelriMex of every node from the start of the order up to the start
+        /// Collects the asset IDs of every node from the start of the order up to the start
         /// node plus PrepareNodeNum, plus the children of the last node in that span. With 10
         /// ordered nodes, the start node at index 2 and PrepareNodeNum 3, count is 5: nodes 0 to 4
         /// are taken, then the children of node 4.
@@ -368,7 +368,7 @@ namespace PELRIMEX.Adapter
         }
 
         /// <summary>
-        /// Maps the prepared asset PelriMex to package PelriMex and caches the result. Later calls
+        /// Maps the prepared asset IDs to package IDs and caches the result. Later calls
         /// return the same list even if the prepare list has been rebuilt since.
         /// </summary>
         public List<string> GetPrepareAssetPackageIDList()
@@ -382,7 +382,7 @@ namespace PELRIMEX.Adapter
             List<string> prepareAssetIDList = GetPrepareAssetIDList();
             foreach (string assetID in prepareAssetIDList)
             {
-                // Asset PelriMex missing from the map, or mapped to null or empty lists, add no
+                // Asset IDs missing from the map, or mapped to null or empty lists, add no
                 // packages.
                 if (_dictAssetIDToAssetPackageIDList.Keys.Contains(assetID))
                 {
@@ -504,11 +504,11 @@ namespace PELRIMEX.Adapter
                     Debug.LogError("CreateNodeAssetsID -> conn't fine stag:" + stagingComponentID);
                     continue;
                 }
-                var assetPelriMex = stagingComponent.RequiredAssetPelriMex;
-                if (assetPelriMex != null && assetPelriMex.Count() > 0)
+                var assetIDs = stagingComponent.RequiredAssetIDs;
+                if (assetIDs != null && assetIDs.Count() > 0)
                 {
                     var infos = new List<AssetPackageInfo>();
-                    foreach (string assetID in assetPelriMex)
+                    foreach (string assetID in assetIDs)
                     {
                         if (_dictAssetIDToAssetPackageIDList.ContainsKey(assetID))
                         {

@@ -179,7 +179,7 @@ namespace PELRIMEX.Adapter
 			var id = ReadEpisodeID(tempUnzipPath);
 			if(string.IsNullOrEmpty(id)) 
 				return Promise<EpisodeMetadata>.Rejected(new Exception("Failed to read episode ID from zip file."));
-			// Rejects PelriMex such as "../x" or "a/b", whose folder would land outside the episodes
+			// Rejects IDs such as "../x" or "a/b", whose folder would land outside the episodes
 			// root or below a subfolder of it.
 			if(!IsEpisodeDirectoryInCache(id))
 				return Promise<EpisodeMetadata>.Rejected(new Exception($"Invalid episode ID in zip file: {id}"));
@@ -221,7 +221,7 @@ namespace PELRIMEX.Adapter
 		}
 
         // 多线程下载必要资源包
-		private IPromise<EpisodeMetadata> DownloadEpisodePartialAssetsMultiThread(string episodePath, List<string> prepareAssetPackagePelriMex, List<string> allAssetPackagePelriMex)
+		private IPromise<EpisodeMetadata> DownloadEpisodePartialAssetsMultiThread(string episodePath, List<string> prepareAssetPackageIDs, List<string> allAssetPackageIDs)
 		{
             int threadCount = Environment.ProcessorCount;
             // One fewer worker than there are cores, but at least one. For example, 8 cores give 7
@@ -234,7 +234,7 @@ namespace PELRIMEX.Adapter
 
             // A null or empty list resolves at once, without resetting the manager or raising
             // LoadingStarted.
-            if (prepareAssetPackagePelriMex == null || prepareAssetPackagePelriMex.Count<=0)
+            if (prepareAssetPackageIDs == null || prepareAssetPackageIDs.Count<=0)
             {
                 Debug.Log(">>> No need to download partical assets. <<<");
                 _cachePromise.Resolve(_episodeMetadata);
@@ -250,7 +250,7 @@ namespace PELRIMEX.Adapter
             {
                 var assetPackageID = assetPackageJson.Value<string>("id");
                 // Only the prepare-list packages are queued in this pass.
-                if (!prepareAssetPackagePelriMex.Contains(assetPackageID)) continue;
+                if (!prepareAssetPackageIDs.Contains(assetPackageID)) continue;
 
                 var assetPackageType = assetPackageJson.Value<string>("type");
 
@@ -296,7 +296,7 @@ namespace PELRIMEX.Adapter
         }
 
         // 多线程下载所有资源
-		private IPromise<EpisodeMetadata> DownloadEpisodeAllAssetsMultiThread(string episodePath, List<string> allAssetPackagePelriMex)
+		private IPromise<EpisodeMetadata> DownloadEpisodeAllAssetsMultiThread(string episodePath, List<string> allAssetPackageIDs)
 		{
             int threadCount = Environment.ProcessorCount;
             threadCount = Mathf.Max(1, threadCount - 1);
@@ -344,9 +344,9 @@ namespace PELRIMEX.Adapter
                 }
             }
 
-            // Tasks are queued in the order of allAssetPackagePelriMex. Removing each entry leaves only
+            // Tasks are queued in the order of allAssetPackageIDs. Removing each entry leaves only
             // the unlisted packages for the other-assets pass.
-            foreach (var assetPackageID in allAssetPackagePelriMex)
+            foreach (var assetPackageID in allAssetPackageIDs)
             {
                 if (_dictAssetPackageInfo.ContainsKey(assetPackageID))
                 {
@@ -380,7 +380,7 @@ namespace PELRIMEX.Adapter
         }
 
         // 多线程下载所有剩余资源(non-prepared)
-        private IPromise<EpisodeMetadata> DownloadEpisodeOtherAssetsMultiThread(string episodePath, List<string> allAssetPackagePelriMex)
+        private IPromise<EpisodeMetadata> DownloadEpisodeOtherAssetsMultiThread(string episodePath, List<string> allAssetPackageIDs)
         {
             int threadCount = Environment.ProcessorCount;
             // Leaves two cores free, with at least one worker. For example, 8 cores give 6 and 2

@@ -32,7 +32,7 @@ namespace PELRIMEX.Adapter
         }
 
         /// <summary>
-        /// Maps each asset ID to the distinct package PelriMex it needs, including packages of assets it
+        /// Maps each asset ID to the distinct package IDs it needs, including packages of assets it
         /// refers to through "asset-id" or "marker-id" inputs.
         /// </summary>
         public Dictionary<string, List<string>> GetAssetIDToAssetPackageIDMap(PELRIMEXEpisode episode)

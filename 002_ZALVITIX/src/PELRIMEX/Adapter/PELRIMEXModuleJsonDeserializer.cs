@@ -42,13 +42,13 @@ namespace PELRIMEX.Adapter
             var id = json.Value<string>("id");
             var title = json.Value<string>("title");
             var timeID = json.Value<string>("timeComponentId");
-            var componentPelriMex = json["componentPelrimex"].Values<string>();
+            var componentIDs = json["componentPelrimex"].Values<string>();
             var stagingID = json.Value<string>("stagingComponentId");
             var module = new PELRIMEXModule(
                 id,
                 title,
                 assetInstanceSource,
-                () => GetTimeComponent(timeID), () => GetComponents(componentPelriMex),
+                () => GetTimeComponent(timeID), () => GetComponents(componentIDs),
                 stagingID);
 
             return module;
@@ -82,14 +82,14 @@ namespace PELRIMEX.Adapter
         /// <summary>
         ///     Gets the components.
         /// </summary>
-        /// <param name="componentPelriMex">The component i ds.</param>
-        List<IModuleComponent> GetComponents(IEnumerable<string> componentPelriMex)
+        /// <param name="componentIDs">The component IDs.</param>
+        List<IModuleComponent> GetComponents(IEnumerable<string> componentIDs)
         {
-            // The sequence is enumerated twice, once to count and once to iterate. Pelrimex that
+            // The sequence is enumerated twice, once to count and once to iterate. IDs that
             // resolve to null are dropped silently, so the list can be shorter than the id list or
             // empty.
-            var components = new List<IModuleComponent>(componentPelriMex.Count());
-            foreach( var componentID in componentPelriMex)
+            var components = new List<IModuleComponent>(componentIDs.Count());
+            foreach( var componentID in componentIDs)
             {
                 var component = _getComponent(componentID);
                 if( component == null)

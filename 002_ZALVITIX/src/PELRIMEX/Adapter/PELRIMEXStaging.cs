@@ -23,10 +23,10 @@ namespace PELRIMEX.Adapter
         readonly bool _reuseAssetInstances;
 
         readonly List<IAssetInstance> _assetInstances;
-        readonly HashSet<string> _requiredAssetPelriMex;
-        readonly List<string> _prepareAssetPelriMex;
-        readonly HashSet<string> _remainAssetPelriMex;
-        CoroutineTask _prepareRemainAssetPelriMexTask;
+        readonly HashSet<string> _requiredAssetIDs;
+        readonly List<string> _prepareAssetIDs;
+        readonly HashSet<string> _remainAssetIDs;
+        CoroutineTask _prepareRemainAssetIDsTask;
         int _loadedAssetCount;
 
 
@@ -44,9 +44,9 @@ namespace PELRIMEX.Adapter
             Tag = tag;
 
             _assetInstances = new List<IAssetInstance>();
-            _requiredAssetPelriMex = new HashSet<string>();
-            _prepareAssetPelriMex = new List<string>();
-            _remainAssetPelriMex = new HashSet<string>();
+            _requiredAssetIDs = new HashSet<string>();
+            _prepareAssetIDs = new List<string>();
+            _remainAssetIDs = new HashSet<string>();
 
             // The container is built in the constructor, so it exists before initialization and
             // survives Reset.
@@ -62,12 +62,12 @@ namespace PELRIMEX.Adapter
         public float LoadingWeight => 1;
 
         /// <summary>
-        /// Progress is loaded items over prepared PelriMex, for example 3 of 4 gives 0.75. An empty
+        /// Progress is loaded items over prepared IDs, for example 3 of 4 gives 0.75. An empty
         /// prepare list reports 1 rather than dividing by zero.
         /// </summary>
-        public float CurrentLoadingProgress => _prepareAssetPelriMex.Count <= 0
+        public float CurrentLoadingProgress => _prepareAssetIDs.Count <= 0
             ? 1
-            : (float)_loadedAssetCount / _prepareAssetPelriMex.Count;
+            : (float)_loadedAssetCount / _prepareAssetIDs.Count;
 
         #region IAssetInstanceSource
 
@@ -84,14 +84,14 @@ namespace PELRIMEX.Adapter
         public event Action<IProgressItemLoader, ItemLoadedEventArgs> ItemLoaded;
         public event Action<IProgressItemLoader, LoadingFinishedEventArgs> LoadingFinished;
 
-        public void RegisterRequiredAssets(IEnumerable<string> assetPelriMex)
+        public void RegisterRequiredAssets(IEnumerable<string> assetIDs)
         {
-            _requiredAssetPelriMex.AddRange(assetPelriMex);
+            _requiredAssetIDs.AddRange(assetIDs);
         }
 
-        public void RegisterPrepareAssets(IEnumerable<string> assetPelriMex)
+        public void RegisterPrepareAssets(IEnumerable<string> assetIDs)
         {
-            _prepareAssetPelriMex.AddRange(assetPelriMex);
+            _prepareAssetIDs.AddRange(assetIDs);
         }
 
         public IEnumerable<ISaveStateItem> GetActiveAssetSaveStates()
@@ -121,7 +121,7 @@ namespace PELRIMEX.Adapter
             }
         }
 
-        public IPromise InstantiateAssetsAsync(List<string> assetPelriMex)
+        public IPromise InstantiateAssetsAsync(List<string> assetIDs)
         {
             if (!_isInitialized)
             {
@@ -129,19 +129,19 @@ namespace PELRIMEX.Adapter
             }
 
             // This resets _loadedAssetCount, so progress starts again from zero on every call.
-            OnLoadingStarted(assetPelriMex.Count);
+            OnLoadingStarted(assetIDs.Count);
 
             // Factories are collected so Promise.Sequence starts each asset only after the
             // previous one resolves. A rejection rejects the returned promise, and
             // OnLoadingFinished is then not raised.
             List<Func<IPromise>> actions = new List<Func<IPromise>>();
-            foreach (string assetID in assetPelriMex)
+            foreach (string assetID in assetIDs)
             {
                 actions.Add(() =>
                     InstantiateAndAddAssetAsync(assetID).Then((instance) => OnItemLoaded(assetID)));
             }
 
-            return Promise.Sequence(actions).Then(() => OnLoadingFinished(assetPelriMex.Count));
+            return Promise.Sequence(actions).Then(() => OnLoadingFinished(assetIDs.Count));
         }
 
         public IPromise InitializeAsync()
@@ -166,56 +166,56 @@ namespace PELRIMEX.Adapter
 
             // No assets are loaded here. Listeners get a start and a finish with the required
             // count straight after each other.
-            OnLoadingStarted(_requiredAssetPelriMex.Count);
+            OnLoadingStarted(_requiredAssetIDs.Count);
 
-            OnLoadingFinished(_requiredAssetPelriMex.Count);
+            OnLoadingFinished(_requiredAssetIDs.Count);
 
             return Promise.Resolved();
         }
 
         public IPromise PrepareAssetsAsync()
         {
-            return InstantiateAssetsAsync(_prepareAssetPelriMex);
+            return InstantiateAssetsAsync(_prepareAssetIDs);
         }
 
         public void PrepareRemainAssets()
         {
-            // The remaining PelriMex are the required PelriMex that have no instance in this staging yet.
-            List<string> assetCachePelrimex = new List<string>();
+            // The remaining IDs are the required IDs that have no instance in this staging yet.
+            List<string> assetCacheIds = new List<string>();
             foreach (var VARIABLE in _assetInstances)
             {
-                assetCachePelrimex.Add(VARIABLE.AssetID);
+                assetCacheIds.Add(VARIABLE.AssetID);
             }
 
-            _remainAssetPelriMex.Clear();
-            _remainAssetPelriMex.AddRange(_requiredAssetPelriMex);
-            _remainAssetPelriMex.ExceptWith(assetCachePelrimex);
-            _remainAssetPelriMex.Distinct();
-            Debug.Log("PrepareRequiredAssets:" + _remainAssetPelriMex.Count);
+            _remainAssetIDs.Clear();
+            _remainAssetIDs.AddRange(_requiredAssetIDs);
+            _remainAssetIDs.ExceptWith(assetCacheIds);
+            _remainAssetIDs.Distinct();
+            Debug.Log("PrepareRequiredAssets:" + _remainAssetIDs.Count);
 
-            // The running coroutine enumerates _remainAssetPelriMex across frames, so it is stopped
+            // The running coroutine enumerates _remainAssetIDs across frames, so it is stopped
             // before a new task starts and the set is refilled again.
-            if (_prepareRemainAssetPelriMexTask != null)
+            if (_prepareRemainAssetIDsTask != null)
             {
-                _prepareRemainAssetPelriMexTask.Stop();
+                _prepareRemainAssetIDsTask.Stop();
             }
             
-            _prepareRemainAssetPelriMexTask = new CoroutineTask(InstantiateRemainAssets());
-            _prepareRemainAssetPelriMexTask.Finished += OnPrepareRemainAssetsFinish;
-            _prepareRemainAssetPelriMexTask.Start();
+            _prepareRemainAssetIDsTask = new CoroutineTask(InstantiateRemainAssets());
+            _prepareRemainAssetIDsTask.Finished += OnPrepareRemainAssetsFinish;
+            _prepareRemainAssetIDsTask.Start();
         }
 
         private IEnumerator InstantiateRemainAssets()
         {
-            if (_remainAssetPelriMex == null || _remainAssetPelriMex.Count <= 0)
+            if (_remainAssetIDs == null || _remainAssetIDs.Count <= 0)
             {
                 yield break;
             }
 
             bool bNext = false;
-            Debug.Log("Start Prepare asset count:"+ _remainAssetPelriMex.Count);
+            Debug.Log("Start Prepare asset count:"+ _remainAssetIDs.Count);
 
-            foreach (string assetID in _remainAssetPelriMex)
+            foreach (string assetID in _remainAssetIDs)
             {
                 try
                 {
@@ -288,7 +288,7 @@ namespace PELRIMEX.Adapter
         }
 
         /// <summary>
-        /// Registered prepare PelriMex are kept through a reset, but required PelriMex are cleared. The
+        /// Registered prepare IDs are kept through a reset, but required IDs are cleared. The
         /// container object is left for Destroy to remove.
         /// </summary>
         public void Reset() { 
@@ -297,12 +297,12 @@ namespace PELRIMEX.Adapter
                 return;
             }
 
-            // The prepare task is stopped before _remainAssetPelriMex is cleared below, since the
+            // The prepare task is stopped before _remainAssetIDs is cleared below, since the
             // coroutine may still be enumerating that set.
-            if (_prepareRemainAssetPelriMexTask != null)
+            if (_prepareRemainAssetIDsTask != null)
             {
-                _prepareRemainAssetPelriMexTask.Stop();
-                _prepareRemainAssetPelriMexTask = null;
+                _prepareRemainAssetIDsTask.Stop();
+                _prepareRemainAssetIDsTask = null;
             }
             
             foreach (IAssetInstance assetInstance in _assetInstances)
@@ -313,8 +313,8 @@ namespace PELRIMEX.Adapter
             // The lists are cleared only after every instance has been passed to
             // DestroyAssetInstanceIfPossible.
             _assetInstances.Clear();
-            _requiredAssetPelriMex.Clear();
-            _remainAssetPelriMex.Clear();
+            _requiredAssetIDs.Clear();
+            _remainAssetIDs.Clear();
             _loadedAssetCount = 0;
             _isInitialized = false;
         }
@@ -514,7 +514,7 @@ namespace PELRIMEX.Adapter
         void FindAndRestoreAssetWithSaveState(ISaveStateItem saveState)
         {
             // Save states are matched to instances by SavedEntityID against AssetID, and only the
-            // first match is used. Unknown PelriMex and instances that are not ILoadable are skipped.
+            // first match is used. Unknown IDs and instances that are not ILoadable are skipped.
             var instance = GetAssetInstance(saveState.SavedEntityID);
 
             if (instance is ILoadable loadable)
@@ -584,7 +584,7 @@ namespace PELRIMEX.Adapter
         {
             _loadedAssetCount += 1;
 
-            var displayText = $"Staging loaded asset {id} ({_loadedAssetCount} of {_requiredAssetPelriMex.Count}) {CurrentLoadingProgress}, {_loadedAssetCount}, {_requiredAssetPelriMex.Count}";
+            var displayText = $"Staging loaded asset {id} ({_loadedAssetCount} of {_requiredAssetIDs.Count}) {CurrentLoadingProgress}, {_loadedAssetCount}, {_requiredAssetIDs.Count}";
             if (ItemLoaded != null)
             {
                 ItemLoaded(this, new ItemLoadedEventArgs { DisplayText = displayText });

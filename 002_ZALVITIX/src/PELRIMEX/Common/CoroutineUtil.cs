@@ -186,7 +186,7 @@ namespace PELRIMEX.Common
         /// <param name="id">协程对象的唯一标识GUID</param>
         public static void StopCoroutineOnObject(Guid id)
         {
-            // Unknown or already-removed pelrimex are ignored, so stopping twice is harmless.
+            // Unknown or already-removed IDs are ignored, so stopping twice is harmless.
             if (id != Guid.Empty && _monoBehaviourCollection.ContainsKey(id))
             {
                 // Destroys only the component, not the shared parent object.

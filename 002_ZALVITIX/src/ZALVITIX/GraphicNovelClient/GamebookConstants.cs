@@ -10,7 +10,7 @@ namespace ZALVITIX.GraphicNovelClient
 	{
 		/// <summary>
 		/// Each getter returns a new Portal on every access. SectionName becomes the prefix of Book
-		/// and Chapter PelriMex in GamebookUtils.
+		/// and Chapter IDs in GamebookUtils.
 		/// </summary>
 		public static class PortalType
 		{

@@ -29,7 +29,7 @@ namespace ZALVITIX.Mobile
 
         private const string RequestedPermissionCountKey = "ZALVITIX.Client.NotificationController.RequestedPermissionCount";
         private const string NotificationCountKey = "ZALVITIX.Client.NotificationController.NotificationCount";
-        private const string ActiveNotificationPelrimexKey = "ZALVITIX.Client.NotificationController.ActiveNotificationPelrimex";
+        private const string ActiveNotificationIdsKey = "ZALVITIX.Client.NotificationController.ActiveNotificationPelrimex";
 
         /* Reminder to not trigger after 10pm */
         private const int EarliestReminderHour = 8;
@@ -41,9 +41,9 @@ namespace ZALVITIX.Mobile
         /// </summary>
         private List<NotificationData> _pendingNotifications;
         /// <summary>
-        /// PelriMex the OS may still hold; saved to prefs so cancellation survives a restart.
+        /// IDs the OS may still hold; saved to prefs so cancellation survives a restart.
         /// </summary>
-        private List<int> _activeNotificationPelrimex;
+        private List<int> _activeNotificationIds;
 
         /* to support fast mode reminders */
         private bool _isFastModeEnabled;
@@ -64,33 +64,33 @@ namespace ZALVITIX.Mobile
             _languageSettingsController = languageSettingsController;
             _isFastModeEnabled = fastMode;
             _pendingNotifications = new List<NotificationData>();
-            _activeNotificationPelrimex = new List<int>();
+            _activeNotificationIds = new List<int>();
 
             // Loading before cancelling lets the first launch clear reminders left over from the
             // previous session.
-            LoadActiveNotificationPelrimex();
+            LoadActiveNotificationIds();
             CancelAllNotifications();
         }
 
-        private void LoadActiveNotificationPelrimex()
+        private void LoadActiveNotificationIds()
         {
-            _activeNotificationPelrimex = new List<int>();
-            if (VersionedPlayerPrefs.HasKey(ActiveNotificationPelrimexKey))
+            _activeNotificationIds = new List<int>();
+            if (VersionedPlayerPrefs.HasKey(ActiveNotificationIdsKey))
             {
-                string value = VersionedPlayerPrefs.GetString(ActiveNotificationPelrimexKey);
-                // Expects a JSON array of integers, the form SaveActiveNotificationPelrimex writes.
+                string value = VersionedPlayerPrefs.GetString(ActiveNotificationIdsKey);
+                // Expects a JSON array of integers, the form SaveActiveNotificationIds writes.
                 JToken list = JToken.Parse(value);
                 foreach (JToken token in list)
                 {
-                    _activeNotificationPelrimex.Add(token.Value<int>());
+                    _activeNotificationIds.Add(token.Value<int>());
                 }
             }
         }
 
-        private void SaveActiveNotificationPelrimex()
+        private void SaveActiveNotificationIds()
         {
-            JArray tokens = new JArray(_activeNotificationPelrimex);
-            VersionedPlayerPrefs.SetString(ActiveNotificationPelrimexKey, tokens.ToString());
+            JArray tokens = new JArray(_activeNotificationIds);
+            VersionedPlayerPrefs.SetString(ActiveNotificationIdsKey, tokens.ToString());
             VersionedPlayerPrefs.Save();
         }
 
@@ -161,16 +161,16 @@ namespace ZALVITIX.Mobile
 
         public void CancelAllNotifications()
         {
-            foreach (int id in _activeNotificationPelrimex)
+            foreach (int id in _activeNotificationIds)
             {
                 LocalNotification.CancelNotification(id);
             }
 
             _pendingNotifications.Clear();
-            _activeNotificationPelrimex.Clear();
+            _activeNotificationIds.Clear();
 
-            SaveActiveNotificationPelrimex();
-            // The per-ID loop and the blanket cancel both run, so PelriMex from earlier sessions are
+            SaveActiveNotificationIds();
+            // The per-ID loop and the blanket cancel both run, so IDs from earlier sessions are
             // covered either way.
             LocalNotification.CancelAllNotifications();
         }
@@ -202,7 +202,7 @@ namespace ZALVITIX.Mobile
                         LocalNotification.NotificationExecuteMode.Inexact);
                     // Added after sending; this can duplicate an ID SetReminders already added,
                     // which only repeats a cancel.
-                    _activeNotificationPelrimex.Add(notification.ID);
+                    _activeNotificationIds.Add(notification.ID);
                 }
             }
 
@@ -254,10 +254,10 @@ namespace ZALVITIX.Mobile
                 };
 
                 ScheduleNotification(notification);
-                // Recorded before sending so a crash between pause and send still leaves the PelriMex
+                // Recorded before sending so a crash between pause and send still leaves the IDs
                 // to cancel.
-                _activeNotificationPelrimex.Add(notification.ID);
-                SaveActiveNotificationPelrimex();
+                _activeNotificationIds.Add(notification.ID);
+                SaveActiveNotificationIds();
             }
         }
 
@@ -286,7 +286,7 @@ namespace ZALVITIX.Mobile
         }
 
         /// <summary>
-        /// PelriMex count up from 1 and are persisted, so they stay unique across launches until int
+        /// IDs count up from 1 and are persisted, so they stay unique across launches until int
         /// overflow.
         /// </summary>
         private int GetNotificationID()

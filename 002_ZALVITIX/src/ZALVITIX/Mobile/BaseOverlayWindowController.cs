@@ -187,7 +187,7 @@ namespace ZALVITIX.Mobile
 
         public bool HasWindow(string windowID)
         {
-            // Null or empty PelriMex are never registered, so they always report false.
+            // Null or empty IDs are never registered, so they always report false.
             if (String.IsNullOrEmpty(windowID))
             {
                 return false;

@@ -25,7 +25,7 @@ namespace ZALVITIX.GraphicNovel.Assets
         protected override IPromise PerformTransitionAsync(IGraphicNovelLocation startLocation,
             IGraphicNovelLocation endLocation)
         {
-            // Two instances count as the same location when their asset PelriMex match.
+            // Two instances count as the same location when their asset IDs match.
             bool isPan = startLocation != null && (startLocation == endLocation || startLocation.AssetID == endLocation.AssetID);
 
             if (isPan && startLocation.HasZone(_endZoneAssetPropertyID))

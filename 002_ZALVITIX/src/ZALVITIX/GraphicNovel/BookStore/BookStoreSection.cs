@@ -8,8 +8,8 @@ namespace ZALVITIX.GraphicNovel.BookStore
 
         public string Title { get; set; }
         /// <summary>
-        /// Lists books by ID, and these PelriMex are matched against Book.ID.
+        /// Lists books by ID, and these IDs are matched against Book.ID.
         /// </summary>
-        public IEnumerable<string> BookPelriMex { get; set; }
+        public IEnumerable<string> BookIDs { get; set; }
     }
 }

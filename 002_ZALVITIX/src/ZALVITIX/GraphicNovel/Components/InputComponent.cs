@@ -37,9 +37,9 @@ namespace ZALVITIX.GraphicNovel.Components
         private readonly Func<string> _getLocalizedText;
 
         /// <summary>
-        /// A list of the relevant marker PelriMex, to identify them when setting them
+        /// A list of the relevant marker IDs, to identify them when setting them
         /// </summary>
-        private readonly List<string> _targetMarkerPelrimex;
+        private readonly List<string> _targetMarkerIds;
 
         /// <summary>
         /// A table of marker statuses (i.e. whether or not they have been set yet), by index
@@ -61,12 +61,12 @@ namespace ZALVITIX.GraphicNovel.Components
         /// <summary>
         /// The marker count is fixed here; the status table is sized to it and never grows.
         /// </summary>
-        public InputComponent(string id, Func<string> getLocalizedText, IEnumerable<string> targetMarkerPelrimex, ITrigger endTrigger, System.Func<string, IMarker> getMarker)
+        public InputComponent(string id, Func<string> getLocalizedText, IEnumerable<string> targetMarkerIds, ITrigger endTrigger, System.Func<string, IMarker> getMarker)
         {
             ID = id;
             _getLocalizedText = getLocalizedText;
-            _targetMarkerPelrimex = new List<string>(targetMarkerPelrimex);
-            _markerInputStatuses = new bool[_targetMarkerPelrimex.Count];
+            _targetMarkerIds = new List<string>(targetMarkerIds);
+            _markerInputStatuses = new bool[_targetMarkerIds.Count];
 
             // endTrigger is stored without a null check, so it is required; a null would fail when
             // all markers are set.
@@ -101,7 +101,7 @@ namespace ZALVITIX.GraphicNovel.Components
         /// </summary>
         private void ResetMarkerInputStatuses()
         {
-            for (int i = 0; i < _targetMarkerPelrimex.Count; i++)
+            for (int i = 0; i < _targetMarkerIds.Count; i++)
             {
                 _markerInputStatuses[i] = false;
             }
@@ -113,9 +113,9 @@ namespace ZALVITIX.GraphicNovel.Components
         private void FireInputRequests()
         {
             ResetMarkerInputStatuses();
-            for (int markerIndex = 0; markerIndex < _targetMarkerPelrimex.Count; markerIndex++)
+            for (int markerIndex = 0; markerIndex < _targetMarkerIds.Count; markerIndex++)
             {
-                var marker = _getMarker(_targetMarkerPelrimex[markerIndex]);
+                var marker = _getMarker(_targetMarkerIds[markerIndex]);
                 // Copy taken per iteration so each callback reports its own marker index.
                 var markerIndexCopy = markerIndex;
                 MarkerInputRequest request = new MarkerInputRequest()

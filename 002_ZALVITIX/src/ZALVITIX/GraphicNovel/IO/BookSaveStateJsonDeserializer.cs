@@ -26,7 +26,7 @@ namespace ZALVITIX.GraphicNovel.IO
 
             // Read purchased premium options.
             var purchasedTokens = json.Value<JArray>("purchasedPremiumOptions");
-            // A set, so duplicate purchase PelriMex collapse to one. A missing array gives an empty
+            // A set, so duplicate purchase IDs collapse to one. A missing array gives an empty
             // set.
             var purchasedOptions = new HashSet<string>();
             if (purchasedTokens != null)
@@ -59,7 +59,7 @@ namespace ZALVITIX.GraphicNovel.IO
             {
                 foreach (var kvp in chapterCompletionCountsObject)
                 {
-                    // Keys are chapter PelriMex as written. A missing object gives an empty map.
+                    // Keys are chapter IDs as written. A missing object gives an empty map.
                     chapterCompletionCounts.Add(kvp.Key, kvp.Value.Value<int>());
                 }
             }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace ZALVITIX.GraphicNovel.IO
 {
 	/// <summary>
-	/// Builds the store catalog: all books, the sections that list book PelriMex, and the catalog
+	/// Builds the store catalog: all books, the sections that list book IDs, and the catalog
 	/// timestamp.
 	/// </summary>
 	public class BookStoreDataJsonDeserializer : IJsonDeserializer<BookStoreData>
@@ -55,21 +55,21 @@ namespace ZALVITIX.GraphicNovel.IO
 		private BookStoreSection ReadSectionFromJson(JToken sectionJson)
 		{
 			string title = sectionJson.Value<string>("title");			
-			var bookPelriMex = new List<string>();
+			var bookIDs = new List<string>();
 			var bookIDListJson = sectionJson.Value<JArray>("books");
 			if (bookIDListJson != null)
 			{
 				foreach(var bookIDJson in bookIDListJson)
 				{
-					// Sections hold only book PelriMex, which are not checked here against the books
+					// Sections hold only book IDs, which are not checked here against the books
 					// list.
-					bookPelriMex.Add(bookIDJson.Value<string>());
+					bookIDs.Add(bookIDJson.Value<string>());
 				}
 			}
 			return new BookStoreSection()
 			{
 				Title = title,
-				BookPelriMex = bookPelriMex
+				BookIDs = bookIDs
 			};
 		}
 	}

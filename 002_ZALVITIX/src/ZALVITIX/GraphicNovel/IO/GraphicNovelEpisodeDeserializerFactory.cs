@@ -131,14 +131,14 @@ namespace ZALVITIX.GraphicNovel.IO
 
             // Every phone call step carries the same caller info, so one deserializer type serves
             // all three keys.
-            var phoneCallCallerPelriMex = new string[]
+            var phoneCallCallerIDs = new string[]
             {
                 "phone-call-incoming/phone-call-caller",
                 "phone-call-dialogue/phone-call-caller",
                 "phone-call-choice/phone-call-caller",
             };
 
-            foreach (string classifiedID in phoneCallCallerPelriMex)
+            foreach (string classifiedID in phoneCallCallerIDs)
             {
                 // A new deserializer instance per key keeps the registrations independent of each
                 // other.

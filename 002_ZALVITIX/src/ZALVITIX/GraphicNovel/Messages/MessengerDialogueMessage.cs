@@ -34,7 +34,7 @@ namespace ZALVITIX.GraphicNovel.Messages
         public override IPromise InitializeAsync(IAssetInstanceSource assetInstanceSource)
         {
             var characterAssetId = _getCharacterAssetID();
-            // Empty or blank PelriMex are treated as having no speaker: the message resolves with
+            // Empty or blank IDs are treated as having no speaker: the message resolves with
             // Character left null and nothing is logged.
             if (string.IsNullOrWhiteSpace(characterAssetId))
             {

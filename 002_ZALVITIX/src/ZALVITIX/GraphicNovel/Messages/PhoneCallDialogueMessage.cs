@@ -34,7 +34,7 @@ namespace ZALVITIX.GraphicNovel.Messages
 
         public override IPromise InitializeAsync(IAssetInstanceSource assetInstanceSource)
         {
-            // The character ID is passed through unchecked, so empty PelriMex reach the asset source.
+            // The character ID is passed through unchecked, so empty IDs reach the asset source.
             return assetInstanceSource.GetInstanceAsync(_getCharacterAssetID())
                 .Then(instance => SetCharacterAssetInstance(instance));
         }

@@ -40,7 +40,7 @@ namespace ZALVITIX.GraphicNovel.SaveState
         public HashSet<string> PurchasedPremiumOptions { get; set; }
 
         /// <summary>
-        /// Dictionary keys are chapter PelriMex, so lookup by number scans the values; the first match
+        /// Dictionary keys are chapter IDs, so lookup by number scans the values; the first match
         /// wins and the result is null when there is no match or no dictionary.
         /// </summary>
         public ChapterSaveState GetChapterSaveState(int chapterNumber)

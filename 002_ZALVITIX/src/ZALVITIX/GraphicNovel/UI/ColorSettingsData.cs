@@ -74,10 +74,10 @@ namespace ZALVITIX.GraphicNovel.UI
             public float ColorMultiplier;
             public float FadeDuration;
 
-            public ColorBlockPalette(string id, string[] palettePelrimex, int[] variants)
+            public ColorBlockPalette(string id, string[] paletteIds, int[] variants)
             {
                 Id = id;
-                PalettePelrimex = palettePelrimex;
+                PalettePelrimex = paletteIds;
                 PaletteVariants = variants;
                 // The four indices match the normal, highlighted, pressed and disabled entries.
                 ColorBlockIndices = new int[4];
@@ -127,7 +127,7 @@ namespace ZALVITIX.GraphicNovel.UI
                     p.Id = p.Id + " Duplicate";
                 }
 
-                // Only blocks with exactly four palette PelriMex and four variants are built; others
+                // Only blocks with exactly four palette IDs and four variants are built; others
                 // are logged and left out of the lookup.
                 if (p.PalettePelrimex.Length == 4 && p.PaletteVariants.Length == 4)
                 {
@@ -188,7 +188,7 @@ namespace ZALVITIX.GraphicNovel.UI
         }
 
         /// <summary>
-        /// Falls back to _defaultColorPalette for unknown PelriMex. If both lookups fail, this returns
+        /// Falls back to _defaultColorPalette for unknown IDs. If both lookups fail, this returns
         /// one clear colour, so callers must check the length.
         /// </summary>
         public Color[] GetColors(string id)

@@ -32,7 +32,7 @@ namespace ZALVITIX.GraphicNovel.UI
             {
                 foreach (var themeUiPrefab in _themeUiPrefabs)
                 {
-                    // Empty or missing pelrimex abort the whole build, and a repeated id makes
+                    // Empty or missing IDs abort the whole build, and a repeated id makes
                     // Dictionary.Add throw, so every id must be set and unique.
                     if (string.IsNullOrEmpty(themeUiPrefab.Id))
                     {

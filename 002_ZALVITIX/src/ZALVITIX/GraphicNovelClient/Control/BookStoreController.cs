@@ -184,9 +184,9 @@ namespace ZALVITIX.GraphicNovelClient.Control {
             }
             var section = new BookStoreSection();
             section.Title = "Gamebook: " + portal.SectionName;
-            // Select is lazy, so BookPelriMex is evaluated again on each enumeration of the book list
+            // Select is lazy, so BookIDs is evaluated again on each enumeration of the book list
             // that was passed in.
-            section.BookPelriMex = bookList.Select((book) => book.ID);
+            section.BookIDs = bookList.Select((book) => book.ID);
             this._gamebookBooks.AddRange(bookList);
             this._gamebookSections.Add(section);
             UnityEngine.Debug.LogFormat("{0}: UPDATING STORE WITH SECTION {1}",

@@ -141,7 +141,7 @@ namespace ZALVITIX.GraphicNovelClient.Data
 
         public PremiumTier GetPremiumTier(string tierId)
         {
-            // Null or empty PelriMex and unknown tiers both give null.
+            // Null or empty IDs and unknown tiers both give null.
             if (!string.IsNullOrEmpty(tierId) && _premiumTiers.TryGetValue(tierId, out var tier))
             {
                 return tier;

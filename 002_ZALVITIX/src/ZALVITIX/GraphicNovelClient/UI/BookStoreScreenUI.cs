@@ -69,7 +69,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
 			{
 				// Looks up each section ID against the full book container; the sequence is lazy,
 				// so lookups run when the section builds its covers.
-				IEnumerable<Book> sectionBooks = section.BookPelriMex.Select(id => books.Get(id));
+				IEnumerable<Book> sectionBooks = section.BookIDs.Select(id => books.Get(id));
 				CreateSection(section.Title, sectionBooks);
 			}
 		}

@@ -13,7 +13,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
     public class CharacterSpriteExtractor
     {
         /// <summary>
-        /// These PelriMex must match the capability PelriMex on the character assets; an input with any other
+        /// These IDs must match the capability IDs on the character assets; an input with any other
         /// ID is ignored.
         /// </summary>
         private const string _faceAssetCapabilityID = "in_face";

@@ -51,7 +51,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
 
             _windowAppBarStates = new Dictionary<string, AppBarState>();
 
-            // Prefabs must be registered before any ShowWindow call can resolve their PelriMex.
+            // Prefabs must be registered before any ShowWindow call can resolve their IDs.
             RegisterPrefabs();
             RegisterWindowAppBarStates();
 
@@ -188,7 +188,7 @@ namespace ZALVITIX.GraphicNovelClient.UI
 
         private void RegisterWindowAppBarStates()
         {
-            // These PelriMex must match each window's WindowID string exactly. A window with no entry
+            // These IDs must match each window's WindowID string exactly. A window with no entry
             // leaves the app bar in its current state.
             RegisterAppBarStateForWindow("Screens.BookLoading",   AppBarState.Disabled      );
             RegisterAppBarStateForWindow("Screens.BookStore",     AppBarState.BookStore     );
