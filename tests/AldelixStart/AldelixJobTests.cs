@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.AldelixStart
 {
     /// <summary>
-    /// Each job of the chat-story game run from its start with the user's commands (issue 8).
+    /// Each job of the chat-story game run from its start with the user's commands.
     /// </summary>
     public class AldelixJobTests : AldelixStartTest
     {

@@ -12,7 +12,7 @@ using ZALVITIX.Core.Audio;
 namespace Tests.Start
 {
     /// <summary>
-    /// The graphic-novel jobs of issue 7, each run from the start as a user runs it: the host's
+    /// The graphic-novel jobs, each run from the start as a user runs it: the host's
     /// scenes and example book, typed commands, the screen text.
     /// </summary>
     public class ChapterJobsTests : EngineTest

@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests.Start
 {
     /// <summary>
-    /// The client started as the native app opens it (issue 6): the host's own scenes and example.
+    /// The client started as the native app opens it: the host's own scenes and example.
     /// </summary>
     public class ClientStartTests : EngineTest
     {
