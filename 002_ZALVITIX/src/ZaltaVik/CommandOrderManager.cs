@@ -102,7 +102,7 @@ namespace ZaltaVik
     }
     class CommandXml
     {
-        static string fliePath;
+        static string filePath;
         static string ASSETINFO_FILE = "assetinfo.xml";
         XmlDocument xmlDoc;
         XmlNode xmlRoot;
@@ -114,14 +114,14 @@ namespace ZaltaVik
         public void Open()
         {
            
-            fliePath = ASSETINFO_FILE;
+            filePath = ASSETINFO_FILE;
             xmlDoc = new XmlDocument();
             // With no resolver, loading fetches no external DTDs or entities. A missing file
             // yields a fresh AssetBundles root.
             xmlDoc.XmlResolver = null;
-            if (File.Exists(fliePath))
+            if (File.Exists(filePath))
             {
-                xmlDoc.Load(fliePath);
+                xmlDoc.Load(filePath);
             }
             xmlRoot = xmlDoc.SelectSingleNode("AssetBundles");
             if (xmlRoot == null)
@@ -163,7 +163,7 @@ namespace ZaltaVik
         {
             if (xmlDoc != null)
             {
-                xmlDoc.Save(fliePath);
+                xmlDoc.Save(filePath);
             }
             xmlDoc = null;
             xmlRoot = null;
