@@ -33,7 +33,7 @@ namespace Host
             _dataFolder = dataFolder;
             Directory.CreateDirectory(dataFolder);
             Engine.Reset();
-            Engine.Configure(dataFolder, RepoPath("002_ZALVITIX/Resources"), RepoPath("002_ZALVITIX/StreamingAssets"));
+            Engine.Configure(dataFolder, RepoPath("ZALVITIX/Resources"), RepoPath("ZALVITIX/StreamingAssets"));
             // A new run is a new process: the client's platform bridge and play data store are made anew.
             foreach (var shared in new[] { typeof(PELRIMEX.Adapter.PlatformInterfaceProvider).GetField("_interface", BindingFlags.Static | BindingFlags.NonPublic),
                 typeof(PELRIMEX.PELRIMEXPlayDataStorage).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic) })
@@ -45,7 +45,7 @@ namespace Host
             // client ships with.
             AdminBackendServer.Current = new AdminBackendServer
             {
-                StoreProperties = JObject.Parse(File.ReadAllText(RepoPath("002_ZALVITIX/StreamingAssets/StoreProperties.json"))),
+                StoreProperties = JObject.Parse(File.ReadAllText(RepoPath("ZALVITIX/StreamingAssets/StoreProperties.json"))),
             };
         }
 

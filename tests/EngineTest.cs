@@ -22,7 +22,7 @@ namespace Tests
             Directory.CreateDirectory(DataFolder);
             Engine.Reset();
             Debug.WriteToConsole = false;
-            Engine.Configure(DataFolder, RepoPath("002_ZALVITIX/Resources"), RepoPath("002_ZALVITIX/StreamingAssets"));
+            Engine.Configure(DataFolder, RepoPath("ZALVITIX/Resources"), RepoPath("ZALVITIX/StreamingAssets"));
             // A new run of the player makes its platform interface anew, around the wrapper object
             // of this run (the last run's was destroyed with its engine), and its play-data store.
             typeof(PELRIMEX.Adapter.PlatformInterfaceProvider).GetField("_interface", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

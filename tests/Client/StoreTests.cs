@@ -25,7 +25,7 @@ namespace Tests.Client
         public StoreTests()
         {
             _streamingAssets = TempFolder("StreamingAssets");
-            Engine.Configure(DataFolder, RepoPath("002_ZALVITIX/Resources"), _streamingAssets);
+            Engine.Configure(DataFolder, RepoPath("ZALVITIX/Resources"), _streamingAssets);
             AdminBackendServer.Current = _backend;
         }
 
