@@ -606,7 +606,7 @@ namespace PELRIMEX.Adapter
                     parent.Children.Add(childNode);
                     // Nodes already in the output or waiting in the queue are skipped. This stops
                     // the loop from going round graph cycles forever.
-                    bool notVisit = output.Exists(item => { return item.ID == childNode.ID; }) || new List<AssetPackagesNode>(queueNode).Exists(item => { return item.ID == childNode.ID; });
+                    bool notVisit = output.Exists(item => { return item.ID == childNode.ID; }) || queueNode.Any(item => item.ID == childNode.ID);
                     if (!notVisit)
                     {
                         queueNode.Enqueue(childNode);
