@@ -71,6 +71,10 @@ public sealed class PELRIMEXAssetPackageDownloadManager : Singleton<PELRIMEXAsse
     /// </summary>
     public IPromise DownloadFileAsync(string inputUrl, AssetPackageMetadata inputMetadata)
     {
+        // Registered first: a package already cached finishes inside StartAllTask.
+        Promise promise = new Promise();
+        _pendingPromise[inputUrl] = promise;
+        Debug.LogFormat("Add pending download:{0}, count:{1}", inputUrl, _pendingPromise.Count);
         if (_pendingList != null && _pendingList.Count > 0)
         {
             PendingData existPendingItem = _pendingList.FirstOrDefault(item => item.downloader.Url == inputUrl);
@@ -111,9 +115,6 @@ public sealed class PELRIMEXAssetPackageDownloadManager : Singleton<PELRIMEXAsse
             StartAllTask();
         }
 
-        Promise promise = new Promise();
-        _pendingPromise[inputUrl] = promise;
-        Debug.LogFormat("Add pending download:{0}, count:{1}", inputUrl, _pendingPromise.Count);
         return promise;
     }
 

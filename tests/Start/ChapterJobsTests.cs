@@ -92,6 +92,10 @@ namespace Tests.Start
             // Nodes that two branches lead to are ordered once, so the prepared span reaches on.
             var order = Episode().AssetPackagesNodeList.Select(n => n.ID).ToList();
             Assert.Equal(order.Distinct(), order);
+            // Asking for a package that is cached already settles at once.
+            var manager = Singleton<PELRIMEXAssetPackageDownloadManager>.Instance;
+            var cached = Host.Fields.Get<ZALVITIX.Core.Data.IAssetPackageCacheReader>(manager, "_cacheReader").GetCachedAssetPackage("pk-img-bg-street");
+            Assert.Equal(RSG.PromiseState.Resolved, ((RSG.Promise)manager.DownloadFileAsync("pk-img-bg-street", cached)).CurState);
         }
 
         [Fact]
