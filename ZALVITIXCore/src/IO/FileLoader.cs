@@ -46,22 +46,19 @@ namespace ZALVITIX.Core.IO
         /// <returns>Coroutine for the file loading.</returns>
         private IEnumerator LoadTextAsync(string url)
         {
-            // Starts empty so a failed request leaves FileContent as an empty string instead of
-            // null.
-            string text = string.Empty;
+            // Stays null when the request fails, so the load throws below.
+            string text = null;
             using (WWW www = new WWW(url))
             {
                 // Wait until the file is fully loaded:
                 yield return www;
-                // On error only a log entry is written and loading continues with the empty text.
+                // On error a log entry is written and text stays null.
                 if (string.IsNullOrEmpty(www.error))
                     text = www.text;
                 else
                     Debug.LogError("Error loading file with error: " + www.error + "\nURL: " + url);
             }
 
-            // Reached only if the loaded text itself is null; a request error does not reach it,
-            // since text stays empty.
             if (text == null)
                 throw new System.NullReferenceException(
                     string.Format("Could not load the file at Url {0}!", url));
