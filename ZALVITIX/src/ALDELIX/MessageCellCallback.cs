@@ -119,13 +119,13 @@ namespace ALDELIX
             {
                 UIImgPreview preview = UIController.Instance.OpenWindow<UIImgPreview>(PrefabPath.UI_ImagePreview, picture.sprite, overlay: false, hideBack: true);
                 // When OpenWindow returns null, the preview is opened from the bundle prefab
-                // instead, and this second call passes no sprite.
+                // instead.
                 if (preview == null)
                 {
                     Singleton<AssetBundleTool>.Instance.LoadAssetBundle(this, PrefabPath.UI_ImagePreviewAB, (bundle) =>
                     {
                         GameObject go = bundle.LoadAsset<GameObject>("UIImgPreview");
-                        UIController.Instance.OpenWindow<UIImgPreview>(go, overlay: false, hideBack: true);
+                        UIController.Instance.OpenWindow<UIImgPreview>(go, picture.sprite, overlay: false, hideBack: true);
                     });
                 }
             }
